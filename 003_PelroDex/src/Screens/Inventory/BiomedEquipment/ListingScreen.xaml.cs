@@ -1,0 +1,19 @@
+using System.Resources;
+
+using Xamarin.Forms;
+using EvriDor.Componentry;
+using EvriDor.DataServices;
+using EvriDor.UI;
+using EvriDor.Utilities;
+
+namespace PelroDex.Screens.Inventory.BiomedEquipment
+{
+    public partial class ListingScreen : MIVATIXListingPage
+    {
+        public ListingScreen()
+        {
+            // Loads the XAML that declares every listing field and the server search button.
+            InitializeComponent();
+        }
+    }
+}
