@@ -20,7 +20,6 @@ namespace EvriDor
     using System.Collections;
     using System.Globalization;
     using Xamarin.Forms.Internals;
-    using PelroDex.DataModel;
     using Newtonsoft.Json.Linq;
     using Plugin.Media;
     using Plugin.Connectivity;
@@ -2443,7 +2442,7 @@ namespace EvriDor
 			bool is_edit_mode = true;
             MIVATIXBusinessObject obj = shell.BusinessObject;
 
-            MenuAccessDataHolder mad = shell.MenuAccessPermissions;
+            MIVATIXMenuAccess mad = shell.MenuAccessPermissions;
             // A missing permission holder allows editing. Later rules can only turn editing off,
             // until ProcessAdditionalEditRules has the final say.
             if( !(mad?.CanEditObject(obj) ?? true) ){

@@ -12,7 +12,6 @@ using Xamarin.Forms;
 using SQLite;
 
 using EvriDor.DataModel.Expression;
-using EvriDor.DataModel.Expression.Tokens;
 using EvriDor.UI;
 
 namespace EvriDor.DataModel {

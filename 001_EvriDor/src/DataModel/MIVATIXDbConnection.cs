@@ -4,7 +4,6 @@ using Newtonsoft.Json;
 using System.Linq;
 using System.Reflection;
 using EvriDor.DataModel.Expression;
-using static EvriDor.DataModel.Expression.RuntimeMalFunctionException;
 using SQLite;
 using EvriDor.DataModel;
 

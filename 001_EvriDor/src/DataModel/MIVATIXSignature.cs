@@ -2,7 +2,6 @@ using System;
 using SQLite;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
-using Plugin.Connectivity;
 
 namespace EvriDor.DataModel
 {

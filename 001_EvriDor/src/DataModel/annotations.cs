@@ -31,8 +31,8 @@ namespace EvriDor.DataModel
 	/// </summary>
 	public class MIVATIXPrimaryKeyFeedName : Attribute
 	{
-		public MIVATIXPrimaryKeyFeedName (string name) {
-			PrimaryKeyFeedName = name;
+		public MIVATIXPrimaryKeyFeedName (string name = null, string column = null) {
+			PrimaryKeyFeedName = name ?? column;
 		}
 
 		public string PrimaryKeyFeedName { get; set; }
@@ -40,9 +40,13 @@ namespace EvriDor.DataModel
 
 	public class MIVATIXFeedName : Attribute {
 
-		public MIVATIXFeedName (string name, string version = null) {
-			FeedName = name;
-			Version = version;
+		/// <summary>
+		/// The feed name is given as name or column; a version constraint or the document version
+		/// that brought the field both become the version specification.
+		/// </summary>
+		public MIVATIXFeedName (string name = null, string version = null, string column = null, string constraints = null, string documentVersion = null) {
+			FeedName = name ?? column;
+			Version = version ?? constraints ?? documentVersion;
 		}
 
 		public string FeedName { get; set; }

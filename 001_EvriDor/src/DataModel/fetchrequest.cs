@@ -5,7 +5,6 @@ using Newtonsoft.Json;
 using System.Linq;
 using System.Text.RegularExpressions;
 using EvriDor.DataModel.Expression;
-using static EvriDor.DataModel.Expression.RuntimeMalFunctionException;
 using SQLite;
 using EvriDor.DataModel;
 using EvriDor.UI;

@@ -3,10 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
-using ZXing.Net.Mobile.Forms;
 using EvriDor.DataModel;
-using Plugin.Permissions;
-using Plugin.Permissions.Abstractions;
 using EvriDor.DataModel.Expression;
 
 namespace EvriDor.UI

@@ -1,8 +1,6 @@
 using System;
 using EvriDor.DataModel;
 using Xamarin.Forms;
-using ZXing.Net.Mobile.Forms;
-using EvriDor.Utility;
 using EvriDor.DataModel.Expression;
 
 namespace EvriDor.UI

@@ -1,7 +1,6 @@
 using System;
 using Xamarin.Forms;
 using SQLite;
-using EvriDor.Utility;
 using EvriDor.DataModel;
 using System.Threading.Tasks;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using SQLite;
-using EvriDor.Utility;
 using EvriDor.DataModel;
 using Xamarin.Forms;
 using EvriDor.DataModel.Expression;
@@ -195,7 +194,7 @@ namespace EvriDor.UI
 		{
 			var bobj = PageShell.BusinessObject;
 			var dboj = MIVATIXBusinessObject.CreateBusinessObject(MIVATIXUtility.GetType(EntityName));
-			var vs = dboj.For();
+			var vs = VStatic.For(dboj);
 
             foreach (var kvp in ConversionOptionDefaults)
             {

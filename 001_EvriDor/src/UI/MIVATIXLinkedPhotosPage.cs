@@ -6,7 +6,6 @@ using Xamarin.Forms;
 using System.IO;
 using Xamarin.Forms.Xaml;
 
-using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
 using Plugin.Media;
 using Plugin.Media.Abstractions;

@@ -7,9 +7,6 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using EvriDor.DataModel;
 using EvriDor.DataModel.Expression;
-using PelroDex.DataModel;
-using PelroDex.Screens;
-using PelroDex.DataModel.Widgets;
 
 namespace EvriDor.UI {
     /// <summary>

@@ -21,6 +21,17 @@ namespace EvriDor.UI
         }
 
         /// <summary>
+        /// Shows the edit status of the container's business object as the toolbar icon and text;
+        /// with no business object the item is blank.
+        /// </summary>
+        public void CheckStatus()
+        {
+            var status = BusinessObjectContainer?.BusinessObject?.EditStatus;
+            Text = status ?? "";
+            IconImageSource = status == null ? null : "status_icon_md_" + status + ".png";
+        }
+
+        /// <summary>
         /// With no business object the tap does nothing; otherwise it pushes a list of messages
         /// onto the NavigationPage that holds this toolbar item.
         /// </summary>

@@ -67,7 +67,7 @@ namespace EvriDor.UI
             {
                 ToolbarItem cancelbtn = new ToolbarItem();
                 cancelbtn.Text = MIVATIXUtility.CANCEL_BUTTON_TITLE;
-                cancelbtn.Command = new Command(delegate { shell.CancelClicked(cancelbtn, EventArgs.Empty); });
+                cancelbtn.Command = new Command(() => { shell.CancelClicked(cancelbtn, EventArgs.Empty); });
                 cancelbtn.Order = ToolbarItemOrder.Secondary;
                 page.ToolbarItems.Add(cancelbtn);
             }
@@ -97,7 +97,7 @@ namespace EvriDor.UI
                 };
                 // Extra items are matched by this name further down, so it must stay the same.
                 sa.ControlName = "btnSaveAndAdd"; //This needs to be like this to support page reloading in ShouldShowSaveAndAddButton, and this is the only reason why the attribute is necessary
-                sa.Command = new Command(delegate { shell.SaveAndAddClicked(sa, EventArgs.Empty); });
+                sa.Command = new Command(() => { shell.SaveAndAddClicked(sa, EventArgs.Empty); });
                 if (shell.ReadOnlyUnlessOriginatedOnDevice)
                 {
                     if (shellBo.BusinessObject.OriginatedOnDevice)
@@ -122,7 +122,7 @@ namespace EvriDor.UI
                         Order = ToolbarItemOrder.Secondary
                     };
                     co.PageShell = shell;
-                    co_btn.Command = new Command(delegate { co.Activate(co_btn, EventArgs.Empty); });
+                    co_btn.Command = new Command(() => { co.Activate(co_btn, EventArgs.Empty); });
                     page.ToolbarItems.Add(co_btn);
                 }
             }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 using System.Linq;
 using EvriDor.DataModel.Expression;
+using EvriDor.DataModel;
 
 namespace EvriDor.UI
 {

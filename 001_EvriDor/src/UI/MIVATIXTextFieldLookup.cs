@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using System.Linq;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using ZXing.Net.Mobile.Forms;
 
 namespace EvriDor.UI
 {

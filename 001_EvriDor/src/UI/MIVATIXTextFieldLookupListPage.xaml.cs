@@ -177,7 +177,7 @@ namespace EvriDor.UI
                     searching_indicator.IsVisible = true;
                     searching_indicator.IsRunning = true;
 					results = await this.FetchRequest.ExecuteRemoteRequest(
-						needsHydratedSearch: LookupField.NeedsHydratedSearch);
+						hydrated: LookupField.NeedsHydratedSearch);
                     searching_indicator.IsVisible = false;
                     searching_indicator.IsRunning = false;
 				}
