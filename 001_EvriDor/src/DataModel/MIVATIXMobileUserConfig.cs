@@ -28,7 +28,7 @@ namespace EvriDor.DataModel
 			get {
 				if (sharedConfig == null) {
 					sharedConfig = MIVATIXUtility.SharedDbConnection.QueryForRecords<MIVATIXMobileUserConfig>().FirstOrDefault()
-						?? new MIVATIXMobileUserConfig { Id = MIVATIXUtility.GenerateLocalKey() };
+						?? new MIVATIXMobileUserConfig { Id = MIVATIXUtility.GenerateLocalKey(), MucWkId = MIVATIXUtility.WkId };
 				}
 				return sharedConfig;
 			}
@@ -43,6 +43,9 @@ namespace EvriDor.DataModel
 			sharedConfig = null;
 			return retval;
 		}
+
+		[MIVATIXFeedName("muc_wk_fk")]
+		public long? MucWkId { get; set; }
 
 		[MIVATIXFeedName("muc_configuration")]
 		public string MucConfiguration { get; set; }
