@@ -26,6 +26,24 @@ namespace EvriDor
 
 	public static class MIVATIXUtility
 	{
+        /// <summary>
+        /// Linked-document window ids of screens that have no literal id of their own.
+        /// </summary>
+        public static class ScreenId
+        {
+            public const int BuildingDetails = 1271;
+            public const int CDCustodialPoint = 1877;
+        }
+
+        /// <summary>
+        /// Item types of a receiving line that may be received in any quantity.
+        /// </summary>
+        public enum MIVATIXReceivingStatus
+        {
+            RECEIVING_PRODUCT_SERVICE_ITEM = 1,
+            RECEIVING_SERVICE_ITEM = 2
+        }
+
         public static Random Randomizer { get; set; } = new Random();
 
         public static bool DebugDatamodel { get; set; } = false;

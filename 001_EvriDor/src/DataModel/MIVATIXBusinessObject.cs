@@ -2406,7 +2406,7 @@ namespace EvriDor.DataModel {
 			return outConstraints;
 		}
 
-		public virtual async Task<int> PullFromServerWithAPIPath(string path, bool hydrated)
+		public virtual async Task<int> PullFromServerWithAPIPath(string path, bool hydrated = true)
 		{
 			var myc = new Dictionary<string, object>
 			{

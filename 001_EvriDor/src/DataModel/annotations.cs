@@ -150,10 +150,10 @@ namespace EvriDor.DataModel
 	}
 
 	public class MIVATIXItemTypeId : Attribute {
-		public MIVATIXItemTypeId (int item_type_id) {
+		public MIVATIXItemTypeId (long item_type_id) {
 			ItemTypeId = item_type_id;
 		}
 
-		public int ItemTypeId { get; set; }
+		public long ItemTypeId { get; set; }
 	}
 }

@@ -226,7 +226,7 @@ namespace PelroDex.DataModel {
 
 				// Any stored area with the same unit ID counts as a clash. Records outside the
 				// branch above keep whatever uniqueness error they last had.
-				if (MIVATIXUtility.SharedDbConnection.FindByUniqueName<MIVATIXArea>("FuUnitNumber", FuUnitNumber) != null) {
+				if (MIVATIXUtility.SharedDbConnection.FindByUniqueName(typeof(MIVATIXArea), "FuUnitNumber", FuUnitNumber) != null) {
 					SetTransientError("InternalTagUniqueness",
 						MIVATIXUtility.Translate("iPadSystemMessages/msgUniqueUnitID", "Unit ID must be unique"));
 				}else

@@ -222,7 +222,7 @@ namespace PelroDex.DataModel
 
             // Flags a stored asset with the same tag unless SyncStatus is "0". Unlike areas, this
             // runs for existing records too.
-            if (MIVATIXUtility.SharedDbConnection.FindByUniqueName<MIVATIXAsset>("PTagNumber", PTagNumber) != null
+            if (MIVATIXUtility.SharedDbConnection.FindByUniqueName(typeof(MIVATIXAsset), "PTagNumber", PTagNumber) != null
                 && SyncStatus != "0")
             {
                 SetTransientError("InternalTagUniqueness",

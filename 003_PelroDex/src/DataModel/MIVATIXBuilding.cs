@@ -23,7 +23,7 @@ namespace PelroDex.DataModel
     [MIVATIXPrefix("Fb")]
     [MIVATIXLinkedDocumentsWindowId(MIVATIXUtility.ScreenId.BuildingDetails)]
     [MIVATIXPrimaryKeyFeedName("fb_pk")]
-	[MIVATIXItemTypeId(ItemTypeId.Building)]
+	[MIVATIXItemTypeId((long)MIVATIXItemType.Building)]
     public class MIVATIXBuilding: MIVATIXBusinessObject
     {
 

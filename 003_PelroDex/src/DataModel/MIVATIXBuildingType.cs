@@ -18,7 +18,7 @@ namespace PelroDex.DataModel
     [MIVATIXFeedName ("f_buildingType")]
     [MIVATIXPrefix("Fbt")]
     [MIVATIXPrimaryKeyFeedName("fbt_pk")]
-	[MIVATIXItemTypeId(ItemTypeId.BuildingType)]
+	[MIVATIXItemTypeId((long)MIVATIXItemType.BuildingType)]
     public class MIVATIXBuildingType: MIVATIXBusinessObject
     {
 

@@ -1,5 +1,4 @@
 using EvriDor.DataModel;
-using EvriDor.DataModel.Constraint;
 using EvriDor.DataModel.Expression;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
@@ -69,7 +68,7 @@ namespace PelroDex.DataModel
         // Runtime Properties
         // ---------------------------------------
         [Ignore]
-        public bool CanGenerateCorrectiveWorkOrder => !FaWcId.IsNullOrZero() || !FaPriId.IsNullOrZero() || !FaFoId.IsNullOrZero();
+        public bool CanGenerateCorrectiveWorkOrder => !Expression.IsNullOrZero(FaWcId) || !Expression.IsNullOrZero(FaPriId) || !Expression.IsNullOrZero(FaFoId);
 
         // ---------------------------------------
         // Public Methods

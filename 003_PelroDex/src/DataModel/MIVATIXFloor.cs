@@ -1,5 +1,4 @@
 using EvriDor.DataModel;
-using EvriDor.DataModel.Constraint;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using System;

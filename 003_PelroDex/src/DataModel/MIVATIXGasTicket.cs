@@ -1,9 +1,6 @@
 using EvriDor;
 using EvriDor.DataModel;
-using EvriDor.DataModel.Constraint;
 using EvriDor.DataModel.Expression;
-using EvriDor.Messaging;
-using EvriDor.Services;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using System;

@@ -1,7 +1,5 @@
 using EvriDor;
 using EvriDor.DataModel;
-using EvriDor.DataModel.Constraint;
-using EvriDor.DataModel.Navigation;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using SQLite;

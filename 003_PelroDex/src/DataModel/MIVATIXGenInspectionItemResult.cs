@@ -1,8 +1,5 @@
 using EvriDor.DataModel;
-using EvriDor.DataModel.Constraint;
 using EvriDor.DataModel.Expression;
-using EvriDor.DataModel.Navigation;
-using EvriDor.Messaging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using SQLite;

@@ -1,8 +1,4 @@
 using EvriDor.DataModel;
-using EvriDor.DataModel.Misc;
-using EvriDor.Messaging;
-using EvriDor.Messaging.Util;
-using PelroDex.Enums;
 using Newtonsoft.Json;
 
 namespace PelroDex.DataModel

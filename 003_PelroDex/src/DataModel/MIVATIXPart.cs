@@ -1,17 +1,5 @@
 using EvriDor.DataModel;
-using EvriDor.DataModel.Misc;
-using EvriDor.Messaging;
-using EvriDor.Messaging.Util;
-using EvriDor.ScreenObjects.Interfaces;
-using EvriDor.Utilities;
-using EvriDor.Xamarin;
-using PelroDex.Enums;
-using PelroDex.Extensions;
-using PelroDex.Model.ListingScreen;
-using PelroDex.Resources;
 using PelroDex.Screens;
-using PelroDex.Screens.Browsers;
-using PelroDex.Util;
 using Newtonsoft.Json;
 using SQLite;
 using System;

@@ -1,14 +1,6 @@
 using EvriDor;
 using EvriDor.DataModel;
-using EvriDor.DataModel.Misc;
-using EvriDor.Enums;
-using EvriDor.Messaging;
-using EvriDor.Messaging.Util;
-using PelroDex.Enums;
-using PelroDex.Extensions;
-using PelroDex.Resources;
 using PelroDex.Screens;
-using PelroDex.Screens.Browsers;
 using PelroDex.Screens.PartInventory;
 using Newtonsoft.Json;
 using SQLite;

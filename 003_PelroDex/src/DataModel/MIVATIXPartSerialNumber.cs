@@ -1,9 +1,4 @@
 using EvriDor.DataModel;
-using EvriDor.DataModel.Misc;
-using EvriDor.Messaging;
-using EvriDor.Messaging.Util;
-using PelroDex.Enums;
-using PelroDex.Resources;
 using Newtonsoft.Json;
 using SQLite;
 

@@ -1,8 +1,4 @@
 using EvriDor.DataModel;
-using EvriDor.Extensions;
-using EvriDor.Messaging;
-using EvriDor.Messaging.Util;
-using PelroDex.Enums;
 
 namespace PelroDex.DataModel
 {

@@ -2,8 +2,6 @@ using System;
 using SQLite;
 using EvriDor;
 using EvriDor.DataModel;
-using PelroDex.Controls;
-using PelroDex.ViewModel;
 
 namespace PelroDex.DataModel
 {
@@ -66,7 +64,7 @@ namespace PelroDex.DataModel
 				// tool type, passes null id and parent into SetCombinedIds.
 				var toolType = value.HasValue ? MIVATIXUtility.SharedDbConnection.FindById<MIVATIXToolType>(value) : null;
 				Int64? ttId = null, ttsId = null;
-				MIVATIXUtility.SetCombinedIds(value, ref ttId, ref ttsId, toolType?.Id, toolType?.TtParentId);
+				MIVATIXUtility.SetCombinedIds(value, out ttId, out ttsId, toolType?.Id, toolType?.TtParentId);
 				// Both columns are overwritten on each set, so a stale type or subtype id is never
 				// kept.
 				CrTtId = ttId;

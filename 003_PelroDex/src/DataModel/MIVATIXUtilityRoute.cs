@@ -2,8 +2,6 @@ using System;
 using SQLite;
 using EvriDor;
 using EvriDor.DataModel;
-using PelroDex.Controls;
-using PelroDex.ViewModel;
 namespace PelroDex.DataModel
 {
 	/// <summary>

@@ -110,7 +110,7 @@ namespace PelroDex.DataModel
 
                 long? objectId = null;
                 long? objectSubId = null; 
-                MIVATIXUtility.SetCombinedIds(value, ref objectId, ref objectSubId, vehicleType?.Id, vehicleType?.TvParentId); 
+                MIVATIXUtility.SetCombinedIds(value, out objectId, out objectSubId, vehicleType?.Id, vehicleType?.TvParentId); 
                 
                 this.FvTvId = objectId; 
                 this.FvTvsId = objectSubId; 

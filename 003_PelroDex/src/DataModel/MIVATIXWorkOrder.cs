@@ -1103,7 +1103,7 @@ namespace PelroDex.DataModel
                 long? wcId = null, wcsId = null;
                 // When the value is not a known type record, record is null and SetCombinedIds
                 // gets no id and no parent id.
-                MIVATIXUtility.SetCombinedIds(value, ref wcId, ref wcsId, record?.Id, record?.WcParentId);
+                MIVATIXUtility.SetCombinedIds(value, out wcId, out wcsId, record?.Id, record?.WcParentId);
                 WoWcId = wcId;
                 WoWcsId = wcsId;
             }
@@ -1508,7 +1508,7 @@ namespace PelroDex.DataModel
         {
             get
             {
-                return MIVATIXUtility.Translate("iPadSystemMessages", "titleUnderWarranty", "_Under Warranty", null);
+                return MIVATIXUtility.Translate("iPadSystemMessages", "titleUnderWarranty", "_Under Warranty");
             }
         }
         [Ignore()]
@@ -1516,7 +1516,7 @@ namespace PelroDex.DataModel
         {
             get
             {
-                return MIVATIXUtility.Translate("iPadSystemMessages", "msgUnderWarrantyProceed", "_This item is currenty under warranty. Do you want to proceed?", null);
+                return MIVATIXUtility.Translate("iPadSystemMessages", "msgUnderWarrantyProceed", "_This item is currenty under warranty. Do you want to proceed?");
             }
         }
         [Ignore()]
@@ -1560,7 +1560,7 @@ namespace PelroDex.DataModel
 
                     // The expiration is formatted with {0:g}, the general short date and time
                     // pattern of the current culture.
-                    return tagNo + " - " + tagDesc + "\n" + MIVATIXUtility.Translate("iPadSystemMessages", "lblCoveredThrough", "_Covered through", null) + " " + string.Format("{0:g}", WoWarrantyExpiration);
+                    return tagNo + " - " + tagDesc + "\n" + MIVATIXUtility.Translate("iPadSystemMessages", "lblCoveredThrough", "_Covered through") + " " + string.Format("{0:g}", WoWarrantyExpiration);
                 }
                 return "";
             }

@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using EvriDor.DataModel;
 using System.Threading.Tasks;
 using System.Linq;
-using PelroDex.Models;
 using EvriDor;
 using SQLite;
 using PelroDex.Screens.QuickPost.Labor;
-using PelroDex.Miscellaneous;
 
 namespace PelroDex.DataModel
 {

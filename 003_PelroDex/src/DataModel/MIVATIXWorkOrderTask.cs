@@ -6,9 +6,7 @@ namespace PelroDex.DataModel
 	using System.Threading.Tasks;
 	using EvriDor;
 	using EvriDor.DataModel;
-	using EvriDor.ErrorItems;
 	using EvriDor.UI;
-	using PelroDex.Utility;
 	using SQLite;
 	using Xamarin.Forms;
 
@@ -374,7 +372,7 @@ namespace PelroDex.DataModel
 		{
 			get
 			{
-				return HasManyLookup<MIVATIXWorkOrderTaskSchedule>("WosWotaskId", updateIfAllowEmpty: true);
+				return HasManyLookup<MIVATIXWorkOrderTaskSchedule>("WosWotaskId");
 			}
 		}
 
@@ -383,7 +381,7 @@ namespace PelroDex.DataModel
 		{
 			get
 			{
-				return HasManyLookup<MIVATIXMasterCheckResult>("ClrWotaskId", updateIfAllowEmpty: true);
+				return HasManyLookup<MIVATIXMasterCheckResult>("ClrWotaskId");
 			}
 		}
 
@@ -392,7 +390,7 @@ namespace PelroDex.DataModel
 		{
 			get
 			{
-				return HasManyLookup<MIVATIXWorkOrderRequiredPart>("WoreqpaWotaskId", updateIfAllowEmpty: true);
+				return HasManyLookup<MIVATIXWorkOrderRequiredPart>("WoreqpaWotaskId");
 			}
 		}
 
@@ -401,7 +399,7 @@ namespace PelroDex.DataModel
 		{
 			get
 			{
-				return HasManyLookup<MIVATIXWorkOrderTaskComment>("WotWotaskId", updateIfAllowEmpty: true);
+				return HasManyLookup<MIVATIXWorkOrderTaskComment>("WotWotaskId");
 			}
 		}
 
@@ -419,7 +417,7 @@ namespace PelroDex.DataModel
 		{
 			get
 			{
-				return HasManyLookup<MIVATIXTrainingRequest>("TreqWotaskId", updateIfAllowEmpty: true);
+				return HasManyLookup<MIVATIXTrainingRequest>("TreqWotaskId");
 			}
 		}
 
@@ -437,7 +435,7 @@ namespace PelroDex.DataModel
 		{
 			get
 			{
-				return HasManyLookup<MIVATIXWorkOrderLabor>("FworWotaskId", updateIfAllowEmpty: true);
+				return HasManyLookup<MIVATIXWorkOrderLabor>("FworWotaskId");
 			}
 		}
 			
@@ -1096,7 +1094,7 @@ namespace PelroDex.DataModel
 				var jobType = value != null ? MIVATIXUtility.SharedDbConnection.FindById<MIVATIXJobType>(value) : null;
 				long? fjId = null;
 				long? fjsId = null;
-				MIVATIXUtility.SetCombinedIds(value, ref fjId, ref fjsId, jobType?.Id, null);
+				MIVATIXUtility.SetCombinedIds(value, out fjId, out fjsId, jobType?.Id, null);
 				WotaskFjId = fjId;
 				WotaskFjsId = fjsId;
 			}

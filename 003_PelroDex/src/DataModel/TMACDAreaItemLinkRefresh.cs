@@ -1,4 +1,5 @@
 using System;
+using EvriDor;
 using EvriDor.DataModel;
 using SQLite;
 using System.ComponentModel;

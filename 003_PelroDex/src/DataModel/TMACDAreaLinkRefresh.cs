@@ -89,7 +89,7 @@ namespace PelroDex.DataModel
                 MIVATIXDbConnection db = MIVATIXUtility.SharedDbConnection;
                 var parameters = new Dictionary<string, object>();
                 parameters.Add("SigItemId", SigItemId);
-                parameters.Add("SigItemTypeId", (int)ItemTypeId.RoomInspection);
+                parameters.Add("SigItemTypeId", (int)MIVATIXItemType.RoomInspection);
                 return db.QueryForRecords<MIVATIXSignature>(parameters);
             }
         }

@@ -1,7 +1,6 @@
 using System;
 using EvriDor;
 using EvriDor.DataModel;
-using PelroDex.HttpSyncClient;
 using PelroDex.Screens.Inventory.ITEquipment;
 
 namespace PelroDex.DataModel

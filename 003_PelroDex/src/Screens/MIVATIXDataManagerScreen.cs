@@ -86,7 +86,7 @@ namespace PelroDex.Screens
 			{
 				var messageModal = await MIVATIXMessageModalPage.DisplayMessageModal(this, "Loading Static Data...");
 
-				await MIVATIXUtility.LoadStaticData(reload: true, feedbackNotification: feedback =>
+				await MIVATIXUtility.LoadStaticData(force: true, feedback: feedback =>
 				{
 					messageModal.MessageLabel.Text = $"{MIVATIXUtility.LOADING_MESSAGE} {MIVATIXUtility.TranslateClassName(feedback)}";
 				});

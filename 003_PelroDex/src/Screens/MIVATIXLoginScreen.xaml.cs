@@ -25,7 +25,7 @@ namespace PelroDex.Screens
 
             var assembly = GetType().GetTypeInfo().Assembly;
             Stream stream = assembly.GetManifestResourceStream("PelroDex.Resources.syrivioLanguage.xml");
-            LanguageInfo info = LanguageInfo.GetLanguageInfoFromStream(stream);
+            List<LanguageInfo> info = LanguageInfo.GetLanguageInfoFromStream(stream);
             List<MIVATIXLookupEntry> entries = LanguageInfo.GetLanguageListEntries(info);
 
             lkpLanguage.Entries = entries;

@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 
 using EvriDor;
-using EvriDor.GODataModel;
 using EvriDor.UI;
 
 namespace PelroDex.Screens.Building

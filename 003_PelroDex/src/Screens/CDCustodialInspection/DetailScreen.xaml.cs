@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace PelroDex.Screens.CDCustodialInspection
 {
-	[XamlFilePath("Screens/CDCustodialInspection/DetailScreen.xaml")]
 	public partial class DetailScreen : MIVATIXTabbedPage
 	{
 		public DetailScreen()

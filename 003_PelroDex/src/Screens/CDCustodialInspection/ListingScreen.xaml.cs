@@ -5,7 +5,6 @@ using EvriDor.UI;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using PelroDex.DataModel;
-using EvriDor.Shared;
 
 
 namespace PelroDex.Screens.CDCustodialInspection

@@ -1,10 +1,8 @@
 using Xamarin.Forms;
 using PelroDex;
 using EvriDor.UI;
-using PelroDex.NavigationLayer;
 using Plugin.Media.Abstractions;
 using SQLite;
-using NavRoutes = EvriDor.NavigationLayer.NavRoutes;
 using PelroDex.UI;
 
 namespace PelroDex.Screens.CDCustodialRefresh

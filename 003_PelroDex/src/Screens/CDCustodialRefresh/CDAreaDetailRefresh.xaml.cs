@@ -6,6 +6,7 @@ using Xamarin.Forms.Xaml;
 
 using EvriDor;
 using EvriDor.UI;
+using EvriDor.DataModel;
 
 using PelroDex.DataModel;
 
@@ -25,7 +26,7 @@ namespace PelroDex.Screens.CDCustodialRefresh
             base.OnAppearing();
 
             // Used for debugging
-            EvriDor.DataModel.MIVATIXEntityWithJSON bo = this.BusinessObject;
+            EvriDor.DataModel.MIVATIXBusinessObject bo = this.BusinessObject;
         }
 
 
@@ -52,7 +53,7 @@ namespace PelroDex.Screens.CDCustodialRefresh
             //  Configurable pref to prevent inspector from completing area before all inspection points are done
             if (EvriDor.DataModel.MIVATIXTechnicianPref.GetPreferenceById(1134)?.IntValue == 0)
             {
-                await MIVATIXUtility.DisplayAlert(this, MIVATIXUtility.Translate("iPadSystemMessages/titleCannotComplete", "Cannot Complete"), MIVATIXUtility.Translate("iPadSystemMessage/msgCannotCompleteInspection", "This inspection cannot be completed until all inspection points have been completed"), MIVATIXUtility.OK_BUTTON_TITLE);
+                MIVATIXUtility.DisplayAlert(this, MIVATIXUtility.Translate("iPadSystemMessages/titleCannotComplete", "Cannot Complete"), MIVATIXUtility.Translate("iPadSystemMessage/msgCannotCompleteInspection", "This inspection cannot be completed until all inspection points have been completed"), MIVATIXUtility.OK_BUTTON_TITLE);
                 return;
             }
             else { 

@@ -6,7 +6,6 @@ using EvriDor;
 using EvriDor.UI;
 using PelroDex;
 using PelroDex.DataModel;
-using PelroDex.Screens.LinkedPhotos;
 #pragma warning restore CS0105 //using directive appeared previously
 
 namespace PelroDex.Screens.CDCustodialRefresh

@@ -5,6 +5,33 @@ namespace PelroDex.Screens.GeneralInspection
 {
     public partial class ConvertToWorkOrder : MIVATIXDetailPage
     {
+		// The named controls that InitializeComponent builds.
+		MIVATIXBusinessObjectView wotask_bov;
+		MIVATIXBusinessObjectView Trade_bov;
+		MIVATIXBusinessObjectView Schedule_bov;
+		MIVATIXBusinessObjectView ActComment_bov;
+		MIVATIXTextFieldLookup lkpFacility;
+		MIVATIXTextFieldLookup lkpBuilding;
+		MIVATIXTextFieldLookup lkpFloor;
+		MIVATIXTextFieldLookup lkpArea;
+		MIVATIXStaticLookup itemTypeStaticLookup;
+		MIVATIXTextFieldLookup equipmentLookup;
+		MIVATIXTextFieldLookup assetLookup;
+		MIVATIXTextFieldLookup entityLookup;
+		MIVATIXTextFieldLookup groupLookup;
+		MIVATIXTextFieldLookup toolLookup;
+		MIVATIXTextFieldLookup vehicleLookup;
+		MIVATIXTextFieldLookup biomedLookup;
+		MIVATIXTextFieldLookup itEquipmentLookup;
+		MIVATIXEntry WoTagDescriptionField;
+		MIVATIXTextFieldLookup repairCenterLookup;
+		MIVATIXTypeField typeField;
+		MIVATIXSubtypeField subTypeField;
+		MIVATIXTextFieldLookup priField;
+		MIVATIXEntry task_description;
+		MIVATIXTextFieldLookup techField;
+		MIVATIXTextFieldLookup shiftField;
+
 		/// <summary>
 		/// Builds the whole convert-to-work-order form in code. The four hidden business object
 		/// views and the shared lookups are created first because later controls refer to them

@@ -21,11 +21,11 @@ namespace PelroDex.Screens.GeneralInspection
 		/// Builds an unsaved work order, task and trade from a failed check. Each default is taken
 		/// from the check when set, else from its inspection.
 		/// </summary>
-		private async Task GinCheckLoading (MIVATIXGenInspectionCheckResult chk)
+		public async Task InitializeFromCheck (MIVATIXGenInspectionCheckResult chk)
 		{
 			var tmp = MIVATIXUtility.SharedDbConnection;
 
-			string firstComment = WorkOrderTaskComment;
+			string firstComment = WorkOrderTaskComment?.WotComment;
 
 
 			//**Original Data Save Section

@@ -13,7 +13,6 @@ using PelroDex.DataModel;
 using EvriDor;
 using Plugin.Media.Abstractions;
 using Plugin.Media;
-using PelroDex.Screens.Shared;
 
 namespace PelroDex.Screens.GeneralInspection
 {
@@ -145,7 +144,7 @@ namespace PelroDex.Screens.GeneralInspection
         {
 
 
-            EvriDor.DataModel.DatabaseHelper.MIVATIXDatabase db = MIVATIXUtility.SharedDbConnection;
+            EvriDor.DataModel.MIVATIXDbConnection db = MIVATIXUtility.SharedDbConnection;
             //get the work order
             var wo = this.BusinessObject as MIVATIXWorkOrder;
 

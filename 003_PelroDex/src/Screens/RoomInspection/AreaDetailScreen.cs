@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Linq;
 using EvriDor;
 using EvriDor.DataModel;
-using EvriDor.Services.DataAccess;
 using EvriDor.UI;
 using Newtonsoft.Json;
 using Plugin.Media.Abstractions;

@@ -1,7 +1,5 @@
 using Xamarin.Forms;
 using EvriDor.UI;
-using PelroDex.EvriDorExtensions.UI;
-using PelroDex.EvriDorExtensions;
 using EvriDor;
 using EvriDor.DataModel;
 

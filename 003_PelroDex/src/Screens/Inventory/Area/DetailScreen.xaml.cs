@@ -2,8 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using EvriDor.UI;
-using PelroDex.Business;
-using PelroDex.Files.Extensions;
 using PelroDex.UI;
 
 namespace PelroDex.Screens.Inventory.Area

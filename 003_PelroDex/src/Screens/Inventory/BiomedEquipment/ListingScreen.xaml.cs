@@ -1,10 +1,7 @@
 using System.Resources;
 
 using Xamarin.Forms;
-using EvriDor.Componentry;
-using EvriDor.DataServices;
 using EvriDor.UI;
-using EvriDor.Utilities;
 
 namespace PelroDex.Screens.Inventory.BiomedEquipment
 {

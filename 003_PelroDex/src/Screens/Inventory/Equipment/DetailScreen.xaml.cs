@@ -12,7 +12,6 @@ using PelroDex.UI;
 
 namespace PelroDex.Screens.Inventory.Equipment
 {
-	[XamlFilePathAttribute("Screens/Inventory/Equipment/DetailScreen.xaml")]
 	public partial class DetailScreen : MIVATIXTabbedPage
 	{
 		long? OrigRatingValue;

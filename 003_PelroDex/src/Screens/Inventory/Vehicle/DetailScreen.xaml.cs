@@ -1,7 +1,5 @@
 using Xamarin.Forms;
 
-using EvriDor.Data;
-using EvriDor.Data.Fields;
 using EvriDor.UI;
 
 using PelroDex.Screens.Inventory;

@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using EvriDor.UI;
-using MIVATIXImageNS;
 using PelroDex.DataModel;
 using Newtonsoft.Json;
 

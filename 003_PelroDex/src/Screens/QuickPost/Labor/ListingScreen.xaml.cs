@@ -4,8 +4,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using EvriDor;
 using EvriDor.DataModel;
-using EvriDor.FilterSort;
-using PelroDex.BusinessLogic;
 using EvriDor.UI;
 using PelroDex.DataModel;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using EvriDor.UI;
-using EvriDor.Utilities;
 using PelroDex.DataModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,7 +1,6 @@
 using System;
 using PelroDex.UI;
 using EvriDor.DataModel;
-using EvriDor.Utility;
 using EvriDor.UI;
 using PelroDex.DataModel;
 using Xamarin.Forms;

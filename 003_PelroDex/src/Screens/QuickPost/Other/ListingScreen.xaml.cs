@@ -2,7 +2,6 @@ using Xamarin.Forms;
 
 using EvriDor.UI;
 using PelroDex.DataModel;
-using PelroDex.Classes;
 
 namespace PelroDex.Screens.QuickPost.Other
 {

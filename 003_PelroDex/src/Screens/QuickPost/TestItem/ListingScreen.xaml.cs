@@ -2,11 +2,9 @@ using System;
 
 using Xamarin.Forms;
 
-using EvriDor.Utilities;
 using EvriDor.UI;
 using EvriDor.DataModel;
 
-using PelroDex.Utilities;
 using PelroDex.DataModel;
 
 namespace PelroDex.Screens.QuickPost.TestItem

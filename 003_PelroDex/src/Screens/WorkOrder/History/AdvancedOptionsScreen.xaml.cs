@@ -1,16 +1,12 @@
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using EvriDor.Controller;
 using EvriDor.DataModel;
 using EvriDor.UI;
 using PelroDex.DataModel;
-using PelroDex.Services;
-using PelroDex.Controller;
 
 namespace PelroDex.Screens.WorkOrder.History
 {
-	[XamlFilePath("Screens/WorkOrder/History/AdvancedOptionsScreen.xaml")]
 	public partial class AdvancedOptionsScreen : MIVATIXAdvancedOptionsPage
 	{
 		public AdvancedOptionsScreen ()

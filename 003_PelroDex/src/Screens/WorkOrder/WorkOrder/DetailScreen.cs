@@ -2,14 +2,11 @@ using System;
 using EvriDor;
 using EvriDor.DataModel;
 using EvriDor.UI;
-using EvriDor.Utility;
 using Newtonsoft.Json;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
 using PelroDex.DataModel;
-using PelroDex.DataModel.etsMobile;
 using PelroDex.UI;
-using PelroDex.Utility.Report;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -18,7 +18,6 @@ namespace PelroDex.Screens.WorkOrder.WorkOrder
 	using LP = EvriDor.UI.MIVATIXListingPage;
 	using TE = EvriDor.UI.MIVATIXEntry;
 
-	[XamlFilePath("Screens/WorkOrder/WorkOrder/DetailScreen.xaml")]
 	public partial class DetailScreen : MIVATIXTabbedPage
 	{
 		public List<MIVATIXContentPage> TaskTabs = new List<MIVATIXContentPage> ();

@@ -4,6 +4,7 @@ using EvriDor.UI;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using PelroDex.DataModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -90,6 +91,19 @@ namespace PelroDex.Screens.WorkOrder.WorkOrder
 
                 email.EmailBody = InterpretTemplate(bodyTemplate, entry.BusinessObjectContainer.BusinessObject);
             }
+        }
+
+        /// <summary>
+        /// Replaces each &lt;&lt;fieldName&gt;&gt; of the template with that field's value from the
+        /// object; a missing template gives null.
+        /// </summary>
+        public string InterpretTemplate(string template, MIVATIXBusinessObject obj)
+        {
+            if (template == null)
+            {
+                return null;
+            }
+            return Regex.Replace(template, "<<(\\w+)>>", m => ValueForTemplateField(m.Groups[1].Value, obj));
         }
 
         /// <summary>

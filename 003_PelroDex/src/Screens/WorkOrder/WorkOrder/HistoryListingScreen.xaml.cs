@@ -59,7 +59,7 @@ namespace PelroDex.Screens.WorkOrder.WorkOrder
             });
         }
 
-        public async Task BackgroundLoadMoreHistoryItems()
+        public async System.Threading.Tasks.Task BackgroundLoadMoreHistoryItems()
         {
             System.Console.WriteLine("___: LoadMoreHistoryItems() Fired off");
             var item = this.BusinessObject as MIVATIXWorkOrder;

@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using EvriDor;
 using EvriDor.UI;
+using EvriDor.DataModel;
 using PelroDex.DataModel;
 
 namespace PelroDex.Screens.WorkOrder.WorkOrder
@@ -46,7 +47,7 @@ namespace PelroDex.Screens.WorkOrder.WorkOrder
 			{
 				if (item.Priority?.PriColor is Color bgColor)
 				{
-					fontColor = bgColor.GetContrastingColor();
+					fontColor = MIVATIXUtility.GetContrastingColor(bgColor);
 				}
 			}
 
@@ -68,7 +69,7 @@ namespace PelroDex.Screens.WorkOrder.WorkOrder
 			return bgColor;
 		}
 
-		public override async Task PushToDetailPageWithObject(MIVATIXBusinessObject obj)
+		public override async System.Threading.Tasks.Task PushToDetailPageWithObject(MIVATIXBusinessObject obj)
 		{
             // Only work orders stored locally and still unread are marked as read before the
             // detail page opens.

@@ -6,6 +6,37 @@ namespace PelroDex.Screens.WorkOrder.WorkOrder.Task
 {
     public partial class IdentityTab : MIVATIXDetailPage
     {
+        // The named controls that InitializeComponent builds.
+        MIVATIXBooleanView shutdownNotification;
+        MIVATIXTextFieldLookup taskTypeLookup;
+        MIVATIXTextFieldLookup taskLookup;
+        MIVATIXBooleanView bv_checksReq;
+        Image checksReqImage;
+        MIVATIXEntry task_description;
+        MIVATIXTextFieldLookup singleTradeLookup;
+        MIVATIXMultiValueSelectField multiTradeLookup;
+        MIVATIXTextFieldLookup failureLookup;
+        MIVATIXDatePicker closeDT;
+        MIVATIXDatePicker finishDT;
+        MIVATIXBooleanView bv_laborRequired;
+        MIVATIXLabel lblLaborRequired;
+        MIVATIXCheckboxField finishChkBox;
+        MIVATIXCheckboxField closeChkBox;
+        MIVATIXCheckboxField cbox_sched;
+        MIVATIXBooleanView bv_assignedToSelf;
+        MIVATIXButton acknowledge_button;
+        MIVATIXSimpleButton btnLabor;
+        BoxView laborDivider;
+        MIVATIXSimpleButton btnParts;
+        BoxView partsDivider;
+        MIVATIXSimpleButton btnOther;
+        BoxView otherDivider;
+        MIVATIXSimpleButton btnTestItems;
+        BoxView testItemsDivider;
+        MIVATIXTimerStartStopButton btnTimer;
+        BoxView timerDivider;
+        MIVATIXBooleanView bv_GI;
+
         /// <summary>
         /// Builds the layout in code. Listeners on the task lookup overwrite the description and
         /// trade fields, and the failure and resolution lookups filter on the task type and task

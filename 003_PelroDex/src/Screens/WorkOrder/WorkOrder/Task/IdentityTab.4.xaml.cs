@@ -298,34 +298,5 @@ namespace PelroDex.Screens.WorkOrder.WorkOrder.Task
 			}
 		}
 
-		//Generate a Corrective WO and task from the current WO, autofilled from the failure code, and open it
-		private async System.Threading.Tasks.Task GenerateCorrectiveWO(MIVATIXFailureCode failureCode)
-		{
-			MIVATIXWorkOrder curWo = (BusinessObject as MIVATIXWorkOrderTask).CurrentWorkOrder;
-			MIVATIXWorkOrder correctiveWO = MIVATIXBusinessObject.CreateBusinessObject<MIVATIXWorkOrder>();
-
-			//transfer applicable WO properties from parent WO to corrective WO
-			curWo.CopyBasicDetailsToWorkOrder(correctiveWO);
-			correctiveWO.MarkAsDeviceOriginated();
-
-			MIVATIXWorkOrderTask correctiveTask = MIVATIXBusinessObject.CreateBusinessObject<MIVATIXWorkOrderTask>();
-
-			//transfer applicable WOT properties from main task to corrective task
-			correctiveTask.WotaskWoId = correctiveWO.Id;
-			correctiveTask.WoNumber = correctiveWO.WoNumber;
-
-			correctiveTask.MarkAsDeviceOriginated();
-
-			//autofill corrective WO and task from the failure code
-			failureCode.AutofillCorrectiveWorkOrder(correctiveWO, correctiveTask);
-
-			//Attach corrective WO screen
-			CorrectiveWorkOrderDetailScreen correctivePage = new CorrectiveWorkOrderDetailScreen();
-			correctivePage.BusinessObject = correctiveWO;
-			// The work order is assigned before the corrective task is passed in, and the page is
-			// pushed only after both are set.
-			correctivePage.InitializeFromCorrectiveTask(correctiveTask);
-			await Navigation.PushAsync(correctivePage);
-		}
 	}
 }

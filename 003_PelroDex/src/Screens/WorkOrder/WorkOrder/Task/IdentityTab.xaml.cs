@@ -574,30 +574,6 @@ namespace PelroDex.Screens.WorkOrder.WorkOrder.Task
 		}
 
 		/// <summary>
-		/// Only a real close with a completion date, on a work order whose account class has
-		/// designator 1 and whose primary distribution already holds an account, gets the warning.
-		/// </summary>
-		private async System.Threading.Tasks.Task ShowOpenDistribAlert(MIVATIXWorkOrder wo, MIVATIXWorkOrderTask tsk)
-		{
-			//	If close date changed and
-			//  close date is set and
-			//  work order type is set and
-			//	work order type specifies account class and
-			//	primary account class is set and
-			//	the target work order distribution already has an account:
-
-			if (tsk.WotaskCloseTask && tsk.WotaskCompletionDate != null &&
-				wo.WorkOrderType != null &&
-				wo.WoAccclassId != null &&
-				wo.AccountClass != null && wo.AccountClass.AccDesignator == 1 &&
-				wo.PrimaryDistribution != null && wo.PrimaryDistribution.HasAccount)
-			{
-				await MIVATIXPopupAlertView.DisplayOkCancelAlert("Changing Account Class", "The primary distribution already has an account and its account class will not be updated",
-												 "Ok", "");
-			}
-		}
-
-		/// <summary>
 		/// Returns true when the work order has labor. The cached flags are tried first; if they
 		/// don't apply, the local labor table is queried. When a work order not yet on the server
 		/// turns out to have labor, the flag is cached on it for the next visit.
@@ -649,10 +625,7 @@ namespace PelroDex.Screens.WorkOrder.WorkOrder.Task
 		{
 			// Section for handling date changes with accompanying alert while/parallel showing the appropriate checkboxes
 
-			// Check to see the status of the tasks.
 
-			bool workOrderDispatchIsClosed = wo.Dispatch != null ? wo.Dispatch.IsClosed : false;
-			bool taskWorkOrderIsClosed = tsk.CurrentWorkOrder != null ? tsk.CurrentWorkOrder.WoClosed : false;
 
 			// =========================================================
 			// Section for the Completion Date section and it's alerts =
@@ -782,84 +755,6 @@ namespace PelroDex.Screens.WorkOrder.WorkOrder.Task
 				else
 				{
 					chkBoxToggledProgrammatically = false;
-				}
-			}
-		}
-
-		/// <summary>
-		/// For each non-default inspection answer, topic finish code 4 prompts against closing and
-		/// code 2 prompts against finishing. Each "Yes" appends the topic to the title of the next
-		/// prompt. The first refusal unchecks the matching checkbox and stops checking any further
-		/// answers.
-		/// </summary>
-		private async System.Threading.Tasks.Task HandleGenInspectionChecks(MIVATIXWorkOrder wo, MIVATIXWorkOrderTask tsk)
-		{
-			// We should only come in here if Finish/Close is checked.  We check for RARL topics of Finish and Close, in
-			// that insistence.
-
-			string closed = "The Close Task option cannot be selected due to failed Reason Actions Required List topics:";
-			string finished = "The Finish Task option cannot be selected due to failed Reason Actions Required List topics:";
-
-			MIVATIXGenInspectionResult gir = tsk.GeneralInspectionResult;
-
-			if (gir != null)
-			{
-				// RARL Check
-
-				MIVATIXGenInspectionQuestionAnswer[] nonDefaultAnswers = gir.ReturnNonDefaultAnswers();
-
-				if (nonDefaultAnswers != null)
-				{
-					// Iterate through the non-default answers NOW
-
-					foreach (MIVATIXGenInspectionQuestionAnswer gi in nonDefaultAnswers)
-					{
-						string alert = String.Format("{0} - {1}", gi.GenInspectionTopicsType.GiTopTxtort,
-										gi.GenInspectionTopics.GiTopLib);
-
-						if (gi.GenInspectionTopics.GiTopFincd == 4)
-						{
-							// The only way we can proceed is if the alert is answered in the affirmative.
-
-							bool? res = await MIVATIXPopupAlertView.DisplayOkCancelAlert(closed, alert, "Yes", "No");
-
-							// A dismissed popup (null) counts as a refusal.
-							if (res == true)
-							{
-								// Yes - lay off and keep proceeding.
-
-								closed += "\n" + alert;
-							}
-							else
-							{
-								// Otherwise, change the checkbox, exit the function so we don't do anything else.
-
-								closeChkBox.CheckboxControl.IsChecked = false;
-								return;
-							}
-						}
-
-						if (gi.GenInspectionTopics.GiTopFincd == 2)
-						{
-							// The only way we can proceed is if the alert is answered in the affirmative.
-
-							bool? res = await MIVATIXPopupAlertView.DisplayOkCancelAlert(finished, alert, "Yes", "No");
-
-							if (res == true)
-							{
-								// Yes - lay off and keep proceeding.
-
-								finished += "\n" + alert;
-							}
-							else
-							{
-								// Otherwise, change the checkbox, exit the function so we don't do anything else.
-
-								finishChkBox.CheckboxControl.IsChecked = false;
-								return;
-							}
-						}
-					}
 				}
 			}
 		}

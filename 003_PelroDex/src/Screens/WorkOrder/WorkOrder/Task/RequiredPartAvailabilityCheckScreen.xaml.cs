@@ -1,14 +1,11 @@
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using EvriDor.Common;
 using EvriDor.UI;
-using EvriDor.UI.Menu;
 using System.Collections.Generic;
 using EvriDor;
 using PelroDex.DataModel;
 using PelroDex.UI;
-using PelroDex.Protocol;
 using EvriDor.DataModel;
 using System.Threading.Tasks;
 
@@ -39,7 +36,7 @@ namespace PelroDex.Screens.WorkOrder.WorkOrder.Task
 							Dictionary<string, object> predicate = new Dictionary<string, object>();
 							predicate.Add("InvWhId", warehouse_lookup.SelectedValue);
 							predicate.Add("InvPaId", part.WoreqpaPaId);
-                            List<MIVATIXBusinessObject> partInventories = await partinv_vs.LiveSearch(predicate);
+                            List<MIVATIXBusinessObject> partInventories = await partinv_vs.LiveSearch(predicate, null);
                             // Only the first match is used; with no inventory row for this
                             // warehouse and part, the count is stored as zero rather than left at
                             // its old value.

@@ -2,7 +2,6 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using EvriDor.UI;
-using EvriDor.Utility;
 using EvriDor.DataModel;
 using PelroDex.DataModel;
 using EvriDor;
