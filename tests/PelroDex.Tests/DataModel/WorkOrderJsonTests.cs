@@ -1,0 +1,70 @@
+using System;
+using EvriDor;
+using EvriDor.DataModel;
+using Newtonsoft.Json.Linq;
+using PelroDex.DataModel;
+using Xunit;
+
+namespace PelroDex.Tests.DataModel
+{
+    public class WorkOrderJsonTests
+    {
+        [Fact]
+        public void WorkOrderSurvivesARoundTripThroughItsFeedJson()
+        {
+            MIVATIXUtility.ApiVersion = "6.0.0";
+            var requested = new DateTime(2024, 1, 5, 14, 30, 0, DateTimeKind.Local);
+            var wo = new MIVATIXWorkOrder
+            {
+                Id = 42,
+                WoNumber = "WO-1001",
+                WoActionRequested = "Replace the filter",
+                WoRequestDate = requested,
+                WoCharge = true,
+                WoPriId = 7,
+                SyncStatus = MIVATIXBusinessObject.SyncStatusModified
+            };
+
+            var json = JObject.FromObject(wo.AsJSON);
+            var copy = new MIVATIXWorkOrder();
+            copy.SetValuesFromFeed(json);
+
+            Assert.Equal("2", (string)json["state"]);
+            Assert.Equal("1", (string)json["wo_charge"]);
+            Assert.Equal(42, copy.Id);
+            Assert.Equal("WO-1001", copy.WoNumber);
+            Assert.Equal("Replace the filter", copy.WoActionRequested);
+            Assert.True(copy.WoCharge);
+            Assert.Equal(7, copy.WoPriId);
+            // Dates travel as UTC text to the minute.
+            Assert.Equal(requested.ToUniversalTime(), DateTime.SpecifyKind(copy.WoRequestDate.Value, DateTimeKind.Utc));
+        }
+
+        [Fact]
+        public void FeedNamesFollowTheServerVersion()
+        {
+            MIVATIXUtility.ApiVersion = "6.0.0";
+            var older = MIVATIXBusinessObject.FeedFieldMappingsFor(typeof(MIVATIXArea));
+            Assert.Equal("fu_wa_fk", older["FuWaCombinedId"]);
+            Assert.False(older.ContainsKey("FuWaId"));
+            Assert.False(older.ContainsKey("FuWasId"));
+            Assert.Equal("fu_pk", older["Id"]);
+
+            MIVATIXUtility.ApiVersion = "7.0.0";
+            var newer = MIVATIXBusinessObject.FeedFieldMappingsFor(typeof(MIVATIXArea));
+            Assert.Equal("fu_wa_fk", newer["FuWaId"]);
+            Assert.Equal("fu_was_fk", newer["FuWasId"]);
+            Assert.False(newer.ContainsKey("FuWaCombinedId"));
+        }
+
+        [Fact]
+        public void DocumentVersionFieldsMapOnlyAtThatVersion()
+        {
+            MIVATIXUtility.ApiVersion = "5.1.42";
+            Assert.Equal("flooringCode1", MIVATIXBusinessObject.FeedFieldMappingsFor(typeof(MIVATIXArea))["FuFlooringCode1"]);
+
+            MIVATIXUtility.ApiVersion = "6.0.0";
+            Assert.False(MIVATIXBusinessObject.FeedFieldMappingsFor(typeof(MIVATIXArea)).ContainsKey("FuFlooringCode1"));
+        }
+    }
+}
