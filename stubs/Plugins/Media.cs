@@ -1,6 +1,7 @@
 // Stand-in for the Xam.Plugin.Media package (not served by any registry here).
-// There is no camera or photo library: the host hands in a picture through PhotoSource,
-// and with none set the camera is unavailable and a pick or capture is cancelled (null).
+// There is no camera or photo library: the host hands in each picture through PhotoSource
+// (which may wait for the user), and with none set the camera is unavailable and a pick or
+// capture is cancelled (null).
 using System;
 using System.IO;
 using System.Threading.Tasks;
@@ -80,11 +81,12 @@ namespace Plugin.Media
     }
 
     /// <summary>
-    /// Hands out the picture of PhotoSource, set by the host; without it there is no camera.
+    /// Hands out the picture that PhotoSource, set by the host, delivers (a null picture is a
+    /// cancelled pick); without a source there is no camera.
     /// </summary>
     public class MediaImplementation : IMedia
     {
-        public Func<Stream> PhotoSource { get; set; }
+        public Func<Task<byte[]>> PhotoSource { get; set; }
 
         public bool IsCameraAvailable => PhotoSource != null;
 
@@ -92,12 +94,18 @@ namespace Plugin.Media
 
         public Task<MediaFile> PickPhotoAsync(PickMediaOptions options = null)
         {
-            return Task.FromResult(PhotoSource == null ? null : new MediaFile(PhotoSource));
+            return NextPhoto();
         }
 
         public Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options)
         {
-            return Task.FromResult(PhotoSource == null ? null : new MediaFile(PhotoSource));
+            return NextPhoto();
+        }
+
+        async Task<MediaFile> NextPhoto()
+        {
+            var bytes = PhotoSource == null ? null : await PhotoSource();
+            return bytes == null ? null : new MediaFile(() => new MemoryStream(bytes));
         }
     }
 }

@@ -18,6 +18,23 @@ namespace EvriDor.UI
 		public Xamarin.Forms.Grid MainGrid { get; set; }
         public ContentView ContentContainer { get; set; }
 
+        /// <summary>
+        /// The page's content is a grid of the interior content above the focus toolbar, which
+        /// stays hidden until a field takes it.
+        /// </summary>
+        public MIVATIXContentPage()
+        {
+            MainGrid = new Grid { RowSpacing = 0 };
+            MainGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
+            MainGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            ContentContainer = new ContentView();
+            FocusToolbarContainer = new ContentView { IsVisible = false };
+            MainGrid.Children.Add(ContentContainer, 0, 0);
+            MainGrid.Children.Add(FocusToolbarContainer, 0, 1);
+            Content = MainGrid;
+            Appearing += MIVATIXContentPage_Appearing;
+        }
+
         public View InteriorContent
         {
             set

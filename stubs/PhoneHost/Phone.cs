@@ -1,0 +1,702 @@
+// Stand-in for the phone's screen and touch input (not available here): it shows the current
+// page of the app as text and carries out the user's commands on it.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using EvriDor;
+using Plugin.Media;
+using Plugin.Media.Abstractions;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+using ZXing.Net.Mobile.Forms;
+
+namespace PhoneHost
+{
+    /// <summary>
+    /// Starts the app on the host platform and runs text commands against its screens:
+    /// show, type FIELD TEXT, tap NAME, row N, back, answer TEXT, scan CODE, photo, quit.
+    /// </summary>
+    public class Phone
+    {
+        static Phone current;
+        static HostPlatformSpecific platform;
+        static HostPropertiesStore properties;
+
+        readonly StringBuilder output = new StringBuilder();
+        readonly HashSet<ScrollView> scrollViews = new HashSet<ScrollView>();
+        List<Page> visiblePages = new List<Page>();
+        object pendingQuestion;
+        TaskCompletionSource<byte[]> pendingPhoto;
+
+        public MainThread MainThread { get; } = new MainThread();
+        public HostPlatformServices Services { get; private set; }
+        public HostPlatformSpecific Platform => platform;
+        public PelroDex.App App { get; private set; }
+        public string DataFolder { get; }
+
+        public Phone(string dataFolder)
+        {
+            DataFolder = Path.GetFullPath(dataFolder);
+        }
+
+        /// <summary>
+        /// Installs the platform, points the login at the server and starts the app.
+        /// </summary>
+        public string Start(string server)
+        {
+            Directory.CreateDirectory(DataFolder);
+            SynchronizationContext.SetSynchronizationContext(MainThread);
+            Services = new HostPlatformServices(MainThread, DataFolder);
+            Device.PlatformServices = Services;
+            Device.Info = new HostDeviceInfo();
+            Device.SetIdiom(TargetIdiom.Phone);
+            if (platform == null)
+            {
+                platform = new HostPlatformSpecific(DataFolder);
+                properties = new HostPropertiesStore(Path.Combine(DataFolder, "properties.json"));
+                DependencyService.RegisterSingleton<ISystemResourcesProvider>(new HostSystemResources());
+                DependencyService.RegisterSingleton<IDeserializer>(properties);
+                DependencyService.RegisterSingleton<ITMAPlatformSpecific>(platform);
+                MessagingCenter.Subscribe<Page, AlertArguments>(typeof(Phone), Page.AlertSignalName, (p, a) => current.Ask(a, a.Title, a.Message, a.Cancel, a.Accept));
+                MessagingCenter.Subscribe<Page, ActionSheetArguments>(typeof(Phone), Page.ActionSheetSignalName, (p, a) => current.Ask(a, a.Title, null, new[] { a.Cancel, a.Destruction }.Concat(a.Buttons).ToArray()));
+                MessagingCenter.Subscribe<Page, PromptArguments>(typeof(Phone), Page.PromptSignalName, (p, a) => current.Ask(a, a.Title, a.Message + " (answer with the text)", a.Cancel, a.Accept));
+            }
+            platform.Folder = DataFolder;
+            properties.File = Path.Combine(DataFolder, "properties.json");
+            current = this;
+            CrossMedia.Current = new MediaImplementation { PhotoSource = OpenCamera };
+            if (server != null)
+            {
+                MIVATIXUtility.loginApiBase = server;
+            }
+
+            // A phone starts with a fresh process; in one process the framework's cached
+            // connection and session are dropped so that this start reads its own data folder.
+            if (MIVATIXUtility.BackgroundQueue != null)
+            {
+                MIVATIXUtility.BackgroundQueue.IsPaused = true;
+            }
+            typeof(MIVATIXUtility).GetField("sharedDbConnection", BindingFlags.NonPublic | BindingFlags.Static)?.SetValue(null, null);
+            MIVATIXApi.SharedInstance.AuthToken = "";
+
+            return Run(() =>
+            {
+                App = new PelroDex.App();
+                App.SendStart();
+            });
+        }
+
+        Task<byte[]> OpenCamera()
+        {
+            pendingPhoto = new TaskCompletionSource<byte[]>();
+            Write("(camera open: 'photo' takes the picture)");
+            return pendingPhoto.Task;
+        }
+
+        void Ask(object question, string title, string message, params string[] buttons)
+        {
+            pendingQuestion = question;
+            Write("ALERT: " + title + (string.IsNullOrEmpty(message) ? "" : " - " + message));
+            Write("  answers: " + string.Join(" | ", buttons.Where(b => !string.IsNullOrEmpty(b))));
+        }
+
+        void Write(string line)
+        {
+            lock (output)
+            {
+                output.AppendLine(line);
+            }
+        }
+
+        /// <summary>
+        /// Runs one command and returns what the phone printed meanwhile.
+        /// </summary>
+        public string Execute(string commandLine)
+        {
+            var parts = (commandLine ?? "").Trim().Split(new[] { ' ' }, 2);
+            var arg = parts.Length > 1 ? parts[1].Trim() : "";
+            switch (parts[0].ToLowerInvariant())
+            {
+                case "":
+                    return Run(() => { });
+                case "show":
+                    return Run(() => Write(Render()));
+                case "type":
+                    return Run(() => TypeInto(arg));
+                case "tap":
+                    return Run(() => Tap(arg));
+                case "row":
+                    return Run(() => TapRow(arg));
+                case "back":
+                    return Run(Back);
+                case "answer":
+                    return Run(() => Answer(arg));
+                case "scan":
+                    return Run(() => Scan(arg));
+                case "photo":
+                    return Run(TakePhoto);
+                default:
+                    return "unknown command: " + parts[0] + Environment.NewLine;
+            }
+        }
+
+        string Run(Action action)
+        {
+            MainThread.Thread = Thread.CurrentThread;
+            SynchronizationContext.SetSynchronizationContext(MainThread);
+            try
+            {
+                action();
+            }
+            catch (Exception e)
+            {
+                Write("! " + e);
+            }
+            for (int i = 0; i < 3; i++)
+            {
+                Refresh();
+                MainThread.Drain();
+            }
+            Refresh();
+            lock (output)
+            {
+                var text = output.ToString();
+                output.Clear();
+                return text;
+            }
+        }
+
+        #region Pages
+
+        /// <summary>
+        /// The page that holds the screen: the top modal page, else the main page.
+        /// </summary>
+        Page RootPage
+        {
+            get
+            {
+                var main = App?.MainPage;
+                var modals = main?.Navigation.ModalStack;
+                return modals != null && modals.Count > 0 ? modals.Last() : main;
+            }
+        }
+
+        /// <summary>
+        /// The pages on screen, from the root to the page in front.
+        /// </summary>
+        List<Page> PageChain()
+        {
+            var chain = new List<Page>();
+            var p = RootPage;
+            while (p != null)
+            {
+                chain.Add(p);
+                p = p is NavigationPage n ? n.CurrentPage : p is TabbedPage t ? t.CurrentPage : null;
+            }
+            return chain;
+        }
+
+        public Page CurrentPage => PageChain().LastOrDefault();
+
+        /// <summary>
+        /// Enables the pages as a platform would and tells them when they appear or disappear.
+        /// </summary>
+        void Refresh()
+        {
+            var chain = PageChain();
+            foreach (var page in chain)
+            {
+                EnablePlatform(page);
+            }
+            foreach (var gone in visiblePages.Where(p => !chain.Contains(p)).Reverse().ToList())
+            {
+                gone.SendDisappearing();
+            }
+            var before = visiblePages;
+            visiblePages = chain;
+            foreach (var shown in chain.Where(p => !before.Contains(p)))
+            {
+                shown.SendAppearing();
+            }
+        }
+
+        void EnablePlatform(Element e)
+        {
+            if (e is VisualElement ve && !ve.IsPlatformEnabled)
+            {
+                ve.IsPlatformEnabled = true;
+            }
+            if (e is ScrollView sv && scrollViews.Add(sv))
+            {
+                ((IScrollViewController)sv).ScrollToRequested += (s, a) => sv.SendScrollFinished();
+            }
+            foreach (var child in ((IElementController)e).LogicalChildren.ToList())
+            {
+                EnablePlatform(child);
+            }
+        }
+
+        #endregion
+
+        #region Rendering
+
+        /// <summary>
+        /// The current page as text: title, tabs, toolbar, then its views in order.
+        /// </summary>
+        public string Render()
+        {
+            var sb = new StringBuilder();
+            var chain = PageChain();
+            var page = chain.LastOrDefault();
+            if (page == null)
+            {
+                return "(no page)";
+            }
+            var title = chain.Select(p => p.Title).LastOrDefault(t => !string.IsNullOrWhiteSpace(t)) ?? page.GetType().Name;
+            sb.AppendLine("=== " + title + " (" + page.GetType().FullName + ")");
+            var tabs = chain.OfType<TabbedPage>().LastOrDefault();
+            if (tabs != null)
+            {
+                sb.AppendLine("Tabs: " + string.Join(" ", tabs.Children.Select(c => c == tabs.CurrentPage ? "<" + c.Title + ">" : "[" + c.Title + "]")));
+            }
+            var toolbar = ToolbarItems().Select(ItemName).Where(n => !string.IsNullOrWhiteSpace(n)).ToList();
+            if (toolbar.Count > 0)
+            {
+                sb.AppendLine("Toolbar: " + string.Join(" ", toolbar.Select(n => "[" + n + "]")));
+            }
+            if (page is ContentPage cp && cp.Content != null)
+            {
+                RenderView(cp.Content, sb);
+            }
+            if (pendingQuestion != null)
+            {
+                sb.AppendLine("(an alert waits for 'answer')");
+            }
+            return sb.ToString().TrimEnd();
+        }
+
+        IEnumerable<ToolbarItem> ToolbarItems()
+        {
+            return PageChain().SelectMany(p => p.ToolbarItems).Distinct();
+        }
+
+        static string ItemName(ToolbarItem t)
+        {
+            return !string.IsNullOrWhiteSpace(t.Text) ? t.Text : ControlName(t) ?? (t.IconImageSource as FileImageSource)?.File;
+        }
+
+        void RenderView(Element e, StringBuilder sb)
+        {
+            if (e is VisualElement ve && !ve.IsVisible)
+            {
+                return;
+            }
+            switch (e)
+            {
+                case ListView lv:
+                    RenderList(lv, sb);
+                    return;
+                case Label label:
+                    if (!string.IsNullOrWhiteSpace(label.Text))
+                    {
+                        sb.AppendLine(label.Text.Trim());
+                    }
+                    return;
+                case Button button:
+                    sb.AppendLine("[" + NameOf(button) + "]" + (button.IsEnabled ? "" : " (disabled)"));
+                    return;
+                case InputView input:
+                    sb.AppendLine(NameOf(input) + ": " + InputText(input) + (input.IsEnabled ? "" : " (read only)"));
+                    return;
+                case CheckBox box:
+                    sb.AppendLine("[" + (box.IsChecked ? "x" : " ") + "] " + NameOf(box));
+                    return;
+                case Switch sw:
+                    sb.AppendLine("[" + (sw.IsToggled ? "x" : " ") + "] " + NameOf(sw));
+                    return;
+                case Picker picker:
+                    sb.AppendLine(NameOf(picker) + ": " + picker.SelectedItem);
+                    return;
+                case DatePicker date:
+                    sb.AppendLine(NameOf(date) + ": " + date.Date.ToString("d"));
+                    return;
+            }
+            if (e is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any() && ControlName(v) is string tappable && !Descendants(e).OfType<InputView>().Any())
+            {
+                sb.Append("(tap ").Append(tappable).AppendLine(")");
+            }
+            foreach (var child in ((IElementController)e).LogicalChildren.ToList())
+            {
+                RenderView(child, sb);
+            }
+        }
+
+        void RenderList(ListView lv, StringBuilder sb)
+        {
+            int n = 0;
+            foreach (var item in Rows(lv))
+            {
+                n++;
+                var cell = CellFor(lv, item);
+                var texts = new List<string>();
+                if (cell is TextCell tc)
+                {
+                    texts.Add(tc.Text);
+                    texts.Add(tc.Detail);
+                }
+                else if (cell is ViewCell vc)
+                {
+                    var inner = new StringBuilder();
+                    RenderView(vc.View, inner);
+                    texts.AddRange(inner.ToString().Split('\n').Select(s => s.Trim()));
+                }
+                else
+                {
+                    texts.Add(item?.ToString());
+                }
+                sb.AppendLine("  " + n + ". " + string.Join(" | ", texts.Where(t => !string.IsNullOrWhiteSpace(t))));
+            }
+            if (n == 0)
+            {
+                sb.AppendLine("  (no rows)");
+            }
+        }
+
+        static IEnumerable<object> Rows(ListView lv)
+        {
+            var source = lv.ItemsSource as IEnumerable;
+            if (source == null)
+            {
+                return Enumerable.Empty<object>();
+            }
+            var items = source.Cast<object>();
+            return lv.IsGroupingEnabled ? items.SelectMany(g => (g as IEnumerable)?.Cast<object>() ?? Enumerable.Empty<object>()) : items;
+        }
+
+        static Cell CellFor(ListView lv, object item)
+        {
+            var template = lv.ItemTemplate;
+            if (template is DataTemplateSelector selector)
+            {
+                template = selector.SelectTemplate(item, lv);
+            }
+            if (template == null)
+            {
+                return null;
+            }
+            var cell = template.CreateContent() as Cell;
+            if (cell != null)
+            {
+                cell.Parent = lv;
+                cell.BindingContext = item;
+            }
+            return cell;
+        }
+
+        static string InputText(InputView input)
+        {
+            var text = (input as Entry)?.Text ?? (input as Editor)?.Text ?? (input as SearchBar)?.Text;
+            if (input is Entry entry && entry.IsPassword && !string.IsNullOrEmpty(text))
+            {
+                return new string('*', text.Length);
+            }
+            return text ?? "";
+        }
+
+        /// <summary>
+        /// What the user calls a view: its control name, else its x:Name, text or placeholder.
+        /// </summary>
+        string NameOf(Element e)
+        {
+            return Names(e).FirstOrDefault() ?? e.GetType().Name;
+        }
+
+        IEnumerable<string> Names(Element e)
+        {
+            var names = new List<string>();
+            if (e is Button b && !string.IsNullOrWhiteSpace(b.Text))
+            {
+                names.Add(b.Text);
+            }
+            var placeholder = (e as Entry)?.Placeholder ?? (e as Editor)?.Placeholder ?? (e as SearchBar)?.Placeholder;
+            if (!string.IsNullOrWhiteSpace(placeholder))
+            {
+                names.Add(placeholder);
+            }
+            for (var p = e; p != null && !(p is Page); p = p.Parent)
+            {
+                var cn = ControlName(p);
+                if (cn != null)
+                {
+                    names.Add(cn);
+                }
+                var xname = XName(p);
+                if (xname != null)
+                {
+                    names.Add(xname);
+                }
+                if (p != e && (p is EvriDor.UI.ITMADataControl || cn != null))
+                {
+                    break;
+                }
+            }
+            return names.Distinct();
+        }
+
+        static string ControlName(object o)
+        {
+            var value = o.GetType().GetProperty("ControlName")?.GetValue(o) as string;
+            return string.IsNullOrWhiteSpace(value) ? null : value;
+        }
+
+        string XName(Element e)
+        {
+            foreach (var page in PageChain())
+            {
+                foreach (var f in page.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public))
+                {
+                    if (typeof(Element).IsAssignableFrom(f.FieldType) && ReferenceEquals(f.GetValue(page), e))
+                    {
+                        return f.Name;
+                    }
+                }
+            }
+            return null;
+        }
+
+        #endregion
+
+        #region Commands
+
+        IEnumerable<Element> Descendants(Element e)
+        {
+            if (e is VisualElement ve && !ve.IsVisible)
+            {
+                yield break;
+            }
+            yield return e;
+            foreach (var child in ((IElementController)e).LogicalChildren.ToList())
+            {
+                foreach (var d in Descendants(child))
+                {
+                    yield return d;
+                }
+            }
+        }
+
+        IEnumerable<Element> Views()
+        {
+            var page = CurrentPage as ContentPage;
+            return page?.Content == null ? Enumerable.Empty<Element>() : Descendants(page.Content);
+        }
+
+        /// <summary>
+        /// The view called name: an exact (case-blind) match first, else the first name that
+        /// starts with it.
+        /// </summary>
+        Element Find(string name, Func<Element, bool> wanted)
+        {
+            var all = Views().Where(wanted).ToList();
+            return all.FirstOrDefault(e => Names(e).Any(n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase)))
+                ?? all.FirstOrDefault(e => Names(e).Any(n => n.StartsWith(name, StringComparison.OrdinalIgnoreCase)));
+        }
+
+        static void SetFocus(VisualElement v, bool focused)
+        {
+            v.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, focused);
+        }
+
+        void TypeInto(string arg)
+        {
+            var input = FindInput(arg, out string text);
+            if (input == null)
+            {
+                Write("no field called " + arg);
+                return;
+            }
+            SetFocus(input, true);
+            switch (input)
+            {
+                case Entry entry:
+                    entry.Text = text;
+                    entry.SendCompleted();
+                    break;
+                case Editor editor:
+                    editor.Text = text;
+                    editor.SendCompleted();
+                    break;
+                case SearchBar search:
+                    search.Text = text;
+                    search.OnSearchButtonPressed();
+                    break;
+            }
+            SetFocus(input, false);
+        }
+
+        /// <summary>
+        /// Splits "FIELD TEXT" at the longest field name that names an input on the page.
+        /// </summary>
+        InputView FindInput(string arg, out string text)
+        {
+            var words = arg.Split(' ');
+            for (int i = words.Length; i >= 1; i--)
+            {
+                var name = string.Join(" ", words.Take(i));
+                var match = Find(name, e => e is InputView || Descendants(e).OfType<InputView>().Any());
+                if (match != null)
+                {
+                    text = string.Join(" ", words.Skip(i));
+                    return match as InputView ?? Descendants(match).OfType<InputView>().First();
+                }
+            }
+            text = null;
+            return null;
+        }
+
+        void Tap(string name)
+        {
+            var tabs = PageChain().OfType<TabbedPage>().LastOrDefault();
+            var tab = tabs?.Children.FirstOrDefault(c => string.Equals(c.Title, name, StringComparison.OrdinalIgnoreCase));
+            if (tab != null)
+            {
+                tabs.CurrentPage = tab;
+                return;
+            }
+            var tool = ToolbarItems().FirstOrDefault(t => string.Equals(ItemName(t), name, StringComparison.OrdinalIgnoreCase) || string.Equals(ControlName(t), name, StringComparison.OrdinalIgnoreCase));
+            if (tool != null)
+            {
+                ((IMenuItemController)tool).Activate();
+                return;
+            }
+            var target = Find(name, e => e is Button || e is CheckBox || e is Switch
+                || (e is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
+                || Descendants(e).Skip(1).Any(d => d is Button || d is CheckBox || d is Switch));
+            if (target != null && !(target is Button || target is CheckBox || target is Switch || (target is View tv && tv.GestureRecognizers.Any())))
+            {
+                target = Descendants(target).FirstOrDefault(d => d is Button || d is CheckBox || d is Switch || (d is View dv && dv.GestureRecognizers.Any()));
+            }
+            switch (target)
+            {
+                case Button button:
+                    button.SendPressed();
+                    button.SendReleased();
+                    button.SendClicked();
+                    break;
+                case CheckBox box:
+                    box.IsChecked = !box.IsChecked;
+                    break;
+                case Switch sw:
+                    sw.IsToggled = !sw.IsToggled;
+                    break;
+                case View view:
+                    foreach (var tap in view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
+                    {
+                        tap.SendTapped(view);
+                    }
+                    break;
+                default:
+                    Write("nothing to tap called " + name);
+                    break;
+            }
+        }
+
+        void TapRow(string arg)
+        {
+            var list = Views().OfType<ListView>().FirstOrDefault();
+            if (list == null || !int.TryParse(arg, out int n))
+            {
+                Write("no row " + arg);
+                return;
+            }
+            var rows = Rows(list).ToList();
+            if (n < 1 || n > rows.Count)
+            {
+                Write("no row " + arg);
+                return;
+            }
+            var item = rows[n - 1];
+            if (list.IsGroupingEnabled)
+            {
+                int group = 0;
+                foreach (var g in ((IEnumerable)list.ItemsSource).Cast<object>())
+                {
+                    var members = ((IEnumerable)g).Cast<object>().ToList();
+                    int index = members.IndexOf(item);
+                    if (index >= 0)
+                    {
+                        list.NotifyRowTapped(group, index, CellFor(list, item));
+                        return;
+                    }
+                    group++;
+                }
+            }
+            list.NotifyRowTapped(n - 1, CellFor(list, item));
+        }
+
+        void Back()
+        {
+            var root = RootPage;
+            if (root == null)
+            {
+                return;
+            }
+            if (!root.SendBackButtonPressed() && root != App.MainPage)
+            {
+                App.MainPage.Navigation.PopModalAsync();
+            }
+        }
+
+        void Answer(string text)
+        {
+            var question = pendingQuestion;
+            pendingQuestion = null;
+            switch (question)
+            {
+                case AlertArguments alert:
+                    alert.SetResult(string.Equals(text, alert.Accept, StringComparison.OrdinalIgnoreCase));
+                    break;
+                case ActionSheetArguments sheet:
+                    sheet.SetResult(text);
+                    break;
+                case PromptArguments prompt:
+                    prompt.SetResult(text);
+                    break;
+                default:
+                    Write("no alert is open");
+                    break;
+            }
+        }
+
+        void Scan(string code)
+        {
+            if (CurrentPage is ZXingScannerPage scanner)
+            {
+                scanner.ReportScan(code);
+            }
+            else
+            {
+                Write("the scanner is not open");
+            }
+        }
+
+        void TakePhoto()
+        {
+            var photo = pendingPhoto;
+            pendingPhoto = null;
+            if (photo == null)
+            {
+                Write("the camera is not open");
+                return;
+            }
+            photo.SetResult(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "photo.png")));
+        }
+
+        #endregion
+    }
+}
