@@ -17,6 +17,16 @@ namespace Server
 		public Hooks(Records rec)
 		{
 			this.rec = rec;
+			// New numbers follow the highest "…-000123" number in the store.
+			foreach (var wo in rec.Store.Rows(Records.WoTable))
+			{
+				var digits = new string((wo.Text("wo_number") ?? "").Reverse().TakeWhile(char.IsDigit).Reverse().ToArray());
+				long n;
+				if (long.TryParse(digits, out n) && n >= rec.Store.NextWoNumber)
+				{
+					rec.Store.NextWoNumber = n + 1;
+				}
+			}
 		}
 
 		Store Store

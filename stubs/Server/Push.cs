@@ -81,7 +81,7 @@ namespace Server
 					?? ti.Classes.First();
 				foreach (var jo in tp.Value.OfType<JObject>())
 				{
-					items.Add(new Item { Table = ti, Class = cls, Data = jo, State = jo.Value<string>("state"), Id = Values.ParseNumber(jo[ti.Pk] ?? JValue.CreateNull(), null) is decimal d ? (long)d : 0 });
+					items.Add(new Item { Table = ti, Class = cls, Data = jo, State = jo.Value<string>("state"), Id = KeyOf(jo, ti.Pk) });
 				}
 			}
 			var main = items.First();
@@ -114,6 +114,13 @@ namespace Server
 			var originals = items.Where(i => i.NewId != null).ToDictionary(i => i.NewId.Value, i => i.Id);
 			rec.AddRecord(reply, primary, main.Saved, ctx, true, originals);
 			return Records.Envelope(reply);
+		}
+
+		static long KeyOf(JObject row, string pk)
+		{
+			var v = row.GetValue(pk, StringComparison.OrdinalIgnoreCase);
+			var n = v == null ? null : Values.ParseNumber(v, null);
+			return n == null ? 0 : (long)n.Value;
 		}
 
 		void Remap(Item it, Dictionary<long, long> map)

@@ -70,7 +70,10 @@ namespace Server
 			var exactCols = Values.SplitList(Get(p, "exactMatchSortColumns"));
 			foreach (var ci in tables)
 			{
-				ds[ci.Table] = new JArray();
+				if (ds[ci.Table] == null)
+				{
+					ds[ci.Table] = new JArray();
+				}
 				var resolved = known.Select(t => new KeyValuePair<Term, string[]>(t, Resolve(rec.Reg, ci, t.Field))).ToList();
 				if (resolved.Any(r => r.Value == null && r.Key.IsConstraint)
 					|| (resolved.Any(r => !r.Key.IsConstraint) && resolved.All(r => r.Key.IsConstraint || r.Value == null)))
