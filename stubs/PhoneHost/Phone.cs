@@ -126,7 +126,7 @@ namespace PhoneHost
                 case "":
                     return Run(() => { });
                 case "show":
-                    return Run(() => Write(Render()));
+                    return Run(() => { }, true);
                 case "type":
                     return Run(() => TypeInto(arg));
                 case "tap":
@@ -146,7 +146,7 @@ namespace PhoneHost
             }
         }
 
-        string Run(Action action)
+        string Run(Action action, bool show = false)
         {
             MainThread.Thread = Thread.CurrentThread;
             SynchronizationContext.SetSynchronizationContext(MainThread);
@@ -158,12 +158,19 @@ namespace PhoneHost
             {
                 Write("! " + e);
             }
-            for (int i = 0; i < 3; i++)
+            // The phone settles when a drain leaves the same pages on screen twice over.
+            for (int i = 0, stable = 0; i < 30 && stable < 2; i++)
             {
+                var before = PageChain();
                 Refresh();
                 MainThread.Drain();
+                stable = before.SequenceEqual(PageChain()) ? stable + 1 : 0;
             }
             Refresh();
+            if (show)
+            {
+                Write(Render());
+            }
             lock (output)
             {
                 var text = output.ToString();
