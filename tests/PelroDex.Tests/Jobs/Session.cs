@@ -1,0 +1,62 @@
+using System;
+using System.IO;
+using Newtonsoft.Json.Linq;
+using PhoneHost;
+using Server;
+using Xunit;
+
+namespace PelroDex.Tests.Jobs
+{
+    /// <summary>
+    /// The server stand-in on a free loopback port and the app started on the phone host.
+    /// </summary>
+    public sealed class Session : IDisposable
+    {
+        public StandInServer Server { get; }
+        public Phone Phone { get; private set; }
+        public string Folder { get; }
+
+        public Session(string version = "6.0.0", Action<JObject> changeSeed = null)
+        {
+            Folder = Path.Combine(Path.GetTempPath(), "pelrodex-" + Guid.NewGuid());
+            Directory.CreateDirectory(Folder);
+            string seed = null;
+            if (changeSeed != null)
+            {
+                var json = JObject.Parse(File.ReadAllText(StandInServer.DefaultSeedFile));
+                changeSeed(json);
+                seed = Path.Combine(Folder, "seed.json");
+                File.WriteAllText(seed, json.ToString());
+            }
+            Server = StandInServer.Start(0, Path.Combine(Folder, "server.json"), version, seed);
+            Restart();
+        }
+
+        /// <summary>
+        /// Starts the app again on the same phone, as after closing it.
+        /// </summary>
+        public string Restart()
+        {
+            Phone = new Phone(Path.Combine(Folder, "phone"));
+            return Phone.Start(Server.BaseUrl);
+        }
+
+        public string Do(string command)
+        {
+            return Phone.Execute(command);
+        }
+
+        public string SignIn(string password = "tech123")
+        {
+            Do("type Username ptech");
+            Do("type Password " + password);
+            Do("type Client Demo");
+            return Do("tap Sign In") + Do("show");
+        }
+
+        public void Dispose()
+        {
+            Server.Stop();
+        }
+    }
+}
