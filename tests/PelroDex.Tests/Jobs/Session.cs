@@ -54,6 +54,40 @@ namespace PelroDex.Tests.Jobs
             return Do("tap Sign In") + Do("show");
         }
 
+        /// <summary>
+        /// The rows of a table as the server now holds them.
+        /// </summary>
+        public JArray ServerRows(string table)
+        {
+            var data = JObject.Parse(File.ReadAllText(Server.DataFile));
+            return data["tables"]?[table] as JArray ?? new JArray();
+        }
+
+        /// <summary>
+        /// Lets the phone run (the background queue included) until the condition holds.
+        /// </summary>
+        public bool WaitFor(Func<bool> condition, int seconds = 30)
+        {
+            var until = DateTime.UtcNow.AddSeconds(seconds);
+            while (DateTime.UtcNow < until)
+            {
+                Phone.Execute("");
+                if (condition())
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Waits until the background queue has pushed every pending record.
+        /// </summary>
+        public bool Synced(int seconds = 30)
+        {
+            return WaitFor(() => EvriDor.MIVATIXUtility.GetUnsynchronizedRecords().Count == 0, seconds);
+        }
+
         public void Dispose()
         {
             Server.Stop();
