@@ -85,7 +85,7 @@ namespace PelroDex.Tests.Jobs
         /// </summary>
         public bool Synced(int seconds = 30)
         {
-            return WaitFor(() => EvriDor.MIVATIXUtility.GetUnsynchronizedRecords().Count == 0, seconds);
+            return WaitFor(() => global::EvriDor.MIVATIXUtility.GetUnsynchronizedRecords().Count == 0, seconds);
         }
 
         public void Dispose()
