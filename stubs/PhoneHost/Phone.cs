@@ -436,7 +436,11 @@ namespace PhoneHost
             {
                 names.Add(placeholder);
             }
-            for (var p = e; p != null && !(p is Page); p = p.Parent)
+            if (!string.IsNullOrWhiteSpace(e.AutomationId))
+            {
+                names.Add(e.AutomationId);
+            }
+            for (var p = e; p != null && !(p is Page) && !(p is Cell); p = p.Parent)
             {
                 var cn = ControlName(p);
                 if (cn != null)
@@ -588,6 +592,17 @@ namespace PhoneHost
             {
                 target = Descendants(target).FirstOrDefault(d => d is Button || d is CheckBox || d is Switch || (d is View dv && dv.GestureRecognizers.Any()));
             }
+            if (!Activate(target))
+            {
+                Write("nothing to tap called " + name);
+            }
+        }
+
+        /// <summary>
+        /// Touches a view: a button is clicked, a check box or switch toggled, a tappable view tapped.
+        /// </summary>
+        static bool Activate(Element target)
+        {
             switch (target)
             {
                 case Button button:
@@ -608,15 +623,19 @@ namespace PhoneHost
                     }
                     break;
                 default:
-                    Write("nothing to tap called " + name);
-                    break;
+                    return false;
             }
+            return true;
         }
 
+        /// <summary>
+        /// Taps row N of the first list; "row N NAME" touches the control NAME inside that row.
+        /// </summary>
         void TapRow(string arg)
         {
+            var parts = arg.Split(new[] { ' ' }, 2);
             var list = Views().OfType<ListView>().FirstOrDefault();
-            if (list == null || !int.TryParse(arg, out int n))
+            if (list == null || !int.TryParse(parts[0], out int n))
             {
                 Write("no row " + arg);
                 return;
@@ -628,6 +647,16 @@ namespace PhoneHost
                 return;
             }
             var item = rows[n - 1];
+            if (parts.Length > 1)
+            {
+                var cell = CellFor(list, item) as ViewCell;
+                var control = cell == null ? null : Descendants(cell.View).FirstOrDefault(d => Names(d).Any(x => string.Equals(x, parts[1].Trim(), StringComparison.OrdinalIgnoreCase)));
+                if (!Activate(control))
+                {
+                    Write("nothing to tap called " + parts[1] + " in row " + n);
+                }
+                return;
+            }
             if (list.IsGroupingEnabled)
             {
                 int group = 0;

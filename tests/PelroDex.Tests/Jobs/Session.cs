@@ -16,7 +16,7 @@ namespace PelroDex.Tests.Jobs
         public Phone Phone { get; private set; }
         public string Folder { get; }
 
-        public Session(string version = "6.0.0", Action<JObject> changeSeed = null)
+        public Session(string version = "6.0.0", Action<JObject> changeSeed = null, int port = 0)
         {
             Folder = Path.Combine(Path.GetTempPath(), "pelrodex-" + Guid.NewGuid());
             Directory.CreateDirectory(Folder);
@@ -28,7 +28,7 @@ namespace PelroDex.Tests.Jobs
                 seed = Path.Combine(Folder, "seed.json");
                 File.WriteAllText(seed, json.ToString());
             }
-            Server = StandInServer.Start(0, Path.Combine(Folder, "server.json"), version, seed);
+            Server = StandInServer.Start(port, Path.Combine(Folder, "server.json"), version, seed);
             Restart();
         }
 

@@ -1,0 +1,84 @@
+using System;
+using System.Linq;
+using EvriDor;
+using EvriDor.DataModel;
+using PelroDex.Screens.About;
+using Xunit;
+
+namespace PelroDex.Tests.Jobs
+{
+    public class AboutAndListingTests
+    {
+        const int MenuWorkOrders = 2;
+        const int MenuAbout = 26;
+
+        [Fact]
+        public void AboutShowsTheSessionAndATestServerSeesThePreferences()
+        {
+            // The About page's in-house rule counts a login server whose address holds "5000".
+            using (var s = TestServerSession())
+            {
+                s.SignIn();
+                s.Do("tap Menu");
+                s.Do("row " + MenuAbout);
+                var about = s.Do("show");
+                Assert.Contains("Login ID:  ptech  -  Pat Smith", about);
+                Assert.Contains("Client:  Demo", about);
+                Assert.Contains("Application Version:  6.0.0", about);
+                Assert.Contains("Build:  " + typeof(PelroDex.App).Assembly.GetName().Version, about);
+
+                s.Do("tap Show Active Preferences");
+                var prefs = s.Do("show");
+                Assert.Contains("Allow Mod to Closed WOs | False", prefs);
+                Assert.Contains("Materials Management | True", prefs);
+
+                // The debug page's button stays hidden; its handler still opens it.
+                s.Do("back");
+                ((AboutPage)s.Phone.CurrentPage).DebugPage_Clicked(null, EventArgs.Empty);
+                s.Do("");
+                s.Do("tap Langstring List");
+                Assert.Contains("txtPriority", s.Do("show"));
+            }
+        }
+
+        static Session TestServerSession()
+        {
+            foreach (var port in new[] { 15000, 25000, 35000, 45000 })
+            {
+                try
+                {
+                    return new Session(port: port);
+                }
+                catch (System.Net.HttpListenerException)
+                {
+                }
+            }
+            throw new InvalidOperationException("no free test server port");
+        }
+
+        [Fact]
+        public void ListingConfigurationIsKeptAcrossARestart()
+        {
+            using (var s = new Session())
+            {
+                s.SignIn();
+                s.Do("tap Menu");
+                s.Do("row " + MenuWorkOrders);
+                s.Do("tap Configure");
+                s.Do("row 2 Up");
+                s.Do("tap Done");
+
+                s.Restart();
+                s.Do("tap Menu");
+                s.Do("row " + MenuWorkOrders);
+                s.Do("tap Configure");
+                var config = s.Do("show");
+                Assert.True(config.IndexOf("1. Request Date", StringComparison.Ordinal) >= 0, config);
+
+                s.Do("tap Reset");
+                s.Do("answer OK");
+                Assert.Contains("1. WO #", s.Do("show"));
+            }
+        }
+    }
+}
