@@ -310,9 +310,10 @@ namespace PhoneHost
                     RenderList(lv, sb);
                     return;
                 case Label label:
-                    if (!string.IsNullOrWhiteSpace(label.Text))
+                    var text = label.FormattedText?.ToString() ?? label.Text;
+                    if (!string.IsNullOrWhiteSpace(text))
                     {
-                        sb.AppendLine(label.Text.Trim());
+                        sb.AppendLine(text.Trim());
                     }
                     return;
                 case Button button:
@@ -439,6 +440,12 @@ namespace PhoneHost
             if (!string.IsNullOrWhiteSpace(e.AutomationId))
             {
                 names.Add(e.AutomationId);
+            }
+            var icon = (e as Button)?.ImageSource as FileImageSource;
+            var source = e.GetType().GetProperty("Source")?.GetValue(e) as string ?? icon?.File;
+            if (!string.IsNullOrWhiteSpace(source))
+            {
+                names.Add(source);
             }
             for (var p = e; p != null && !(p is Page) && !(p is Cell); p = p.Parent)
             {
