@@ -104,6 +104,8 @@ namespace PelroDex
 			items.Add(new MIVATIXNavigationItem { Title = "Data Manager", ScreenName = "iPadDataManager", ControlName = "windowTitle", ShouldShowAlways = true, PageType = typeof(MIVATIXDataManagerScreen) });
 			items.Add(new MIVATIXNavigationItem { Title = "Reload Static Data", ScreenName = "iPadSystemButtons", ControlName = "btnRefreshStaticData", ShouldShowAlways = true,
 				ClickAction = (page, item) => (page as MIVATIXDashboard)?.ReloadStaticDataClicked(item, EventArgs.Empty) });
+			items.Add(new MIVATIXNavigationItem { Title = "Pause / Resume Sync", ScreenName = "iPadSystemButtons", ControlName = "btnToggleBackgroundQueue", ShouldShowAlways = true,
+				ClickAction = (page, item) => (page as MIVATIXDashboard)?.ToggleBackgroundQueueClicked(item, EventArgs.Empty) });
 			items.Add(new MIVATIXNavigationItem { Title = "About", ScreenName = "mGOAbout", ControlName = "title", ShouldShowAlways = true, PageType = typeof(Screens.About.AboutPage) });
 			items.Add(new MIVATIXNavigationItem { Title = "Log Out", ScreenName = "iPadSystemButtons", ControlName = "btnLogout", ShouldShowAlways = true,
 				ClickAction = (page, item) => (page as MIVATIXDashboard)?.LogoutButtonClicked(item, EventArgs.Empty) });

@@ -100,7 +100,7 @@ namespace Server
 			throw new DataError("Unknown call " + name, 404);
 		}
 
-		static bool IsOpen(Row wo)
+		internal static bool IsOpen(Row wo)
 		{
 			return Values.IsBlank(wo.Get("wo_completionDate")) && !string.Equals(wo.Text("wo_status"), "Cancelled", StringComparison.OrdinalIgnoreCase);
 		}

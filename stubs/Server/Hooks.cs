@@ -1,6 +1,6 @@
 // Stand-in for the web service the app syncs with (not available here): what a push does beyond
 // storing rows: work-order numbers, a task claimed from the queue, labor that finishes or closes
-// a task, uploaded documents and signatures, the per-user configuration.
+// a task, labor refused on a closed work order, uploaded documents and signatures, the per-user configuration.
 using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -63,6 +63,14 @@ namespace Server
 				SetIfBlank(data, "wo_status", "Open");
 				data["woReadOnDevice"] = "1";
 				Store.ReadMarks.Add(ctx.Wk + ":" + id);
+			}
+			if (Records.Is(table, "f_workorderLabor") && existing == null)
+			{
+				var wo = Store.Find(Records.WoTable, data.Value<long?>("woPKForMobile") ?? 0);
+				if (wo != null && !Execute.IsOpen(wo))
+				{
+					throw new DataError("Work order " + wo.Text("wo_number") + " is closed: no labor can be posted to it");
+				}
 			}
 			if (Records.Is(table, Records.DocTable) && data["lds_document"] != null)
 			{

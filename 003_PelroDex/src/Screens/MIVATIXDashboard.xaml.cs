@@ -148,8 +148,8 @@ namespace PelroDex.Screens
         /// </summary>
         public async void ReloadStaticData(bool force)
         { 
-            // When no static data is needed, nothing happens at all, even if force is true.
-            if (MIVATIXUtility.NeedsStaticData())
+            // Without force, nothing happens when the static data is already loaded.
+            if (force || MIVATIXUtility.NeedsStaticData())
             {
  
                 var msgModal = await MIVATIXMessageModalPage.DisplayMessageModal(this, "Loading Static Data...");
@@ -189,7 +189,7 @@ namespace PelroDex.Screens
         }
 
 
-        void ToggleBackgroundQueueClicked(object sender, EventArgs e)
+        public void ToggleBackgroundQueueClicked(object sender, EventArgs e)
         {
             MIVATIXUtility.BackgroundQueue.IsPaused = !MIVATIXUtility.BackgroundQueue.IsPaused;
             SetBGQText();
