@@ -599,10 +599,35 @@ namespace PhoneHost
             {
                 target = Descendants(target).FirstOrDefault(d => d is Button || d is CheckBox || d is Switch || (d is View dv && dv.GestureRecognizers.Any()));
             }
-            if (!Activate(target))
+            if (!Activate(target) && !TapRowNamed(name))
             {
                 Write("nothing to tap called " + name);
             }
+        }
+
+        /// <summary>
+        /// Taps the row of the first list whose first text is name (a menu item, for one).
+        /// </summary>
+        bool TapRowNamed(string name)
+        {
+            var list = Views().OfType<ListView>().FirstOrDefault();
+            if (list == null)
+            {
+                return false;
+            }
+            var rows = new StringBuilder();
+            RenderList(list, rows);
+            var lines = rows.ToString().Split('\n').Select(l => l.Trim()).ToList();
+            for (int i = 0; i < lines.Count; i++)
+            {
+                var first = lines[i].Substring(lines[i].IndexOf(' ') + 1).Split('|')[0].Trim();
+                if (string.Equals(first, name, StringComparison.OrdinalIgnoreCase))
+                {
+                    TapRow((i + 1).ToString());
+                    return true;
+                }
+            }
+            return false;
         }
 
         /// <summary>

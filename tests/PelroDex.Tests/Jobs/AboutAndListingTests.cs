@@ -9,8 +9,6 @@ namespace PelroDex.Tests.Jobs
 {
     public class AboutAndListingTests
     {
-        const int MenuWorkOrders = 2;
-        const int MenuAbout = 26;
 
         [Fact]
         public void AboutShowsTheSessionAndATestServerSeesThePreferences()
@@ -20,7 +18,7 @@ namespace PelroDex.Tests.Jobs
             {
                 s.SignIn();
                 s.Do("tap Menu");
-                s.Do("row " + MenuAbout);
+                s.Do("tap About");
                 var about = s.Do("show");
                 Assert.Contains("Login ID:  ptech  -  Pat Smith", about);
                 Assert.Contains("Client:  Demo", about);
@@ -63,14 +61,14 @@ namespace PelroDex.Tests.Jobs
             {
                 s.SignIn();
                 s.Do("tap Menu");
-                s.Do("row " + MenuWorkOrders);
+                s.Do("tap Work Orders");
                 s.Do("tap Configure");
                 s.Do("row 2 Up");
                 s.Do("tap Done");
 
                 s.Restart();
                 s.Do("tap Menu");
-                s.Do("row " + MenuWorkOrders);
+                s.Do("tap Work Orders");
                 s.Do("tap Configure");
                 var config = s.Do("show");
                 Assert.True(config.IndexOf("1. Request Date", StringComparison.Ordinal) >= 0, config);
