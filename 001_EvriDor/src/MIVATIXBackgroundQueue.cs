@@ -209,7 +209,7 @@ namespace EvriDor
 
 			foreach (var obj in MIVATIXUtility.GetUnsynchronizedRecords(conn))
 			{
-				if (IsPaused || !obj.IsPreparedToPush || !TryTake(obj.GetType(), obj.Id))
+				if (IsPaused || !obj.NeedsPushing || !obj.IsPreparedToPush || !TryTake(obj.GetType(), obj.Id))
 				{
 					continue;
 				}

@@ -333,6 +333,9 @@ namespace PhoneHost
                 case DatePicker date:
                     sb.AppendLine(NameOf(date) + ": " + date.Date.ToString("d"));
                     return;
+                case Image image when image.GestureRecognizers.Count > 0:
+                    sb.AppendLine("(tap " + NameOf(image) + ")");
+                    return;
             }
             if (e is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any() && ControlName(v) is string tappable && !Descendants(e).OfType<InputView>().Any())
             {
@@ -430,6 +433,16 @@ namespace PhoneHost
             if (e is Button b && !string.IsNullOrWhiteSpace(b.Text))
             {
                 names.Add(b.Text);
+            }
+            if (e is EvriDor.UI.MIVATIXVectorButton vector && !string.IsNullOrWhiteSpace(vector.Source))
+            {
+                // An icon button is called by its icon, for example barcode_white.
+                names.Add(vector.Source);
+            }
+            if (e is Image)
+            {
+                // A picture has no name of its own: it is called by its place among the page's pictures.
+                names.Add("image " + (Views().OfType<Image>().ToList().IndexOf((Image)e) + 1));
             }
             var placeholder = (e as Entry)?.Placeholder ?? (e as Editor)?.Placeholder ?? (e as SearchBar)?.Placeholder;
             if (!string.IsNullOrWhiteSpace(placeholder))

@@ -1,0 +1,140 @@
+using System.Linq;
+using EvriDor.UI;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace PelroDex.Tests.Jobs
+{
+    public class InventoryTests
+    {
+        static JObject Row(Session s, string table, string key, object value)
+        {
+            return s.ServerRows(table).OfType<JObject>().FirstOrDefault(r => r[key]?.ToString() == value.ToString());
+        }
+
+        static void OpenItem(Session s, int menuRow, string search)
+        {
+            s.Do("tap Menu");
+            s.Do("row " + menuRow);
+            s.Do("type Search " + search);
+            s.Do("tap Search on Server");
+            s.Do("row 1");
+        }
+
+        [Fact]
+        public void EquipmentEditStampsTheRatingDateAndIsPushed()
+        {
+            // The rating fields show only with the critical load verification preference.
+            using (var s = new Session(changeSeed: seed => ((JArray)seed["tables"]["f_technicianMobilePref"]).Add(
+                new JObject { ["clientPrefType_pk"] = 1470, ["clientPrefType_name"] = "ShowWorkCompletionScreenCLV", ["userPref_value"] = "1" })))
+            {
+                s.SignIn();
+                OpenItem(s, 14, "AHU");
+                s.Do("tap Condition");
+                s.Do("type txtLastRating 4");
+                s.Do("tap Save");
+                Assert.True(s.WaitFor(() => Row(s, "f_equipment", "fm_pk", 10070)?["fm_ratingDate"]?.Type == JTokenType.Date));
+                Assert.Equal(4, (int)Row(s, "f_equipment", "fm_pk", 10070)["fm_ratingValue"]);
+
+                // A location code that names no building is refused and cleared.
+                s.Do("tap add_white.png");
+                Assert.Contains("ALERT: Invalid Selection", s.Do("type txtLocationID ZZZ-9"));
+            }
+        }
+
+        [Fact]
+        public void ItemPhotoIsPushedAndListedBackFromTheServer()
+        {
+            using (var s = new Session())
+            {
+                s.SignIn();
+                OpenItem(s, 18, "IT");
+                s.Do("tap Linked Photos");
+                s.Do("tap Take Photo");
+                s.Do("photo");
+                Assert.True(s.WaitFor(() => Row(s, "f_linkeddocs", "lds_item_fk", 10075) != null));
+                Assert.Equal("image/jpeg", (string)Row(s, "f_linkeddocs", "lds_item_fk", 10075)["lds_contentType"]);
+
+                // Opened again, the photo is listed through the server and opens zoomed.
+                s.Do("back");
+                s.Do("row 1");
+                s.Do("tap Linked Photos");
+                Assert.True(s.WaitFor(() => s.Do("show").Contains("(tap image 1)")));
+                Assert.Contains("ZoomablePhotoScreen", s.Do("tap image 1") + s.Do("show"));
+            }
+        }
+
+        [Fact]
+        public void CreateRequestFromAnItemIsSavedAndPushed()
+        {
+            using (var s = new Session())
+            {
+                s.SignIn();
+                OpenItem(s, 14, "PMP");
+                s.Do("tap Create Request");
+                var screen = s.Do("show");
+                Assert.Contains("PelroDex.Screens.WorkOrder.Request.DetailScreen", screen);
+                Assert.Contains("txtTagNumber: PMP-03", screen);
+                s.Do("type txtRequest Pump leaks");
+                s.Do("tap Save");
+                Assert.True(s.WaitFor(() => Row(s, "f_request", "LOG_REQUEST", "Pump leaks") != null));
+                var request = Row(s, "f_request", "LOG_REQUEST", "Pump leaks");
+                Assert.Equal("PMP-03", (string)request["log_tagNumber"]);
+                Assert.Equal(10056, (int)request["LOG_FU_FK"]);
+            }
+        }
+
+        [Fact]
+        public void ShowOnMapGetsTheBuildingsPosition()
+        {
+            using (var s = new Session())
+            {
+                s.SignIn();
+                s.Do("tap Menu");
+                s.Do("row 20");
+                // B100 has neither position nor address, so it offers no map.
+                s.Do("row 2");
+                Assert.DoesNotContain("Show On Map", s.Do("show"));
+                s.Do("back");
+                s.Do("row 1");
+                s.Do("tap Show On Map");
+                var map = s.Phone.App.MainPage.Navigation.NavigationStack.Last() as MIVATIXMapPage;
+                Assert.NotNull(map);
+                Assert.Equal("Library", map.Title);
+                Assert.Equal(39.799, map.Lat, 3);
+                Assert.Equal(-89.644, map.Lon, 3);
+            }
+        }
+
+        [Fact]
+        public void PartCountsAddUpAndSaveAllSendsThemWithoutBlankCodes()
+        {
+            using (var s = new Session())
+            {
+                s.SignIn();
+                s.Do("tap Menu");
+                s.Do("row 21");
+                s.Do("tap add_white.png");
+                s.Do("type txtPartCode FLT-2020");
+                s.Do("type lblQty 5");
+                s.Do("tap Save and Add");
+                s.Do("type txtPartCode FLT-2020");
+                s.Do("type lblQty 3");
+                s.Do("tap Save");
+                s.Do("tap add_white.png");
+                s.Do("type lblQty 2");
+                s.Do("tap Save");
+                // Counts stay on the phone until Save All.
+                s.WaitFor(() => false, 2);
+                Assert.Equal(2, s.ServerRows("f_PartInventory").Count);
+
+                s.Do("tap Save All");
+                Assert.Contains("FLT-2020 | Qty | 8", s.Do("show"));
+                Assert.True(s.Synced());
+                var counts = s.ServerRows("f_PartInventory").Skip(2).ToList();
+                Assert.Single(counts);
+                Assert.Equal(8, (int)counts[0]["inv_quantityOnHand"]);
+            }
+        }
+    }
+}
