@@ -35,6 +35,8 @@ namespace PelroDex
 
 			if (signedIn)
 			{
+				// The stored sign-in's langstrings come from the local table.
+				MIVATIXUtility.LoadLangstrings(MIVATIXUtility.LanguageCode);
 				MIVATIXUtility.SetupMainPage(new MIVATIXDashboard());
 			}
 			else

@@ -83,6 +83,7 @@ namespace PhoneHost
                 MIVATIXUtility.BackgroundQueue.IsPaused = true;
             }
             typeof(MIVATIXUtility).GetField("sharedDbConnection", BindingFlags.NonPublic | BindingFlags.Static)?.SetValue(null, null);
+            typeof(MIVATIXUtility).GetField("langstrings", BindingFlags.NonPublic | BindingFlags.Static)?.SetValue(null, null);
             MIVATIXApi.SharedInstance.AuthToken = "";
 
             return Run(() =>

@@ -30,6 +30,9 @@ namespace PelroDex.Tests.Jobs
                 // A second start opens the Dashboard with the stored sign-in.
                 s.Restart();
                 Assert.Contains("MIVATIXDashboard", s.Do("show"));
+                s.Do("tap Work Orders");
+                s.Do("row 1");
+                Assert.Contains("txtPriority: Routine", s.Do("show"));
             }
         }
 
