@@ -35,6 +35,8 @@ namespace PelroDex
 
 			if (signedIn)
 			{
+				// The sign-in stored the langstrings; the screens' labels and required fields read them.
+				_ = MIVATIXUtility.LoadLangstrings(MIVATIXUtility.LanguageCode);
 				MIVATIXUtility.SetupMainPage(new MIVATIXDashboard());
 			}
 			else

@@ -581,12 +581,11 @@ namespace PhoneHost
                 ((IMenuItemController)tool).Activate();
                 return;
             }
-            var target = Find(name, e => e is Button || e is CheckBox || e is Switch
-                || (e is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
+            var target = Find(name, e => e is Button || e is CheckBox || e is Switch || SingleTap(e)
                 || Descendants(e).Skip(1).Any(d => d is Button || d is CheckBox || d is Switch));
-            if (target != null && !(target is Button || target is CheckBox || target is Switch || (target is View tv && tv.GestureRecognizers.Any())))
+            if (target != null && !(target is Button || target is CheckBox || target is Switch || SingleTap(target)))
             {
-                target = Descendants(target).FirstOrDefault(d => d is Button || d is CheckBox || d is Switch || (d is View dv && dv.GestureRecognizers.Any()));
+                target = Descendants(target).FirstOrDefault(d => d is Button || d is CheckBox || d is Switch || SingleTap(d));
             }
             switch (target)
             {
@@ -602,7 +601,7 @@ namespace PhoneHost
                     sw.IsToggled = !sw.IsToggled;
                     break;
                 case View view:
-                    foreach (var tap in view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
+                    foreach (var tap in view.GestureRecognizers.OfType<TapGestureRecognizer>().Where(g => g.NumberOfTapsRequired == 1).ToList())
                     {
                         tap.SendTapped(view);
                     }
@@ -611,6 +610,14 @@ namespace PhoneHost
                     Write("nothing to tap called " + name);
                     break;
             }
+        }
+
+        /// <summary>
+        /// A view that a single tap acts on (a double-tap recognizer alone needs two taps).
+        /// </summary>
+        static bool SingleTap(Element e)
+        {
+            return e is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any(g => g.NumberOfTapsRequired == 1);
         }
 
         void TapRow(string arg)
