@@ -73,6 +73,14 @@ namespace PelroDex.Tests.Jobs
             {
                 s.SignIn();
                 s.Do("row 2");
+                // The server search wants a date range first; up to now it brings the seed's labor.
+                Assert.Contains("ALERT: No Criteria", s.Do("tap Search on Server"));
+                s.Do("answer OK");
+                s.Do("tap lv");
+                s.Do("tap txtToDateSearch");
+                s.Do("back");
+                s.Do("tap Search on Server");
+                Assert.True(s.WaitFor(() => s.Do("show").Contains("WO-000090")));
                 s.Do("tap add_white.png");
                 SaveRefused(s);
                 Pick(s, "txtWONumber", 2);
@@ -88,6 +96,34 @@ namespace PelroDex.Tests.Jobs
                 Assert.Equal("1", (string)labor["fwor_closeTask"]);
                 var task = s.ServerRows("f_workOrderTask").Single(t => (long)t["woTask_pk"] == 10081);
                 Assert.NotNull((string)task["woTask_completionDate"]);
+            }
+        }
+
+        [Fact]
+        public void LaborFromTheTaskButtonAndItsTimer()
+        {
+            using (var s = new Session())
+            {
+                s.SignIn();
+                s.Do("row 1");
+                Assert.True(s.WaitFor(() => s.Do("show").Contains("WO-000101")));
+                s.Do("row " + Regex.Match(s.Do("show"), @"(\d+)\. [^\n]*WO-000101").Groups[1].Value);
+                s.Do("tap _Tasks");
+                s.Do("row 1");
+                Thread.Sleep(150);
+                s.Do("tap btnChargeLabor");
+                s.Do("type txtHours 1.5");
+                s.Do("tap Save");
+                Thread.Sleep(150);
+                s.Do("tap btnTimer");
+                Thread.Sleep(150);
+                s.Do("tap btnTimer");
+                Assert.Contains("txtHours: 0", s.Do("show"));
+                s.Do("type txtHours 0.25");
+                s.Do("tap Save");
+
+                Pushed(s, "f_workorderLabor", r => (double?)r["fwor_hours"] == 1.5 && (long?)r["fwor_woTask_fk"] == 10081);
+                Pushed(s, "f_workorderLabor", r => (double?)r["fwor_hours"] == 0.25 && (long?)r["fwor_woTask_fk"] == 10081);
             }
         }
 
