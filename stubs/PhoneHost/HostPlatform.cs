@@ -72,7 +72,7 @@ namespace PhoneHost
                 }
                 catch (Exception e)
                 {
-                    Console.WriteLine("! " + e.GetType().Name + ": " + e.Message);
+                    Console.WriteLine("! " + e);
                 }
             }
         }

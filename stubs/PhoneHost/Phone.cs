@@ -333,6 +333,9 @@ namespace PhoneHost
                 case DatePicker date:
                     sb.AppendLine(NameOf(date) + ": " + date.Date.ToString("d"));
                     return;
+                case WebView web:
+                    sb.AppendLine("(web page) " + ((web.Source as HtmlWebViewSource)?.Html ?? (web.Source as UrlWebViewSource)?.Url));
+                    return;
             }
             if (e is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any() && ControlName(v) is string tappable && !Descendants(e).OfType<InputView>().Any())
             {
@@ -452,6 +455,10 @@ namespace PhoneHost
                 {
                     break;
                 }
+            }
+            if (e is EvriDor.UI.MIVATIXVectorButton vb && !string.IsNullOrWhiteSpace(vb.Source))
+            {
+                names.Add(vb.Source);
             }
             return names.Distinct();
         }
@@ -588,6 +595,11 @@ namespace PhoneHost
             {
                 target = Descendants(target).FirstOrDefault(d => d is Button || d is CheckBox || d is Switch || (d is View dv && dv.GestureRecognizers.Any()));
             }
+            if (target is View only2 && !(target is Button) && !only2.GestureRecognizers.OfType<TapGestureRecognizer>().Any(t => t.NumberOfTapsRequired == 1))
+            {
+                // A view that only a double tap focuses: a single tap goes to its own button (a lookup's list button).
+                target = Descendants(target).Skip(1).FirstOrDefault(d => d is Button db && db.IsVisible) ?? target;
+            }
             switch (target)
             {
                 case Button button:
@@ -602,6 +614,11 @@ namespace PhoneHost
                     sw.IsToggled = !sw.IsToggled;
                     break;
                 case View view:
+                    // As a renderer does, an input that the tap asks to focus takes the focus.
+                    foreach (var input in Descendants(view).OfType<InputView>())
+                    {
+                        input.FocusChangeRequested += (s, a) => { SetFocus(input, a.Focus); a.Result = true; };
+                    }
                     foreach (var tap in view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
                     {
                         tap.SendTapped(view);

@@ -151,6 +151,11 @@ namespace Server
 		static bool IsKeyName(string name)
 		{
 			var n = name.ToLowerInvariant();
+			// An item type is a code (-1 is "no item"), not a record key.
+			if (n.Contains("itemtype"))
+			{
+				return false;
+			}
 			return n.EndsWith("_fk") || n.EndsWith("pk") || n.EndsWith("formobile");
 		}
 

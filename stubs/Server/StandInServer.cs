@@ -159,6 +159,7 @@ namespace Server
 			{
 				status = e.Status;
 				reply = Error(e.Message);
+				Console.WriteLine("server: " + e.Message);
 			}
 			catch (Exception e)
 			{

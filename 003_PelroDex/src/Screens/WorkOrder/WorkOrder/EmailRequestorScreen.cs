@@ -125,7 +125,7 @@ namespace PelroDex.Screens.WorkOrder.WorkOrder
                 {"reqPhone", new List<string>(){ "LogRequestorPhone", "WoRequestorPhone" } },
                 {"tagNbr", new List<string>(){ "LogTagNumber", "WoTagNumber" } },
                 {"tagDesc", new List<string>(){ "LogTagDescription", "WoTagDescription" } },
-                {"transNbr", new List<string>(){ "DisplayTitle" } },
+                {"transNbr", new List<string>(){ "RecordNumberForDisplay" } },
                 {"locationCode", new List<string>(){ "WoLocationDescription", "LogLocationDesc" } },
             };
 

@@ -1,0 +1,195 @@
+using System;
+using System.IO;
+using System.Linq;
+using EvriDor;
+using Newtonsoft.Json.Linq;
+using PelroDex.DataModel;
+using Xunit;
+
+namespace PelroDex.Tests.Jobs
+{
+    public class WorkOrderTests
+    {
+        /// <summary>
+        /// From the Dashboard: the work-order list, searched for one number, and that order opened.
+        /// </summary>
+        static string OpenWorkOrder(Session s, string number)
+        {
+            s.Do("row 1");
+            s.Do("type Search " + number);
+            s.Do("row 1");
+            return s.Do("show");
+        }
+
+        static JObject ServerData(Session s)
+        {
+            return JObject.Parse(File.ReadAllText(s.Server.DataFile));
+        }
+
+        static JObject ServerRow(Session s, string table, string key, long id)
+        {
+            return s.ServerRows(table).OfType<JObject>().FirstOrDefault(r => (long?)r[key] == id);
+        }
+
+        [Fact]
+        public void ListRefreshSearchAndOpeningMarksRead()
+        {
+            using (var s = new Session())
+            {
+                s.SignIn();
+                s.Do("row 1");
+                s.Do("tap Refresh");
+                var list = s.Do("show");
+                Assert.Contains("WO-000101", list);
+                Assert.Contains("Urgent", list);
+                Assert.Contains("3 Records", list);
+
+                s.Do("type Search Air handler");
+                Assert.Contains("1 Records", s.Do("show"));
+
+                Assert.False(MIVATIXUtility.SharedDbConnection.QueryForRecords<MIVATIXWorkOrder>().Single(w => w.Id == 10080).WoReadOnDevice);
+                s.Do("row 1");
+                Assert.Contains("WO-000101", s.Do("show"));
+                Assert.True(s.WaitFor(() => ServerData(s)["readMarks"].Any(m => (string)m == "10065:10080")));
+                s.Do("back");
+                s.Do("tap Refresh");
+                Assert.True(MIVATIXUtility.SharedDbConnection.QueryForRecords<MIVATIXWorkOrder>().Single(w => w.Id == 10080).WoReadOnDevice);
+            }
+        }
+
+        [Fact]
+        public void EditCallBarCodeAndCancel()
+        {
+            using (var s = new Session())
+            {
+                s.SignIn();
+                OpenWorkOrder(s, "WO-000102");
+                s.Do("type txtRequestorPhone 555-0199");
+                s.Do("tap txtRequestorPhone");
+                s.Do("tap call_white");
+                Assert.Contains(new Uri("tel:555-0199"), s.Phone.Services.OpenedUris);
+
+                Assert.Contains("$('#barcode').barcode('WO-000102', 'code128'", s.Do("tap _Bar Code") + s.Do("show"));
+                s.Do("back");
+                s.Do("tap Save");
+                Assert.True(s.Synced());
+                Assert.Equal("555-0199", (string)ServerRow(s, "f_WorkOrder", "wo_pk", 10088)["wo_requestorPhone"]);
+
+                s.Do("row 1");
+                Assert.Contains("The work order has been cancelled", s.Do("tap _Cancel WO") + s.Do("show"));
+                Assert.Equal("Cancelled", (string)ServerRow(s, "f_WorkOrder", "wo_pk", 10088)["wo_status"]);
+            }
+        }
+
+        [Fact]
+        public void NewWorkOrderIsValidatedThenNumberedByTheServer()
+        {
+            using (var s = new Session())
+            {
+                s.SignIn();
+                s.Do("row 1");
+                s.Do("tap add_white.png");
+                Assert.Contains("* New 1 *", s.Do("show"));
+                Assert.Contains("ALERT: Error Saving", s.Do("tap Save"));
+                s.Do("answer OK");
+
+                s.Do("type txtLocationID B100-214");
+                s.Do("tap ddlItemType");
+                s.Do("row 1");
+                s.Do("tap _Tasks");
+                s.Do("tap add_white.png");
+                s.Do("tap txtTaskType");
+                s.Do("row 3");
+                s.Do("tap txtTask");
+                s.Do("row 2");
+                s.Do("tap Save");
+                s.Do("tap Save");
+                Assert.True(s.Synced());
+
+                var wo = s.ServerRows("f_WorkOrder").OfType<JObject>().Single(r => (string)r["wo_number"] == "WO-000106");
+                Assert.Contains(s.ServerRows("f_workOrderTask"), t => (long?)t["woTask_wo_fk"] == (long)wo["wo_pk"]);
+                Assert.Contains("WO-000106", s.Do("show"));
+            }
+        }
+
+        [Fact]
+        public void EmailTheRequestorFromTheTemplates()
+        {
+            using (var s = new Session(changeSeed: seed =>
+            {
+                var prefs = (JArray)seed["tables"]["f_technicianMobilePref"];
+                prefs.Add(new JObject { ["clientPrefType_pk"] = 201001, ["clientPrefType_name"] = "EmailRequestorSubject", ["userPref_value"] = "Work order <<transNbr>>: <<actionreq>>" });
+                prefs.Add(new JObject { ["clientPrefType_pk"] = 201002, ["clientPrefType_name"] = "EmailRequestorBody", ["userPref_value"] = "Dear <<reqName>>, about your request." });
+            }))
+            {
+                s.SignIn();
+                OpenWorkOrder(s, "WO-000102");
+                s.Do("tap txtRequestorEmail");
+                s.Do("tap email_white");
+                var mail = s.Do("show");
+                Assert.Contains("Subject: Work order WO-000102: Sink in room 215 is leaking", mail);
+                Assert.Contains("Dear Jane Doe", mail);
+
+                s.Do("type txtCc boss at example");
+                Assert.Contains("ALERT: Error Saving", s.Do("tap Send"));
+                s.Do("answer OK");
+                s.Do("type txtCc boss@example.org");
+                s.Do("tap Send");
+                Assert.True(s.Synced());
+
+                var sent = s.ServerRows("f_email").OfType<JObject>().Single();
+                Assert.Equal("boss@example.org", (string)sent["EMAIL_CC"]);
+                Assert.Equal("Work order WO-000102: Sink in room 215 is leaking", (string)sent["EMAIL_SUBJECT"]);
+            }
+        }
+
+        [Fact]
+        public void HistoryOfTheLastNinetyDays()
+        {
+            using (var s = new Session(changeSeed: seed =>
+            {
+                var done = ((JArray)seed["tables"]["f_WorkOrder"]).Single(w => (long)w["wo_pk"] == 10099);
+                done["wo_completionDate"] = DateTime.UtcNow.AddDays(-10).ToString("yyyy-MM-ddTHH:mm:ssZ");
+            }))
+            {
+                s.SignIn();
+                s.Do("tap Menu");
+                s.Do("row 4");
+                Assert.Contains("0 Records", s.Do("show"));
+                s.Do("tap Search on Server");
+                Assert.Contains("WO-000090", s.Do("show"));
+
+                s.Do("row 1");
+                var detail = s.Do("show");
+                Assert.Contains("txtWONumber: WO-000090 (read only)", detail);
+                s.Do("tap Tasks");
+                s.Do("row 1");
+                Assert.Contains("Filters replaced, belt adjusted", s.Do("show"));
+            }
+        }
+
+        [Fact]
+        public void TaskQueueAssignToMyselfSchedulesTheTask()
+        {
+            using (var s = new Session())
+            {
+                s.SignIn();
+                s.Do("tap Menu");
+                s.Do("row 3");
+                s.Do("tap Refresh");
+                Assert.Contains("WO-000103", s.Do("show"));
+                s.Do("row 1");
+                s.Do("tap btnAssignToMyself");
+                var filled = s.Do("show");
+                Assert.Contains("txtShift: DAY", filled);
+                Assert.Contains("txtHours: 2", filled);
+                s.Do("tap Save");
+                Assert.True(s.Synced());
+
+                var schedule = s.ServerRows("f_workorderTaskSchedule").OfType<JObject>().Single(r => (long?)r["wos_woTask_fk"] == 10093);
+                Assert.Equal(10065, (long)schedule["wos_wk_fk"]);
+                Assert.Equal(2.0, (double)schedule["wosDuration"]);
+            }
+        }
+    }
+}
