@@ -460,6 +460,12 @@ namespace PhoneHost
             {
                 names.Add(vb.Source);
             }
+            // Last, a field with no other name by the business-object field it shows.
+            var field = (e as EvriDor.UI.ITMADataControl ?? e.Parent as EvriDor.UI.ITMADataControl ?? e.Parent?.Parent?.Parent as EvriDor.UI.ITMADataControl)?.FieldName;
+            if (!string.IsNullOrWhiteSpace(field))
+            {
+                names.Add(field);
+            }
             return names.Distinct();
         }
 

@@ -44,6 +44,17 @@ namespace PelroDex.Tests.Jobs
                 Assert.Contains("Urgent", list);
                 Assert.Contains("3 Records", list);
 
+                s.Do("tap advanced_options_outline");
+                s.Do("tap txtPrioritySearch");
+                s.Do("row 2");
+                s.Do("back");
+                var routine = s.Do("show");
+                Assert.Contains("2 Records", routine);
+                Assert.DoesNotContain("Urgent", routine);
+                s.Do("tap advanced_options_filled");
+                s.Do("tap _Reset");
+                s.Do("back");
+
                 s.Do("type Search Air handler");
                 Assert.Contains("1 Records", s.Do("show"));
 
@@ -58,9 +69,14 @@ namespace PelroDex.Tests.Jobs
         }
 
         [Fact]
-        public void EditCallBarCodeAndCancel()
+        public void EditCallMapBarCodeAndCancel()
         {
-            using (var s = new Session())
+            using (var s = new Session(changeSeed: seed =>
+            {
+                var building = (JObject)seed["tables"]["f_building"][0];
+                building["fb_x_coordinate"] = 40.1;
+                building["fb_y_coordinate"] = -75.2;
+            }))
             {
                 s.SignIn();
                 OpenWorkOrder(s, "WO-000102");
@@ -69,6 +85,8 @@ namespace PelroDex.Tests.Jobs
                 s.Do("tap call_white");
                 Assert.Contains(new Uri("tel:555-0199"), s.Phone.Services.OpenedUris);
 
+                Assert.Contains("MIVATIXMapPage", s.Do("tap _Show On Map") + s.Do("show"));
+                s.Do("back");
                 Assert.Contains("$('#barcode').barcode('WO-000102', 'code128'", s.Do("tap _Bar Code") + s.Do("show"));
                 s.Do("back");
                 s.Do("tap Save");
@@ -189,6 +207,131 @@ namespace PelroDex.Tests.Jobs
                 var schedule = s.ServerRows("f_workorderTaskSchedule").OfType<JObject>().Single(r => (long?)r["wos_woTask_fk"] == 10093);
                 Assert.Equal(10065, (long)schedule["wos_wk_fk"]);
                 Assert.Equal(2.0, (double)schedule["wosDuration"]);
+            }
+        }
+
+        /// <summary>
+        /// From the Dashboard: the first task of the work order whose text holds the search.
+        /// </summary>
+        static string OpenTask(Session s, string search)
+        {
+            OpenWorkOrder(s, search);
+            s.Do("tap _Tasks");
+            s.Do("row 1");
+            return s.Do("show");
+        }
+
+        [Fact]
+        public void LaborRequiredUntilTheTimerPostsLaborThenTheTaskFinishes()
+        {
+            using (var s = new Session(changeSeed: seed =>
+            {
+                ((JArray)seed["tables"]["f_technicianMobilePref"]).Single(p => (long)p["clientPrefType_pk"] == 1433)["userPref_value"] = "1";
+            }))
+            {
+                s.SignIn();
+                Assert.Contains("Labor Required", OpenTask(s, "Sink"));
+
+                s.Do("tap btnTimer");
+                var timer = MIVATIXWorkTimer.ForTimerType("WO_TIMER");
+                Assert.True(timer.IsRunning());
+                timer.StartDate = DateTime.Now.AddMinutes(-90);
+                timer.SaveBusinessObject();
+                s.Do("tap btnTimer");
+                var labor = s.Do("show");
+                Assert.Contains("QuickPost.Labor.DetailScreen", labor);
+                Assert.Contains("txtHours: 1.5", labor);
+                s.Do("tap Save");
+
+                var task = s.Do("show");
+                Assert.DoesNotContain("Labor Required", task);
+                s.Do("tap chkFinishTask");
+                s.Do("tap Save");
+                s.Do("tap Save");
+                Assert.True(s.Synced());
+                Assert.Contains(s.ServerRows("f_workorderLabor"), l => (long?)l["fwor_woTask_fk"] == 10089 && (double)l["fwor_hours"] == 1.5);
+                Assert.NotNull((DateTime?)ServerRow(s, "f_workOrderTask", "woTask_pk", 10089)["woTask_finishDate"]);
+            }
+        }
+
+        [Fact]
+        public void ChecklistValueAndTaskComment()
+        {
+            using (var s = new Session())
+            {
+                s.SignIn();
+                OpenTask(s, "Air handler");
+                s.Do("tap Checklist");
+                s.Do("row 1");
+                s.Do("tap ddlPF");
+                s.Do("row 2");
+                s.Do("tap Save");
+                s.Do("row 2");
+                s.Do("type ClrValue 12");
+                s.Do("tap Save");
+                Assert.Contains("BELT | Desc | Belt tension (mm) | Seq | 2 | P/F | Value | 12", s.Do("show"));
+
+                s.Do("tap Task Comments");
+                s.Do("tap add_white.png");
+                s.Do("tap txtAction");
+                s.Do("row 2");
+                s.Do("type txtComment Belt replaced");
+                s.Do("tap Save");
+                s.Do("tap Save");
+                s.Do("tap Save");
+                Assert.True(s.Synced());
+
+                Assert.Equal(1, (int)ServerRow(s, "f_masterCheckResult", "clr_pk", 10084)["clr_pass"]);
+                Assert.Equal("12", (string)ServerRow(s, "f_masterCheckResult", "clr_pk", 10085)["clr_value"]);
+                Assert.Contains(s.ServerRows("f_workorderTaskComment"), c => (string)c["wot_comment"] == "Belt replaced" && (long?)c["wot_wotask_fk"] == 10081);
+            }
+        }
+
+        [Fact]
+        public void RequiredPartsAndTheirAvailability()
+        {
+            using (var s = new Session())
+            {
+                s.SignIn();
+                OpenTask(s, "Air handler");
+                s.Do("tap _Required Parts");
+                Assert.Contains("_Quantity | 2 | Avail_ | _Source | Stock", s.Do("show"));
+                s.Do("row 1");
+                Assert.Contains("txtPartCode: FLT-2020", s.Do("show"));
+                s.Do("back");
+
+                s.Do("tap _Check Availability");
+                s.Do("tap warehouse_lookup");
+                s.Do("row 2");
+                s.Do("tap _Show Availability");
+                Assert.Contains("_Quantity | 2 | Avail_ | 40 |", s.Do("show"));
+            }
+        }
+
+        [Fact]
+        public void FailureOnADesignatedTypeRaisesACorrectiveWorkOrder()
+        {
+            using (var s = new Session(changeSeed: seed =>
+            {
+                ((JArray)seed["tables"]["f_workordertype"]).Single(t => (long)t["wc_pk"] == 10019)["wc_designated"] = 2;
+                ((JArray)seed["tables"]["f_failureCode"]).Add(new JObject { ["fa_pk"] = 201010, ["fa_code"] = "LEAK", ["fa_description"] = "Leaking seal", ["fa_wc_fk"] = 10019, ["fa_fo_fk"] = 10027, ["fa_active"] = "1" });
+            }))
+            {
+                s.SignIn();
+                OpenTask(s, "Sink");
+                s.Do("tap txtFailure");
+                s.Do("row 2");
+                var corrective = s.Do("show");
+                Assert.Contains("CorrectiveWorkOrderDetailScreen", corrective);
+                Assert.Contains("txtTaskCode: PLB-LEAK", corrective);
+                s.Do("tap Save");
+                s.Do("tap Save");
+                s.Do("tap Save");
+                Assert.True(s.Synced());
+
+                var wo = s.ServerRows("f_WorkOrder").OfType<JObject>().Single(r => (string)r["wo_number"] == "WO-000106");
+                Assert.Contains(s.ServerRows("f_workOrderTask"), t => (long?)t["woTask_wo_fk"] == (long)wo["wo_pk"] && (long?)t["woTask_fo_fk"] == 10027);
+                Assert.Equal(201010, (long)ServerRow(s, "f_workOrderTask", "woTask_pk", 10089)["woTask_fa_fk"]);
             }
         }
     }
