@@ -338,6 +338,9 @@ namespace PhoneHost
                 case Image image when image.GestureRecognizers.Count > 0:
                     sb.AppendLine("(tap " + NameOf(image) + ")");
                     return;
+                case WebView web:
+                    sb.AppendLine("(web page) " + ((web.Source as HtmlWebViewSource)?.Html ?? (web.Source as UrlWebViewSource)?.Url));
+                    return;
             }
             if (e is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any() && ControlName(v) is string tappable && !Descendants(e).OfType<InputView>().Any())
             {
@@ -478,6 +481,16 @@ namespace PhoneHost
                     break;
                 }
             }
+            if (e is EvriDor.UI.MIVATIXVectorButton vb && !string.IsNullOrWhiteSpace(vb.Source))
+            {
+                names.Add(vb.Source);
+            }
+            // Last, a field with no other name by the business-object field it shows.
+            var field = (e as EvriDor.UI.ITMADataControl ?? e.Parent as EvriDor.UI.ITMADataControl ?? e.Parent?.Parent?.Parent as EvriDor.UI.ITMADataControl)?.FieldName;
+            if (!string.IsNullOrWhiteSpace(field))
+            {
+                names.Add(field);
+            }
             return names.Distinct();
         }
 
@@ -612,6 +625,11 @@ namespace PhoneHost
             {
                 target = Descendants(target).FirstOrDefault(d => d is Button || d is CheckBox || d is Switch || SingleTap(d));
             }
+            if (target is View only2 && !(target is Button) && !only2.GestureRecognizers.OfType<TapGestureRecognizer>().Any(t => t.NumberOfTapsRequired == 1))
+            {
+                // A view that only a double tap focuses: a single tap goes to its own button (a lookup's list button).
+                target = Descendants(target).Skip(1).FirstOrDefault(d => d is Button db && db.IsVisible) ?? target;
+            }
             if (!Activate(target) && !TapRowNamed(name))
             {
                 Write("nothing to tap called " + name);
@@ -646,7 +664,7 @@ namespace PhoneHost
         /// <summary>
         /// Touches a view: a button is clicked, a check box or switch toggled, a tappable view tapped.
         /// </summary>
-        static bool Activate(Element target)
+        bool Activate(Element target)
         {
             switch (target)
             {
@@ -662,6 +680,11 @@ namespace PhoneHost
                     sw.IsToggled = !sw.IsToggled;
                     break;
                 case View view:
+                    // As a renderer does, an input that the tap asks to focus takes the focus.
+                    foreach (var input in Descendants(view).OfType<InputView>())
+                    {
+                        input.FocusChangeRequested += (s, a) => { SetFocus(input, a.Focus); a.Result = true; };
+                    }
                     foreach (var tap in view.GestureRecognizers.OfType<TapGestureRecognizer>().Where(g => g.NumberOfTapsRequired == 1).ToList())
                     {
                         tap.SendTapped(view);

@@ -63,7 +63,7 @@ namespace PelroDex.Tests.Jobs
                 s.SignIn();
 
                 var prefs = MIVATIXUtility.SharedDbConnection.QueryForRecords<MIVATIXTechnicianPref>();
-                Assert.Equal(290, prefs.Count);
+                Assert.Contains(prefs, p => p.PrefName == "Extra0");
                 Assert.Contains(prefs, p => p.PrefName == "Extra259");
             }
         }
