@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -20,7 +21,7 @@ namespace PhoneHost
 {
     /// <summary>
     /// Starts the app on the host platform and runs text commands against its screens:
-    /// show, type FIELD TEXT, tap NAME, row N, back, answer TEXT, scan CODE, photo, quit.
+    /// show, type FIELD TEXT, tap NAME, row N, back, answer TEXT, scan CODE, photo, sign, quit.
     /// </summary>
     public class Phone
     {
@@ -30,6 +31,11 @@ namespace PhoneHost
 
         readonly StringBuilder output = new StringBuilder();
         readonly HashSet<ScrollView> scrollViews = new HashSet<ScrollView>();
+        readonly HashSet<NavigationPage> navigationPages = new HashSet<NavigationPage>();
+        // The row views of each list, kept as a platform keeps them, with their row numbers, so
+        // that a row's fields can be typed into and tapped ("N.NAME" names NAME in row N).
+        readonly ConditionalWeakTable<ListView, Dictionary<object, Cell>> rowCells = new ConditionalWeakTable<ListView, Dictionary<object, Cell>>();
+        readonly ConditionalWeakTable<Element, object> rowNumbers = new ConditionalWeakTable<Element, object>();
         List<Page> visiblePages = new List<Page>();
         object pendingQuestion;
         TaskCompletionSource<byte[]> pendingPhoto;
@@ -141,6 +147,8 @@ namespace PhoneHost
                     return Run(() => Scan(arg));
                 case "photo":
                     return Run(TakePhoto);
+                case "sign":
+                    return Run(Sign);
                 default:
                     return "unknown command: " + parts[0] + Environment.NewLine;
             }
@@ -233,11 +241,36 @@ namespace PhoneHost
             }
         }
 
+        async Task<bool> Navigate(NavigationPage nav, Page popped)
+        {
+            await Task.Yield();
+            if (popped == null)
+            {
+                Refresh();
+                return true;
+            }
+            var stack = nav.Navigation.NavigationStack;
+            popped.SendDisappearing();
+            if (stack.Count > 1)
+            {
+                stack[stack.Count - 2].SendAppearing();
+            }
+            return true;
+        }
+
         void EnablePlatform(Element e)
         {
             if (e is VisualElement ve && !ve.IsPlatformEnabled)
             {
                 ve.IsPlatformEnabled = true;
+            }
+            // As a platform's renderer does, a push or pop finishes a moment later, and the page
+            // it reveals or covers appears or disappears before the code that awaits it goes on.
+            if (e is NavigationPage nav && navigationPages.Add(nav))
+            {
+                var controller = (INavigationPageController)nav;
+                controller.PushRequested += (s, a) => a.Task = Navigate(nav, null);
+                controller.PopRequested += (s, a) => a.Task = Navigate(nav, a.Page);
             }
             if (e is ScrollView sv && scrollViews.Add(sv))
             {
@@ -386,8 +419,25 @@ namespace PhoneHost
             return lv.IsGroupingEnabled ? items.SelectMany(g => (g as IEnumerable)?.Cast<object>() ?? Enumerable.Empty<object>()) : items;
         }
 
-        static Cell CellFor(ListView lv, object item)
+        Cell CellFor(ListView lv, object item)
         {
+            var known = rowCells.GetValue(lv, l =>
+            {
+                // A new items source rebinds every row.
+                var cells = new Dictionary<object, Cell>();
+                l.PropertyChanged += (s, a) =>
+                {
+                    if (a.PropertyName == ListView.ItemsSourceProperty.PropertyName)
+                    {
+                        cells.Clear();
+                    }
+                };
+                return cells;
+            });
+            if (item != null && known.TryGetValue(item, out var kept))
+            {
+                return kept;
+            }
             var template = lv.ItemTemplate;
             if (template is DataTemplateSelector selector)
             {
@@ -402,6 +452,10 @@ namespace PhoneHost
             {
                 cell.Parent = lv;
                 cell.BindingContext = item;
+                if (item != null)
+                {
+                    known[item] = cell;
+                }
             }
             return cell;
         }
@@ -453,6 +507,14 @@ namespace PhoneHost
                     break;
                 }
             }
+            for (var p = e; p != null && !(p is Page); p = p.Parent)
+            {
+                if (rowNumbers.TryGetValue(p, out var row))
+                {
+                    names.AddRange(names.Select(n => row + "." + n).ToList());
+                    break;
+                }
+            }
             return names.Distinct();
         }
 
@@ -493,6 +555,22 @@ namespace PhoneHost
                 foreach (var d in Descendants(child))
                 {
                     yield return d;
+                }
+            }
+            if (e is ListView lv)
+            {
+                int n = 0;
+                foreach (var item in Rows(lv).ToList())
+                {
+                    n++;
+                    if (CellFor(lv, item) is ViewCell vc && vc.View != null)
+                    {
+                        rowNumbers.AddOrUpdate(vc.View, n);
+                        foreach (var d in Descendants(vc.View))
+                        {
+                            yield return d;
+                        }
+                    }
                 }
             }
         }
@@ -581,12 +659,11 @@ namespace PhoneHost
                 ((IMenuItemController)tool).Activate();
                 return;
             }
-            var target = Find(name, e => e is Button || e is CheckBox || e is Switch
-                || (e is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
+            var target = Find(name, e => e is Button || e is CheckBox || e is Switch || SingleTaps(e).Any()
                 || Descendants(e).Skip(1).Any(d => d is Button || d is CheckBox || d is Switch));
-            if (target != null && !(target is Button || target is CheckBox || target is Switch || (target is View tv && tv.GestureRecognizers.Any())))
+            if (target != null && !(target is Button || target is CheckBox || target is Switch || SingleTaps(target).Any()))
             {
-                target = Descendants(target).FirstOrDefault(d => d is Button || d is CheckBox || d is Switch || (d is View dv && dv.GestureRecognizers.Any()));
+                target = Descendants(target).FirstOrDefault(d => d is Button || d is CheckBox || d is Switch || SingleTaps(d).Any());
             }
             switch (target)
             {
@@ -602,7 +679,7 @@ namespace PhoneHost
                     sw.IsToggled = !sw.IsToggled;
                     break;
                 case View view:
-                    foreach (var tap in view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
+                    foreach (var tap in SingleTaps(view).ToList())
                     {
                         tap.SendTapped(view);
                     }
@@ -611,6 +688,14 @@ namespace PhoneHost
                     Write("nothing to tap called " + name);
                     break;
             }
+        }
+
+        /// <summary>
+        /// The recognizers a single tap sets off (a double tap is another gesture).
+        /// </summary>
+        static IEnumerable<TapGestureRecognizer> SingleTaps(Element e)
+        {
+            return (e as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().Where(t => t.NumberOfTapsRequired == 1) ?? Enumerable.Empty<TapGestureRecognizer>();
         }
 
         void TapRow(string arg)
@@ -690,6 +775,20 @@ namespace PhoneHost
             {
                 Write("the scanner is not open");
             }
+        }
+
+        /// <summary>
+        /// Signs on the signature pad on screen: one stroke.
+        /// </summary>
+        void Sign()
+        {
+            var pad = Views().OfType<SignaturePad.Forms.SignaturePadView>().FirstOrDefault();
+            if (pad == null)
+            {
+                Write("no signature pad on screen");
+                return;
+            }
+            pad.Strokes.Add(new List<Point> { new Point(2, 20), new Point(30, 4), new Point(60, 24), new Point(90, 6) });
         }
 
         void TakePhoto()

@@ -1,6 +1,7 @@
 // Stand-in for the web service the app syncs with (not available here): what a push does beyond
 // storing rows: work-order numbers, a task claimed from the queue, labor that finishes or closes
-// a task, uploaded documents and signatures, the per-user configuration.
+// a task, uploaded documents and signatures, the per-user configuration, an inspection checked out
+// to one technician at a time and the number of a failed check's corrective work order.
 using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -12,6 +13,9 @@ namespace Server
 	/// </summary>
 	public class Hooks
 	{
+		const string InspectionTable = "f_GenInspectionResult";
+		const string CheckTable = "f_genInspectionCheckResults";
+
 		readonly Records rec;
 
 		public Hooks(Records rec)
@@ -50,6 +54,14 @@ namespace Server
 			{
 				ClaimTask(it, ctx);
 				return false;
+			}
+			if (Records.Is(table, InspectionTable) && existing != null && it.State != "0" && it.State != null)
+			{
+				var holder = existing.Long("GIN_CheckedOutBy_fk");
+				if (holder != null && holder != 0 && holder != ctx.User?.Value<long?>("userPk"))
+				{
+					throw new DataError("The inspection is checked out to " + existing.Text("CheckedOutBy"));
+				}
 			}
 			if (Records.Is(table, Records.WoTable) && existing == null)
 			{
@@ -146,6 +158,15 @@ namespace Server
 					{
 						row["wo_number"] = wo.Get("wo_number");
 					}
+				}
+				// A failed check shows the number of the corrective work order raised from it, in
+				// place of the device's temporary one.
+				var check = Records.Is(it.Table.Name, Records.WoTable) && row.Long("gcr_pk") != null ? Store.Find(CheckTable, row.Long("gcr_pk").Value)
+					: Records.Is(it.Table.Name, CheckTable) && (row.Text("wo_number") ?? "").StartsWith("*") ? row : null;
+				var corrective = check == null ? null : Store.Rows(Records.WoTable).FirstOrDefault(w => w.Long("gcr_pk") == check.Long("GCR_PK"));
+				if (corrective != null)
+				{
+					check["wo_number"] = corrective.Get("wo_number");
 				}
 				if (Records.Is(it.Table.Name, "f_workorderLabor") && (it.State == "1" || it.State == "2"))
 				{

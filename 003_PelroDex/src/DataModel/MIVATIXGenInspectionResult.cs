@@ -182,6 +182,7 @@ namespace PelroDex.DataModel
             GinCheckedOut = false;
             GinCheckedOutDateTime = null;
             CheckedOutBy = null;
+            HasChanges = true;
             SaveBusinessObject(true);
             return await PushToServer();
         }
@@ -209,6 +210,7 @@ namespace PelroDex.DataModel
             GinCheckedOut = true;
             GinCheckedOutDateTime = DateTime.Now;
             CheckedOutBy = MIVATIXUtility.UserFirstLastName;
+            HasChanges = true;
             SaveBusinessObject(true);
             var result = await PushToServer();
             if (!result)

@@ -276,7 +276,13 @@ namespace PelroDex.DataModel
 			}
 
 			[SQLite.Ignore]
-			Dictionary<string, Tuple<string, string>> CompletionStatusLangstrings { get; set; }
+			Dictionary<string, Tuple<string, string>> CompletionStatusLangstrings { get; set; } = new Dictionary<string, Tuple<string, string>>
+			{
+				{ "I", Tuple.Create("lblStatusI", "Not Done") },
+				{ "P", Tuple.Create("lblStatusP", "Partial") },
+				{ "C", Tuple.Create("lblStatusC", "Complete") },
+				{ "F", Tuple.Create("lblStatusF", "Final") }
+			};
 
 			[SQLite.Ignore]
 			public string CompletionStatus

@@ -74,7 +74,7 @@ namespace PelroDex.DataModel
         /// Points are found through their IrhIphId foreign key, which matches this area's id.
         /// </summary>
         [Ignore]
-        public List<TMACDAreaItemLinkRefresh> AreaItemLinks { get { return HasManyLookup<TMACDAreaItemLinkRefresh>("IrhIphId"); } }
+        public List<TMACDAreaItemLinkRefresh> AreaItemLinks { get { return HasManyLookup<TMACDAreaItemLinkRefresh>("IrhIphId", false, false); } }
 
         /// <summary>
         /// Signatures are matched on SigItemId together with the room-inspection item type, so
@@ -207,11 +207,16 @@ namespace PelroDex.DataModel
         }
 
         /// <summary>
-        /// This dictionary maps a status code to the pair of strings passed to Translate; nothing
-        /// shown here fills it.
+        /// This dictionary maps a status code to the pair of strings passed to Translate.
         /// </summary>
         [Ignore]
-        Dictionary<string, Tuple<string, string>> CompletionStatusLangstrings { get; set; }
+        Dictionary<string, Tuple<string, string>> CompletionStatusLangstrings { get; set; } = new Dictionary<string, Tuple<string, string>>
+        {
+            { "I", Tuple.Create("lblStatusI", "Not Done") },
+            { "P", Tuple.Create("lblStatusP", "Partial") },
+            { "C", Tuple.Create("lblStatusC", "Complete") },
+            { "F", Tuple.Create("lblStatusF", "Final") }
+        };
 
 
         

@@ -20,7 +20,7 @@ namespace PelroDex.Screens.CDCustodialInspection
 		/// <summary>
 		/// Status "C" stamps the completion date and saves. Otherwise, when technician preference
 		/// 1134 exists with value 0, completion is refused. In all other cases the inspector is
-		/// asked to confirm that some points are unfinished.
+		/// asked to confirm that some points are unfinished, and a confirmed area is completed.
 		/// </summary>
 		public async void CompleteInspectionPressed(object o, EventArgs e) {
 			MIVATIXRoomInspectionAreaLink cdAreaLink = this.BusinessObject as MIVATIXRoomInspectionAreaLink;
@@ -35,6 +35,8 @@ namespace PelroDex.Screens.CDCustodialInspection
 				if (!await MIVATIXUtility.FindContainingPage(this).DisplayAlert(MIVATIXUtility.Translate(@"iPadSystemMessages/lblConfirm", "Confirm"), MIVATIXUtility.Translate(@"iPadSystemMessages/msgConfirmAllPointsNotComplete", "Some inspection points have not been completed. Are you sure you want to complete this inspection?"), MIVATIXUtility.CONFIRM_LABEL, MIVATIXUtility.CANCEL_BUTTON_TITLE)) {
 					return;
 				}
+				cdAreaLink.IphDate = DateTime.Now;
+				SaveClicked (o, e);
 			}
 		}
 

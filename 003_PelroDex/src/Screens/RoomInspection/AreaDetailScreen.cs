@@ -55,10 +55,14 @@ namespace PelroDex.Screens.RoomInspection {
             }
 
             //Confirm completion
-            await MIVATIXUtility.FindContainingPage(this).DisplayAlert(MIVATIXUtility.Translate("iPadSystemMessages/lblConfirm", "Confirm"),
+            if (await MIVATIXUtility.FindContainingPage(this).DisplayAlert(MIVATIXUtility.Translate("iPadSystemMessages/lblConfirm", "Confirm"),
                 MIVATIXUtility.Translate("iPadSystemMessages/msgConfirmAllPointsNotComplete", "Some inspection points have not been completed. Are you sure you want to complete this inspection?"),
                 MIVATIXUtility.CONFIRM_LABEL,
-                MIVATIXUtility.CANCEL_BUTTON_TITLE);
+                MIVATIXUtility.CANCEL_BUTTON_TITLE))
+            {
+                areaLink.IphDate = DateTime.Now;
+                SaveClicked(o, e);
+            }
         }
 
 
