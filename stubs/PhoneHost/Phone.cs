@@ -507,6 +507,11 @@ namespace PhoneHost
                     break;
                 }
             }
+            // An icon button also is called by its icon.
+            if (e is EvriDor.UI.MIVATIXVectorButton icon && !string.IsNullOrWhiteSpace(icon.Source))
+            {
+                names.Add(icon.Source);
+            }
             for (var p = e; p != null && !(p is Page); p = p.Parent)
             {
                 if (rowNumbers.TryGetValue(p, out var row))
