@@ -478,6 +478,11 @@ namespace PhoneHost
                     break;
                 }
             }
+            if (names.Count == 0 && e is InputView)
+            {
+                // An input with no name is called by its type and its place among the page's inputs of that type.
+                names.Add(e.GetType().Name + " " + (Views().Where(v => v.GetType() == e.GetType()).ToList().IndexOf(e) + 1));
+            }
             return names.Distinct();
         }
 
@@ -606,12 +611,11 @@ namespace PhoneHost
                 ((IMenuItemController)tool).Activate();
                 return;
             }
-            var target = Find(name, e => e is Button || e is CheckBox || e is Switch
-                || (e is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
+            var target = Find(name, e => e is Button || e is CheckBox || e is Switch || SingleTap(e)
                 || Descendants(e).Skip(1).Any(d => d is Button || d is CheckBox || d is Switch));
-            if (target != null && !(target is Button || target is CheckBox || target is Switch || (target is View tv && tv.GestureRecognizers.Any())))
+            if (target != null && !(target is Button || target is CheckBox || target is Switch || SingleTap(target)))
             {
-                target = Descendants(target).FirstOrDefault(d => d is Button || d is CheckBox || d is Switch || (d is View dv && dv.GestureRecognizers.Any()));
+                target = Descendants(target).FirstOrDefault(d => d is Button || d is CheckBox || d is Switch || SingleTap(d));
             }
             if (!Activate(target) && !TapRowNamed(name))
             {
@@ -663,7 +667,7 @@ namespace PhoneHost
                     sw.IsToggled = !sw.IsToggled;
                     break;
                 case View view:
-                    foreach (var tap in view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
+                    foreach (var tap in view.GestureRecognizers.OfType<TapGestureRecognizer>().Where(g => g.NumberOfTapsRequired == 1).ToList())
                     {
                         tap.SendTapped(view);
                     }
@@ -672,6 +676,14 @@ namespace PhoneHost
                     return false;
             }
             return true;
+        }
+
+        /// <summary>
+        /// A view that a single tap acts on (a double-tap recognizer alone needs two taps).
+        /// </summary>
+        static bool SingleTap(Element e)
+        {
+            return e is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any(g => g.NumberOfTapsRequired == 1);
         }
 
         /// <summary>

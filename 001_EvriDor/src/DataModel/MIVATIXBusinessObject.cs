@@ -2533,8 +2533,7 @@ namespace EvriDor.DataModel {
 				var objr = obj as MIVATIXBusinessObject;
 				if (objr != null)
 				{
-					// FastDelete clears every row of the type, not just the expired one.
-					objr.FastDelete();
+					objr.DeleteBusinessObject();
 				}
 			}
 		}

@@ -18,7 +18,6 @@ namespace PelroDex.Screens.POReceiving
     {
         // This property maintains a UI and a memory 
         // copy of the serial number lines, implemented as MIVATIX views and data
-        public bool entryAdded = false;
         /// <summary>
         /// Holds every serial part built for the screen, stored or new, in the order they were
         /// created.
@@ -91,7 +90,7 @@ namespace PelroDex.Screens.POReceiving
                     // A blank entry that was never stored is simply dropped; only one already in
                     // the local database needs deleting.
                     if (snl.IsInLocalDatabase)
-                        snl.FastDelete();
+                        snl.DeleteBusinessObject();
                     // No need to save, we just skip the record
                     continue;
                 }
@@ -197,14 +196,7 @@ namespace PelroDex.Screens.POReceiving
             // controls see their container.
             UI.ResetupFields() ;
 
-            // Only the first call adds its view to serialized_list, but every call adds its record
-            // to SerialNumberObjects, so later serial parts are saved on Save without an entry on
-            // screen.
-            if (!entryAdded)
-            {
-                serialized_list.Children.Add(UI);
-                entryAdded = true;
-            }
+            serialized_list.Children.Add(UI);
 
             SerialNumberObjects.Add(snl) ;
 
