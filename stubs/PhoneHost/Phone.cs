@@ -553,6 +553,11 @@ namespace PhoneHost
                     break;
                 }
             }
+            if (names.Count == 0 && e is InputView)
+            {
+                // An input with no name is called by its type and its place among the page's inputs of that type.
+                names.Add(e.GetType().Name + " " + (Views().Where(v => v.GetType() == e.GetType()).ToList().IndexOf(e) + 1));
+            }
             return names.Distinct();
         }
 
