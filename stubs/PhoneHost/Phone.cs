@@ -702,10 +702,17 @@ namespace PhoneHost
                 ((IMenuItemController)tool).Activate();
                 return;
             }
-            var target = Find(name, e => e is Button || e is CheckBox || e is Switch || SingleTaps(e).Any()
-                || Descendants(e).Skip(1).Any(d => d is Button || d is CheckBox || d is Switch));
+            var target = Find(name, e => e is Button || e is CheckBox || e is Switch || e is InputView || SingleTaps(e).Any()
+                || Descendants(e).Skip(1).Any(d => d is Button || d is CheckBox || d is Switch || d is InputView));
             if (target != null && !(target is Button || target is CheckBox || target is Switch || SingleTaps(target).Any()))
             {
+                // A tap on a text field that nothing else answers focuses it, as the device does.
+                var input = target as InputView ?? Descendants(target).OfType<InputView>().FirstOrDefault();
+                if (input != null && !Descendants(target).Any(d => SingleTaps(d).Any()))
+                {
+                    SetFocus(input, true);
+                    return;
+                }
                 target = Descendants(target).FirstOrDefault(d => d is Button || d is CheckBox || d is Switch || SingleTaps(d).Any());
             }
             if (target is View only2 && !(target is Button) && !only2.GestureRecognizers.OfType<TapGestureRecognizer>().Any(t => t.NumberOfTapsRequired == 1))
