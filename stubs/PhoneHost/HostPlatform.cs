@@ -53,7 +53,13 @@ namespace PhoneHost
         }
 
         /// <summary>
-        /// Runs posted actions until none has come for idleMillis (or maxMillis have passed).
+        /// Calls to the server still under way; the phone is not idle while there are any.
+        /// </summary>
+        public static int CallsInFlight;
+
+        /// <summary>
+        /// Runs posted actions until none has come for idleMillis with no server call under way
+        /// (or maxMillis have passed).
         /// </summary>
         public void Drain(int idleMillis = 600, int maxMillis = 60000)
         {
@@ -64,6 +70,10 @@ namespace PhoneHost
             {
                 if (!queue.TryTake(out var action, idleMillis))
                 {
+                    if (Volatile.Read(ref CallsInFlight) > 0)
+                    {
+                        continue;
+                    }
                     return;
                 }
                 try
@@ -341,7 +351,7 @@ namespace PhoneHost
 
         public MIVATIXApi GetApiImplementation()
         {
-            return new MIVATIXApi();
+            return new HostApi();
         }
 
         public string GetCachePath(string cachename, string fname)
@@ -374,6 +384,26 @@ namespace PhoneHost
         public void CopyToClipboard(string value)
         {
             Clipboard = value;
+        }
+    }
+
+    /// <summary>
+    /// The app's HTTP client, counting the calls under way so the host knows when the phone is idle.
+    /// </summary>
+    class HostApi : MIVATIXApi
+    {
+        public override async Task<Newtonsoft.Json.Linq.JObject> ApiCallJsonAsync(string path, string method, object data = null,
+            IDictionary<string, string> query_params = null, IDictionary<string, string> post_params = null, bool absolute_url = false)
+        {
+            Interlocked.Increment(ref MainThread.CallsInFlight);
+            try
+            {
+                return await base.ApiCallJsonAsync(path, method, data, query_params, post_params, absolute_url);
+            }
+            finally
+            {
+                Interlocked.Decrement(ref MainThread.CallsInFlight);
+            }
         }
     }
 }

@@ -553,9 +553,9 @@ namespace PhoneHost
                     break;
                 }
             }
-            if (names.Count == 0 && e is InputView)
+            if (e is InputView)
             {
-                // An input with no name is called by its type and its place among the page's inputs of that type.
+                // An input is also called by its type and its place among the page's inputs of that type.
                 names.Add(e.GetType().Name + " " + (Views().Where(v => v.GetType() == e.GetType()).ToList().IndexOf(e) + 1));
             }
             return names.Distinct();
@@ -708,7 +708,7 @@ namespace PhoneHost
             {
                 // A tap on a text field that nothing else answers focuses it, as the device does.
                 var input = target as InputView ?? Descendants(target).OfType<InputView>().FirstOrDefault();
-                if (input != null && !Descendants(target).Any(d => SingleTaps(d).Any()))
+                if (input != null && (target is InputView || target is EvriDor.UI.ITMAFocusableControl) && !Descendants(target).Any(d => SingleTaps(d).Any()))
                 {
                     SetFocus(input, true);
                     return;
@@ -815,9 +815,14 @@ namespace PhoneHost
             var item = rows[n - 1];
             if (parts.Length > 1)
             {
-                var cell = CellFor(list, item) as ViewCell;
-                var control = cell == null ? null : Descendants(cell.View).FirstOrDefault(d => Names(d).Any(x => string.Equals(x, parts[1].Trim(), StringComparison.OrdinalIgnoreCase)));
-                if (!Activate(control))
+                var cell = CellFor(list, item);
+                var control = !(cell is ViewCell vc) ? null : Descendants(vc.View).FirstOrDefault(d => Names(d).Any(x => string.Equals(x, parts[1].Trim(), StringComparison.OrdinalIgnoreCase)));
+                var action = cell?.ContextActions.FirstOrDefault(a => string.Equals(a.Text, parts[1].Trim(), StringComparison.OrdinalIgnoreCase));
+                if (action != null)
+                {
+                    ((IMenuItemController)action).Activate();
+                }
+                else if (!Activate(control))
                 {
                     Write("nothing to tap called " + parts[1] + " in row " + n);
                 }

@@ -84,7 +84,8 @@ namespace PelroDex.Tests.Jobs
                 s.Do("type Entry 8 SN-A2");
                 s.Do("tap calendar_add_filled");
                 s.Do("tap Save");
-                Assert.Contains("PMP-100 | _Description | Circulation pump | _Ordered | 2 | _Order Unit | _Quantity | 2", s.Do("show"));
+                var batch = s.Do("show");
+                Assert.True(batch.Contains("PMP-100 | _Description | Circulation pump | _Ordered | 2 | _Order Unit | _Quantity | 2"), batch);
                 s.Do("tap Done");
                 Assert.True(s.Synced());
                 var lines = s.ServerRows("f_ReceivingCountBatchDetail").OfType<JObject>().Where(r => (int)r["revd_revb_fk"] == 208001);
