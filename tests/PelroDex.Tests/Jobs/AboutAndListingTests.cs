@@ -78,5 +78,27 @@ namespace PelroDex.Tests.Jobs
                 Assert.Contains("1. WO #", s.Do("show"));
             }
         }
+    
+
+        [Fact]
+        public void RowDeleteAsksFirstAndAFieldCopiesToTheClipboard()
+        {
+            using (var s = new Session())
+            {
+                s.SignIn();
+                s.Do("tap Work Orders");
+                Assert.Contains("ALERT: Delete Record", s.Do("row 3 Delete"));
+                s.Do("answer Cancel");
+                Assert.Contains("3 Records", s.Do("show"));
+                s.Do("row 3 Delete");
+                s.Do("answer OK");
+                Assert.Contains("2 Records", s.Do("show"));
+
+                s.Do("row 1");
+                s.Do("tap txtRequestorPhone");
+                s.Do("tap copy_white");
+                Assert.Equal("555-0100", s.Phone.Platform.Clipboard);
+            }
+        }
     }
 }
