@@ -493,11 +493,6 @@ namespace PhoneHost
             {
                 names.Add(b.Text);
             }
-            if (e is EvriDor.UI.MIVATIXVectorButton vector && !string.IsNullOrWhiteSpace(vector.Source))
-            {
-                // An icon button is called by its icon, for example barcode_white.
-                names.Add(vector.Source);
-            }
             if (e is Image)
             {
                 // A picture has no name of its own: it is called by its place among the page's pictures.
@@ -512,6 +507,7 @@ namespace PhoneHost
             {
                 names.Add(e.AutomationId);
             }
+            // An icon button is called by its icon, for example barcode_white.
             var icon = (e as Button)?.ImageSource as FileImageSource;
             var source = e.GetType().GetProperty("Source")?.GetValue(e) as string ?? icon?.File;
             if (!string.IsNullOrWhiteSpace(source))
@@ -534,10 +530,6 @@ namespace PhoneHost
                 {
                     break;
                 }
-            }
-            if (e is EvriDor.UI.MIVATIXVectorButton vb && !string.IsNullOrWhiteSpace(vb.Source))
-            {
-                names.Add(vb.Source);
             }
             // Last, a field with no other name by the business-object field it shows.
             var field = (e as EvriDor.UI.ITMADataControl ?? e.Parent as EvriDor.UI.ITMADataControl ?? e.Parent?.Parent?.Parent as EvriDor.UI.ITMADataControl)?.FieldName;
@@ -715,7 +707,7 @@ namespace PhoneHost
                 }
                 target = Descendants(target).FirstOrDefault(d => d is Button || d is CheckBox || d is Switch || SingleTaps(d).Any());
             }
-            if (target is View only2 && !(target is Button) && !only2.GestureRecognizers.OfType<TapGestureRecognizer>().Any(t => t.NumberOfTapsRequired == 1))
+            if (target is View && !(target is Button) && !SingleTaps(target).Any())
             {
                 // A view that only a double tap focuses: a single tap goes to its own button (a lookup's list button).
                 target = Descendants(target).Skip(1).FirstOrDefault(d => d is Button db && db.IsVisible) ?? target;
