@@ -688,7 +688,9 @@ namespace PhoneHost
                 tabs.CurrentPage = tab;
                 return;
             }
-            var tool = ToolbarItems().FirstOrDefault(t => string.Equals(ItemName(t), name, StringComparison.OrdinalIgnoreCase) || string.Equals(ControlName(t), name, StringComparison.OrdinalIgnoreCase));
+            // The name shown wins over a control name that another item shows as its text.
+            var tool = ToolbarItems().FirstOrDefault(t => string.Equals(ItemName(t), name, StringComparison.OrdinalIgnoreCase))
+                ?? ToolbarItems().FirstOrDefault(t => string.Equals(ControlName(t), name, StringComparison.OrdinalIgnoreCase));
             if (tool != null)
             {
                 ((IMenuItemController)tool).Activate();

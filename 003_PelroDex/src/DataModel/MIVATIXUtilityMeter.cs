@@ -28,5 +28,11 @@ namespace PelroDex.DataModel
 		/// </summary>
 		[MIVATIXFeedName("umeter_et_fk")]
 		public Int64? UmeterEtId { get; set; }
+		/// <summary>
+		/// The route the meter is read on (MIVATIXUtilityRoute); the reading screen's meter lookup
+		/// filters by it.
+		/// </summary>
+		[MIVATIXFeedName("routei_route_fk")]
+		public Int64? RouteiRouteId { get; set; }
 	}
 }

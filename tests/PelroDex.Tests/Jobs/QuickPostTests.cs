@@ -128,6 +128,27 @@ namespace PelroDex.Tests.Jobs
         }
 
         [Fact]
+        public void LaborFromTheWorkOrderSaveAndAddKeepsTheTaskForTheNextWorker()
+        {
+            using (var s = new Session())
+            {
+                s.SignIn();
+                WorkOrderTests.OpenWorkOrder(s, "WO-000101");
+                s.Do("tap _Labor");
+                s.Do("type txtHours 1.5");
+                // The screen's own Save and Add, beside the framework's one.
+                s.Do("tap btnSaveAndAdd");
+                var next = s.Do("show");
+                Assert.Contains("txtTask: HVAC-FLT", next);
+                Assert.Contains("txtTechnician:  (read only)", next);
+
+                var labor = Pushed(s, "f_workorderLabor", r => (double?)r["fwor_hours"] == 1.5);
+                Assert.Equal(10081, (long)labor["fwor_woTask_fk"]);
+                Assert.Equal(10065, (long)labor["fwor_wk_fk"]);
+            }
+        }
+
+        [Fact]
         public void SerialisedPartPostsOneWithItsSerialNumber()
         {
             using (var s = AddFromMenu("Materials"))
@@ -208,7 +229,12 @@ namespace PelroDex.Tests.Jobs
                 SaveRefused(s);
                 Pick(s, "txtUtility", 2);
                 Pick(s, "txtRoute", 2, "Science");
-                Pick(s, "txtMeter", 2, "EM");
+                Thread.Sleep(150);
+                s.Do("tap txtMeter");
+                s.Do("type SearchEntry EM");
+                // Of the two electric meters only the one on the route is offered.
+                Assert.DoesNotContain("EM-200", s.Do("") + s.Do("show"));
+                s.Do("row 2");
                 s.Do("type txtReading 48300");
                 s.Do("tap Save");
 

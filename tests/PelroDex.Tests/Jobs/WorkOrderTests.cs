@@ -13,7 +13,7 @@ namespace PelroDex.Tests.Jobs
         /// <summary>
         /// From the Dashboard: the work-order list, searched for one number, and that order opened.
         /// </summary>
-        static string OpenWorkOrder(Session s, string number)
+        internal static string OpenWorkOrder(Session s, string number)
         {
             s.Do("row 1");
             s.Do("type Search " + number);
@@ -127,6 +127,50 @@ namespace PelroDex.Tests.Jobs
                 var wo = s.ServerRows("f_WorkOrder").OfType<JObject>().Single(r => (string)r["wo_number"] == "WO-000106");
                 Assert.Contains(s.ServerRows("f_workOrderTask"), t => (long?)t["woTask_wo_fk"] == (long)wo["wo_pk"]);
                 Assert.Contains("WO-000106", s.Do("show"));
+            }
+        }
+
+        [Fact]
+        public void LockoutAndGroupItemsTabsWithCheckOffsPushedOnSave()
+        {
+            using (var s = new Session(changeSeed: seed =>
+                seed["tables"]["f_technicianMobilePref"].Single(p => (long)p["clientPrefType_pk"] == 96)["userPref_value"] = "1"))
+            {
+                s.SignIn();
+                Assert.DoesNotContain("_Lockout", OpenWorkOrder(s, "WO-000102"));
+                s.Do("back");
+                s.Do("back");
+                Assert.Contains("[_Lockout]", OpenWorkOrder(s, "WO-000105"));
+                Assert.Contains("Lock out panel LP-2", s.Do("tap _Lockout") + s.Do("show"));
+                var items = s.Do("tap Group Items") + s.Do("show");
+                Assert.Contains("FE-214", items);
+                Assert.Contains("2 Records", items);
+
+                s.Do("tap _Identity");
+                s.Do("type txtRequestor Pat Smith");
+                s.Do("tap Save");
+                Assert.True(s.Synced());
+                var checkOffs = s.ServerRows("f_workOrderGroupItemCheckOffList").OfType<JObject>().ToList();
+                Assert.Equal(new long[] { 209002, 209003 }, checkOffs.Select(c => (long)c["wogrpcl_pgl_fk"]).OrderBy(x => x));
+                Assert.All(checkOffs, c => Assert.Equal(10065, (long)c["wogrpcl_wk_fk"]));
+            }
+        }
+
+        [Fact]
+        public void DuplicateCopiesTheTasksAndTheServerNumbersTheCopy()
+        {
+            using (var s = new Session())
+            {
+                s.SignIn();
+                OpenWorkOrder(s, "WO-000101");
+                Assert.Contains("* New *", s.Do("tap Duplicate") + s.Do("show"));
+                Assert.Contains("HVAC-FLT", s.Do("tap _Tasks") + s.Do("show"));
+                s.Do("tap Save");
+                Assert.True(s.Synced());
+
+                var copy = s.ServerRows("f_WorkOrder").OfType<JObject>().Single(r => (long?)r["copy_wo_fk"] == 10080);
+                Assert.Equal("WO-000106", (string)copy["wo_number"]);
+                Assert.Contains(s.ServerRows("f_workOrderTask"), t => (long?)t["woTask_wo_fk"] == (long)copy["wo_pk"]);
             }
         }
 

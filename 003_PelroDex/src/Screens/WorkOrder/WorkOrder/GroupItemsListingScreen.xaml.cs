@@ -20,6 +20,7 @@ namespace PelroDex.Screens.WorkOrder.WorkOrder
 		public GroupItemsListingScreen ()
 		{
 			InitializeComponent ();
+			ListingView.CustomQueryFunction = RetrieveGroupItemInformation;
 		}
 		
 		protected override void PageInitialization ()
