@@ -43,6 +43,23 @@ namespace PelroDex.Tests.Jobs
         }
 
         [Fact]
+        public void DuplicateTakesAScannedTagAndIsPushed()
+        {
+            using (var s = new Session())
+            {
+                s.SignIn();
+                OpenItem(s, 14, "AHU");
+                Assert.Contains("txtTag: \n", s.Do("tap Duplicate") + s.Do("show"));
+                s.Do("tap txtTag");
+                s.Do("tap barcode_white");
+                s.Do("scan AHU-08");
+                s.Do("tap Save");
+                Assert.True(s.WaitFor(() => Row(s, "f_equipment", "fm_tagNumber", "AHU-08") != null));
+                Assert.Equal("Air handler 7", (string)Row(s, "f_equipment", "fm_tagNumber", "AHU-08")["fm_description"]);
+            }
+        }
+
+        [Fact]
         public void ItemPhotoIsPushedAndListedBackFromTheServer()
         {
             using (var s = new Session())
@@ -81,6 +98,20 @@ namespace PelroDex.Tests.Jobs
                 var request = Row(s, "f_request", "LOG_REQUEST", "Pump leaks");
                 Assert.Equal("PMP-03", (string)request["log_tagNumber"]);
                 Assert.Equal(10056, (int)request["LOG_FU_FK"]);
+            }
+        }
+
+        [Fact]
+        public void CreateWorkOrderFromAnItemCopiesTheItem()
+        {
+            using (var s = new Session())
+            {
+                s.SignIn();
+                OpenItem(s, 14, "PMP");
+                var screen = s.Do("tap Create Work Order") + s.Do("show");
+                Assert.Contains("[_Tasks]", screen);
+                Assert.Contains("* New *", screen);
+                Assert.Contains("equipmentLookup: PMP-03", screen);
             }
         }
 
