@@ -328,6 +328,13 @@ namespace EvriDor.UI
             if(WasZoomed)
             {
                 IsEditMode = false;
+                // Each tab decides its own edit mode and was set up with the record, so the tabs
+                // are zoomed and set up again.
+                foreach (var tab in Children.OfType<ITMAPageShell>())
+                {
+                    tab.WasZoomed = true;
+                    tab.ResetupFields();
+                }
             }
             else
             {

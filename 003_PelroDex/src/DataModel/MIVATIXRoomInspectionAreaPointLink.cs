@@ -115,6 +115,14 @@ namespace PelroDex.DataModel
 			get { return BelongsToLookup<MIVATIXRoomInspectionAreaLink>(IrhIphId); }
 		}
 
+		/// <summary>
+		/// The area of the point's area link; the location field zooms into it.
+		/// </summary>
+		[Ignore]
+		public long? FuId {
+			get { return AreaLink?.IphFuId; }
+		}
+
 		[Ignore]
 		public MIVATIXRoomInspection Inspection {
 			get { return BelongsToLookup<MIVATIXRoomInspection>(RinpId); }

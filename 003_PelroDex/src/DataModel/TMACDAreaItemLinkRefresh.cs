@@ -35,6 +35,11 @@ namespace PelroDex.DataModel
         [Ignore]
         public TMACDAreaLinkRefresh AreaLink { get { return BelongsToLookup<TMACDAreaLinkRefresh>(IrhIphId); } }
         /// <summary>
+        /// The area of the item's area link; the location field zooms into it.
+        /// </summary>
+        [Ignore]
+        public long? FuId { get { return AreaLink?.IphFuId; } }
+        /// <summary>
         /// Resolves the inspection from IphRinpId, the field marked deprecated below.
         /// </summary>
         [Ignore]

@@ -100,5 +100,45 @@ namespace PelroDex.Tests.Jobs
                 Assert.Equal("555-0100", s.Phone.Platform.Clipboard);
             }
         }
+
+        [Fact]
+        public void BackAsksBeforeDroppingChanges()
+        {
+            using (var s = new Session())
+            {
+                s.SignIn();
+                WorkOrderTests.OpenWorkOrder(s, "WO-000102");
+                s.Do("type txtRequestor Sam Lee");
+                Assert.Contains("ALERT: Confirm - Are you sure you want to cancel your changes?", s.Do("back"));
+                s.Do("answer Cancel");
+                Assert.Contains("txtRequestor: Sam Lee", s.Do("show"));
+                s.Do("back");
+                s.Do("answer OK");
+                Assert.Contains("1 Records", s.Do("show"));
+                Assert.Contains("txtRequestor: Jane Doe", s.Do("row 1") + s.Do("show"));
+            }
+        }
+
+        [Fact]
+        public void FieldZoomOpensTheRelatedRecordReadOnly()
+        {
+            using (var s = new Session())
+            {
+                s.SignIn();
+                s.Do("tap Menu");
+                s.Do("tap Custodial Inspections");
+                s.Do("tap Refresh");
+                s.Do("row 1");
+                s.Do("tap Areas");
+                s.Do("row 1");
+                s.Do("tap Points");
+                s.Do("row 1");
+                s.Do("tap txtLocationID");
+                var area = s.Do("tap Zoom") + s.Do("show");
+                Assert.Contains("txtArea: 215 (read only)", area);
+                Assert.Contains("[Done]", area);
+                Assert.DoesNotContain("[Save]", area);
+            }
+        }
     }
 }
