@@ -17,8 +17,7 @@ namespace PelroDex.Tests.Jobs
             using (var s = TestServerSession())
             {
                 s.SignIn();
-                s.Do("tap Menu");
-                s.Do("tap About");
+                s.OpenMenu("About");
                 var about = s.Do("show");
                 Assert.Contains("Login ID:  ptech  -  Pat Smith", about);
                 Assert.Contains("Client:  Demo", about);
@@ -60,15 +59,13 @@ namespace PelroDex.Tests.Jobs
             using (var s = new Session())
             {
                 s.SignIn();
-                s.Do("tap Menu");
-                s.Do("tap Work Orders");
+                s.OpenMenu("Work Orders");
                 s.Do("tap Configure");
                 s.Do("row 2 Up");
                 s.Do("tap Done");
 
                 s.Restart();
-                s.Do("tap Menu");
-                s.Do("tap Work Orders");
+                s.OpenMenu("Work Orders");
                 s.Do("tap Configure");
                 var config = s.Do("show");
                 Assert.True(config.IndexOf("1. Request Date", StringComparison.Ordinal) >= 0, config);
@@ -125,8 +122,7 @@ namespace PelroDex.Tests.Jobs
             using (var s = new Session())
             {
                 s.SignIn();
-                s.Do("tap Menu");
-                s.Do("tap Custodial Inspections");
+                s.OpenMenu("Custodial Inspections");
                 s.Do("tap Refresh");
                 s.Do("row 1");
                 s.Do("tap Areas");

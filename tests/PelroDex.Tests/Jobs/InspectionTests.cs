@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using EvriDor;
 using Newtonsoft.Json.Linq;
 using PelroDex.DataModel;
@@ -17,13 +16,6 @@ namespace PelroDex.Tests.Jobs
         /// <summary>
         /// Opens the menu item with this title (its row moves as the menu grows).
         /// </summary>
-        static string OpenFromMenu(Session s, string title)
-        {
-            s.Do("tap Menu");
-            var row = Regex.Match(s.Phone.Render(), @"^\s+(\d+)\. " + Regex.Escape(title) + @"\s*$", RegexOptions.Multiline);
-            Assert.True(row.Success, title + " is not in the menu");
-            return s.Do("row " + row.Groups[1].Value) + s.Phone.Render();
-        }
 
         static JObject Row(Session s, string table, string key, long id)
         {
@@ -52,7 +44,7 @@ namespace PelroDex.Tests.Jobs
         static string OpenGeneralInspection(Session s)
         {
             s.SignIn();
-            Assert.Contains("Monthly safety inspection", OpenFromMenu(s, "General Inspections"));
+            Assert.Contains("Monthly safety inspection", s.OpenMenu("General Inspections"));
             return s.Do("row 1") + s.Phone.Render();
         }
 
@@ -158,7 +150,7 @@ namespace PelroDex.Tests.Jobs
             using (var s = new Session())
             {
                 s.SignIn();
-                OpenFromMenu(s, "Room Inspections");
+                s.OpenMenu("Room Inspections");
                 s.Do("tap Refresh");
                 Assert.Contains("Science Hall spring inspection", s.Phone.Render());
                 s.Do("row 1");
@@ -204,7 +196,7 @@ namespace PelroDex.Tests.Jobs
         static void InspectCustodialArea(Session s, string listScreen, string itemsTab, string itemTable, string areaTable, long areaId)
         {
             s.SignIn();
-            Assert.Contains(listScreen, OpenFromMenu(s, "Custodial Inspections"));
+            Assert.Contains(listScreen, s.OpenMenu("Custodial Inspections"));
             s.Do("tap Refresh");
             s.Do("row 1");
             s.Do("tap _Inspectors");

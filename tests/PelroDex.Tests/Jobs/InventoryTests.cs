@@ -12,10 +12,9 @@ namespace PelroDex.Tests.Jobs
             return s.ServerRows(table).OfType<JObject>().FirstOrDefault(r => r[key]?.ToString() == value.ToString());
         }
 
-        static void OpenItem(Session s, int menuRow, string search)
+        static void OpenItem(Session s, string kind, string search)
         {
-            s.Do("tap Menu");
-            s.Do("row " + menuRow);
+            s.OpenMenu(kind);
             s.Do("type Search " + search);
             s.Do("tap Search on Server");
             s.Do("row 1");
@@ -29,7 +28,7 @@ namespace PelroDex.Tests.Jobs
                 new JObject { ["clientPrefType_pk"] = 1470, ["clientPrefType_name"] = "ShowWorkCompletionScreenCLV", ["userPref_value"] = "1" })))
             {
                 s.SignIn();
-                OpenItem(s, 14, "AHU");
+                OpenItem(s, "Equipment", "AHU");
                 s.Do("tap Condition");
                 s.Do("type txtLastRating 4");
                 s.Do("tap Save");
@@ -48,7 +47,7 @@ namespace PelroDex.Tests.Jobs
             using (var s = new Session())
             {
                 s.SignIn();
-                OpenItem(s, 14, "AHU");
+                OpenItem(s, "Equipment", "AHU");
                 Assert.Contains("txtTag: \n", s.Do("tap Duplicate") + s.Do("show"));
                 s.Do("tap txtTag");
                 s.Do("tap barcode_white");
@@ -65,7 +64,7 @@ namespace PelroDex.Tests.Jobs
             using (var s = new Session())
             {
                 s.SignIn();
-                OpenItem(s, 18, "IT");
+                OpenItem(s, "IT Equipment", "IT");
                 s.Do("tap Linked Photos");
                 s.Do("tap Take Photo");
                 s.Do("photo");
@@ -87,7 +86,7 @@ namespace PelroDex.Tests.Jobs
             using (var s = new Session())
             {
                 s.SignIn();
-                OpenItem(s, 14, "PMP");
+                OpenItem(s, "Equipment", "PMP");
                 s.Do("tap Create Request");
                 var screen = s.Do("show");
                 Assert.Contains("PelroDex.Screens.WorkOrder.Request.DetailScreen", screen);
@@ -107,7 +106,7 @@ namespace PelroDex.Tests.Jobs
             using (var s = new Session())
             {
                 s.SignIn();
-                OpenItem(s, 14, "PMP");
+                OpenItem(s, "Equipment", "PMP");
                 var screen = s.Do("tap Create Work Order") + s.Do("show");
                 Assert.Contains("[_Tasks]", screen);
                 Assert.Contains("* New *", screen);
@@ -121,8 +120,7 @@ namespace PelroDex.Tests.Jobs
             using (var s = new Session())
             {
                 s.SignIn();
-                s.Do("tap Menu");
-                s.Do("row 20");
+                s.OpenMenu("Buildings");
                 // B100 has neither position nor address, so it offers no map.
                 s.Do("row 2");
                 Assert.DoesNotContain("Show On Map", s.Do("show"));
@@ -143,8 +141,7 @@ namespace PelroDex.Tests.Jobs
             using (var s = new Session())
             {
                 s.SignIn();
-                s.Do("tap Menu");
-                s.Do("row 21");
+                s.OpenMenu("Part Inventory");
                 s.Do("tap add_white.png");
                 s.Do("type txtPartCode FLT-2020");
                 s.Do("type lblQty 5");

@@ -22,8 +22,7 @@ namespace PelroDex.Tests.Jobs
             using (var s = new Session())
             {
                 s.SignIn();
-                s.Do("tap Menu");
-                s.Do("tap Part Disbursement");
+                s.OpenMenu("Part Disbursement");
                 s.Do("tap add_white.png");
                 Choose(s, "txtWONumber", "WO-000101");
                 Choose(s, "txtPartCode", "PMP");
@@ -51,8 +50,7 @@ namespace PelroDex.Tests.Jobs
                 old.DeviceLoadDate = DateTime.Now.AddDays(-2);
                 MIVATIXUtility.SharedDbConnection.Update(old);
                 s.Do("back");
-                s.Do("tap Menu");
-                s.Do("tap Part Disbursement");
+                s.OpenMenu("Part Disbursement");
                 Assert.Contains("PMP-100", s.Do("show"));
                 Assert.DoesNotContain("FLT-2020", s.Do("show"));
             }
@@ -64,8 +62,7 @@ namespace PelroDex.Tests.Jobs
             using (var s = new Session())
             {
                 s.SignIn();
-                s.Do("tap Menu");
-                s.Do("tap PO Receiving");
+                s.OpenMenu("PO Receiving");
                 s.Do("type Search PO-7002");
                 s.Do("tap Search on Server");
                 s.Do("row 1");

@@ -19,9 +19,7 @@ namespace PelroDex.Tests.Jobs
         {
             var s = new Session();
             s.SignIn();
-            s.Do("tap Menu");
-            var row = Regex.Match(s.Do("show"), @"(\d+)\. " + Regex.Escape(title) + @"\r?\n").Groups[1].Value;
-            s.Do("row " + row);
+            s.OpenMenu(title);
             s.Do("tap add_white.png");
             return s;
         }

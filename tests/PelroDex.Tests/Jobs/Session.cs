@@ -55,6 +55,18 @@ namespace PelroDex.Tests.Jobs
         }
 
         /// <summary>
+        /// Opens the menu and taps the row that reads title; returns what the tap said and the
+        /// screen it opened.
+        /// </summary>
+        public string OpenMenu(string title)
+        {
+            Do("tap Menu");
+            var said = Do("tap " + title);
+            Assert.DoesNotContain("nothing to tap", said);
+            return said + Do("show");
+        }
+
+        /// <summary>
         /// The rows of a table as the server now holds them.
         /// </summary>
         public JArray ServerRows(string table)

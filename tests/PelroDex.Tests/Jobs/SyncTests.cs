@@ -24,15 +24,6 @@ namespace PelroDex.Tests.Jobs
             return MIVATIXUtility.SharedDbConnection.QueryForRecords<MIVATIXWorkOrderLabor>().FirstOrDefault(l => l.Id == id);
         }
 
-        /// <summary>
-        /// Opens the menu and taps the row with the title.
-        /// </summary>
-        static void Menu(Session s, string title)
-        {
-            s.Do("tap Menu");
-            var line = s.Do("show").Split('\n').First(l => l.Trim().EndsWith(". " + title));
-            s.Do("row " + line.Trim().Split('.')[0]);
-        }
 
         [Fact]
         public void PausedRecordIsListedThenPushedAndRekeyed()
@@ -40,7 +31,7 @@ namespace PelroDex.Tests.Jobs
             using (var s = new Session())
             {
                 s.SignIn();
-                Menu(s, "Pause / Resume Sync");
+                s.OpenMenu("Pause / Resume Sync");
                 var labor = SaveLabor(10080, 10081, 2.5);
                 var localKey = labor.Id;
                 Assert.True(localKey <= 0);
@@ -53,7 +44,7 @@ namespace PelroDex.Tests.Jobs
                 Assert.Contains("Unpushed Records | 1", home);
                 Assert.DoesNotContain(s.ServerRows("f_workorderLabor"), r => (double?)r["fwor_hours"] == 2.5);
 
-                Menu(s, "Pause / Resume Sync");
+                s.OpenMenu("Pause / Resume Sync");
                 Assert.True(s.Synced());
                 Assert.True(s.WaitFor(() => s.Do("show").Contains("Unpushed Records | 0")));
                 var row = s.ServerRows("f_workorderLabor").Single(r => (double?)r["fwor_hours"] == 2.5);
@@ -122,7 +113,7 @@ namespace PelroDex.Tests.Jobs
             {
                 s.SignIn();
                 MIVATIXUtility.SharedDbConnection.DeleteAll<MIVATIXShifts>();
-                Menu(s, "Reload Static Data");
+                s.OpenMenu("Reload Static Data");
 
                 Assert.True(s.WaitFor(() => MIVATIXUtility.SharedDbConnection.QueryForRecords<MIVATIXShifts>().Count > 0));
             }
@@ -134,7 +125,7 @@ namespace PelroDex.Tests.Jobs
             using (var s = new Session())
             {
                 s.SignIn();
-                Menu(s, "Log Out");
+                s.OpenMenu("Log Out");
 
                 Assert.Contains("MIVATIXLoginScreen", s.Do("show"));
                 Assert.Empty(MIVATIXUtility.SharedDbConnection.QueryForRecords<MIVATIXWorkOrder>());

@@ -215,8 +215,7 @@ namespace PelroDex.Tests.Jobs
             }))
             {
                 s.SignIn();
-                s.Do("tap Menu");
-                s.Do("row 4");
+                s.OpenMenu("Work Order History");
                 Assert.Contains("0 Records", s.Do("show"));
                 s.Do("tap Search on Server");
                 Assert.Contains("WO-000090", s.Do("show"));
@@ -236,8 +235,7 @@ namespace PelroDex.Tests.Jobs
             using (var s = new Session())
             {
                 s.SignIn();
-                s.Do("tap Menu");
-                s.Do("row 3");
+                s.OpenMenu("Task Queue");
                 s.Do("tap Refresh");
                 Assert.Contains("WO-000103", s.Do("show"));
                 s.Do("row 1");
