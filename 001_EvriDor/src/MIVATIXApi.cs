@@ -19,8 +19,10 @@ namespace EvriDor
 	{
 		static MIVATIXApi shared;
 
-		public static MIVATIXApi SharedInstance {
-			get {
+		public static MIVATIXApi SharedInstance
+		{
+			get
+			{
 				return shared ?? (shared = MIVATIXUtility.PlatformHandler?.GetApiImplementation() ?? new MIVATIXApi());
 			}
 		}
@@ -68,7 +70,6 @@ namespace EvriDor
 			var req = (HttpWebRequest)WebRequest.Create(BuildUrl(path, query_params, absolute_url));
 			req.Method = method;
 			req.Accept = absolute_url ? "*/*" : "application/json";
-			req.Timeout = 100000;
 			req.Headers["Accept-Language"] = CultureInfo.CurrentCulture.Name;
 			if (!string.IsNullOrWhiteSpace(AuthToken))
 			{
@@ -135,10 +136,6 @@ namespace EvriDor
 			}
 			catch (JsonException)
 			{
-			}
-			if (status == 502 || status == 503 || status == 504)
-			{
-				return Error(obj?["message"]?.ToString() ?? "HTTP " + status, true);
 			}
 			if (obj == null)
 			{

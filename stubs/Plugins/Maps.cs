@@ -50,11 +50,9 @@ namespace Xamarin.Forms.Maps
         public MapSpan(Position center, Distance radius)
         {
             Center = center;
-            Radius = radius;
         }
 
         public Position Center { get; }
-        public Distance Radius { get; }
 
         public static MapSpan FromCenterAndRadius(Position center, Distance radius)
         {

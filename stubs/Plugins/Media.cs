@@ -15,8 +15,6 @@ namespace Plugin.Media.Abstractions
     public enum PhotoSize
     {
         Small,
-        Medium,
-        Large,
         Full
     }
 

@@ -11,7 +11,6 @@ namespace Plugin.Permissions.Abstractions
     /// </summary>
     public enum Permission
     {
-        Unknown,
         Camera,
         Location,
         Storage
@@ -22,11 +21,7 @@ namespace Plugin.Permissions.Abstractions
     /// </summary>
     public enum PermissionStatus
     {
-        Denied,
-        Disabled,
-        Granted,
-        Restricted,
-        Unknown
+        Granted
     }
 
     /// <summary>

@@ -16,8 +16,7 @@ namespace SignaturePad.Forms
     /// </summary>
     public enum SignatureImageFormat
     {
-        Png,
-        Jpeg
+        Png
     }
 
     /// <summary>

@@ -27,7 +27,7 @@ namespace Server
 	{
 		static readonly HashSet<string> Reserved = new HashSet<string>(StringComparer.OrdinalIgnoreCase) {
 			"mode", "type", "constraints", "pageindex", "pagesize", "exactMatchSortText", "exactMatchSortColumns",
-			"unhydrated", "hydrated", "details", "mobileTMAGOForceLoadTasks", "key", "token"
+			"unhydrated", "hydrated", "details", "mobileTMAGOForceLoadTasks"
 		};
 
 		/// <summary>

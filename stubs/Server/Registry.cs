@@ -3,10 +3,8 @@
 // table, key or path is written out here.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.Loader;
 using EvriDor;
 using EvriDor.DataModel;
 
@@ -113,8 +111,7 @@ namespace Server
 		}
 
 		/// <summary>
-		/// Reads the classes of the assemblies named EvriDor and PelroDex (the latter is skipped
-		/// when it is not there).
+		/// Reads the classes of the assemblies named EvriDor and PelroDex.
 		/// </summary>
 		public static Registry Load(string version)
 		{
@@ -122,20 +119,7 @@ namespace Server
 			var types = new List<Type>();
 			foreach (var name in new[] { "EvriDor", "PelroDex" })
 			{
-				var asm = TryLoad(name);
-				if (asm == null)
-				{
-					Console.WriteLine("server: assembly " + name + " not found, its classes are not served");
-					continue;
-				}
-				try
-				{
-					types.AddRange(asm.GetTypes());
-				}
-				catch (ReflectionTypeLoadException e)
-				{
-					types.AddRange(e.Types.Where(t => t != null));
-				}
+				types.AddRange(Assembly.Load(new AssemblyName(name)).GetTypes());
 			}
 			var bo = typeof(MIVATIXBusinessObject);
 			lock (versionGate)
@@ -166,19 +150,6 @@ namespace Server
 				}
 			}
 			return reg;
-		}
-
-		static Assembly TryLoad(string name)
-		{
-			var beside = Path.Combine(AppContext.BaseDirectory, name + ".dll");
-			try
-			{
-				return Assembly.Load(new AssemblyName(name));
-			}
-			catch (Exception)
-			{
-				return File.Exists(beside) ? AssemblyLoadContext.Default.LoadFromAssemblyPath(beside) : null;
-			}
 		}
 
 		static MIVATIXBusinessObject Instance(Type t, Dictionary<Type, MIVATIXBusinessObject> cache)

@@ -198,13 +198,13 @@ namespace Server
 			var ctx = new Ctx { Origin = "http://" + (req.Headers["Host"] ?? BaseUrl.Substring(7)), Culture = Values.Culture(req.Headers["Accept-Language"]) };
 			if (path.Equals(LoginPath, StringComparison.OrdinalIgnoreCase) && req.HttpMethod == "POST")
 			{
-				return Login(req, prms, body, ctx);
+				return Login(body, ctx);
 			}
 			if (!path.StartsWith(ApiPrefix + "/", StringComparison.OrdinalIgnoreCase))
 			{
 				throw new DataError("Not found: " + path, 404);
 			}
-			SignIn(req, prms, ctx);
+			SignIn(req, ctx);
 			path = path.Substring(ApiPrefix.Length).TrimEnd('/');
 			var parts = path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
 			if (path.Equals("/CheckVersion", StringComparison.OrdinalIgnoreCase))
@@ -288,26 +288,12 @@ namespace Server
 			return Records.Envelope(ds);
 		}
 
-		JObject Login(HttpListenerRequest req, List<KeyValuePair<string, string>> prms, string body, Ctx ctx)
+		JObject Login(string body, Ctx ctx)
 		{
 			var fields = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-			foreach (var kv in prms)
+			foreach (var kv in QueryParams(body))
 			{
 				fields[kv.Key] = kv.Value;
-			}
-			if (body.TrimStart().StartsWith("{"))
-			{
-				foreach (var p in JObject.Parse(body).Properties())
-				{
-					fields[p.Name] = p.Value.ToString();
-				}
-			}
-			else
-			{
-				foreach (var kv in QueryParams(body))
-				{
-					fields[kv.Key] = kv.Value;
-				}
 			}
 			string user, password, client;
 			fields.TryGetValue("username", out user);
@@ -339,19 +325,17 @@ namespace Server
 		}
 
 		/// <summary>
-		/// Finds the user of the request's token (Authorization: Bearer, a bare Authorization or
-		/// X-Auth-Token header, or a key/token parameter).
+		/// Finds the user of the request's token (Authorization: Bearer).
 		/// </summary>
-		void SignIn(HttpListenerRequest req, List<KeyValuePair<string, string>> prms, Ctx ctx)
+		void SignIn(HttpListenerRequest req, Ctx ctx)
 		{
-			var token = req.Headers["Authorization"] ?? req.Headers["X-Auth-Token"]
-				?? prms.FirstOrDefault(kv => kv.Key == "key" || kv.Key == "token").Value ?? "";
+			var token = req.Headers["Authorization"] ?? "";
 			if (token.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase))
 			{
 				token = token.Substring(7);
 			}
 			string login;
-			if (!rec.Store.Tokens.TryGetValue(token.Trim(), out login))
+			if (!rec.Store.Tokens.TryGetValue(token, out login))
 			{
 				throw new DataError("Not signed in", 401);
 			}

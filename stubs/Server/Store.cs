@@ -136,8 +136,7 @@ namespace Server
 		}
 
 		/// <summary>
-		/// Writes everything to the data file (through a temporary file, so a crash leaves the
-		/// old one).
+		/// Writes everything to the data file.
 		/// </summary>
 		public void Save()
 		{
@@ -159,9 +158,7 @@ namespace Server
 			};
 			var dir = Path.GetDirectoryName(Path.GetFullPath(file));
 			Directory.CreateDirectory(dir);
-			var tmp = file + ".tmp";
-			File.WriteAllText(tmp, doc.ToString(Formatting.None));
-			File.Move(tmp, file, true);
+			File.WriteAllText(file, doc.ToString(Formatting.None));
 		}
 
 		public long NewId()

@@ -24,9 +24,12 @@ namespace EvriDor.DataModel
 		/// <summary>
 		/// The stored configuration, or a new empty one when none is stored.
 		/// </summary>
-		public static MIVATIXMobileUserConfig SharedConfig {
-			get {
-				if (sharedConfig == null) {
+		public static MIVATIXMobileUserConfig SharedConfig
+		{
+			get
+			{
+				if (sharedConfig == null)
+				{
 					sharedConfig = MIVATIXUtility.SharedDbConnection.QueryForRecords<MIVATIXMobileUserConfig>().FirstOrDefault()
 						?? new MIVATIXMobileUserConfig { Id = MIVATIXUtility.GenerateLocalKey(), MucWkId = MIVATIXUtility.WkId };
 				}
