@@ -336,8 +336,9 @@ namespace PelroDex.Tests.Jobs
             {
                 s.SignIn();
                 OpenTask(s, "Air handler");
+                Assert.Contains("2. Replace the filters.", s.Do("tap Task Sheet") + s.Do("show"));
                 s.Do("tap _Required Parts");
-                Assert.Contains("_Quantity | 2 | Avail_ | _Source | Stock", s.Do("show"));
+                Assert.Contains("_Code | FLT-2020 | _Description | Filter 20x20x2 | _Quantity | 2 | Avail_ | _Source | Stock", s.Do("show"));
                 s.Do("row 1");
                 Assert.Contains("txtPartCode: FLT-2020", s.Do("show"));
                 s.Do("back");
@@ -353,11 +354,7 @@ namespace PelroDex.Tests.Jobs
         [Fact]
         public void FailureOnADesignatedTypeRaisesACorrectiveWorkOrder()
         {
-            using (var s = new Session(changeSeed: seed =>
-            {
-                ((JArray)seed["tables"]["f_workordertype"]).Single(t => (long)t["wc_pk"] == 10019)["wc_designated"] = 2;
-                ((JArray)seed["tables"]["f_failureCode"]).Add(new JObject { ["fa_pk"] = 201010, ["fa_code"] = "LEAK", ["fa_description"] = "Leaking seal", ["fa_wc_fk"] = 10019, ["fa_fo_fk"] = 10027, ["fa_active"] = "1" });
-            }))
+            using (var s = new Session())
             {
                 s.SignIn();
                 OpenTask(s, "Sink");
@@ -373,7 +370,7 @@ namespace PelroDex.Tests.Jobs
 
                 var wo = s.ServerRows("f_WorkOrder").OfType<JObject>().Single(r => (string)r["wo_number"] == "WO-000106");
                 Assert.Contains(s.ServerRows("f_workOrderTask"), t => (long?)t["woTask_wo_fk"] == (long)wo["wo_pk"] && (long?)t["woTask_fo_fk"] == 10027);
-                Assert.Equal(201010, (long)ServerRow(s, "f_workOrderTask", "woTask_pk", 10089)["woTask_fa_fk"]);
+                Assert.Equal(10136, (long)ServerRow(s, "f_workOrderTask", "woTask_pk", 10089)["woTask_fa_fk"]);
             }
         }
     }
