@@ -351,10 +351,10 @@ namespace PhoneHost
                     }
                     return;
                 case Button button:
-                    sb.AppendLine("[" + NameOf(button) + "]" + (button.IsEnabled ? "" : " (disabled)"));
+                    sb.AppendLine("[" + NameOf(button) + "]" + (Changeable(button) ? "" : " (disabled)"));
                     return;
                 case InputView input:
-                    sb.AppendLine(NameOf(input) + ": " + InputText(input) + (input.IsEnabled ? "" : " (read only)"));
+                    sb.AppendLine(NameOf(input) + ": " + InputText(input) + (Changeable(input) ? "" : " (read only)"));
                     return;
                 case CheckBox box:
                     sb.AppendLine("[" + (box.IsChecked ? "x" : " ") + "] " + NameOf(box));
@@ -366,7 +366,9 @@ namespace PhoneHost
                     sb.AppendLine(NameOf(picker) + ": " + picker.SelectedItem);
                     return;
                 case DatePicker date:
-                    sb.AppendLine(NameOf(date) + ": " + date.Date.ToString("d"));
+                    // A date field's time picker beside it shows on the same line.
+                    var time = (date.Parent as Layout<View>)?.Children.OfType<TimePicker>().FirstOrDefault(t => t.IsVisible);
+                    sb.AppendLine(NameOf(date) + ": " + (time == null ? date.Date.ToString("d") : (date.Date + time.Time).ToString("g")) + (Changeable(date) ? "" : " (read only)"));
                     return;
                 case Image image when image.GestureRecognizers.Count > 0:
                     sb.AppendLine("(tap " + NameOf(image) + ")");
@@ -632,6 +634,22 @@ namespace PhoneHost
             v.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, focused);
         }
 
+        /// <summary>
+        /// Whether the user can change the view: a phone lets no one touch a view that it or a
+        /// parent disables, nor type into a read-only input.
+        /// </summary>
+        static bool Changeable(Element e)
+        {
+            for (var p = e; p != null; p = p.Parent)
+            {
+                if (p is VisualElement ve && !ve.IsEnabled || p is InputView iv && iv.IsReadOnly)
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
         void TypeInto(string arg)
         {
             var input = FindInput(arg, out string text);
@@ -640,9 +658,29 @@ namespace PhoneHost
                 Write("no field called " + arg);
                 return;
             }
+            if (!Changeable(input))
+            {
+                Write(NameOf(input) + " is read only");
+                return;
+            }
+            if (input is EvriDor.UI.MIVATIXDatePicker || input is DatePicker && !DateTime.TryParse(text, out _))
+            {
+                Write(input is DatePicker ? "not a date: " + text : NameOf(input) + " shows No Date Set: tap its calendar button first");
+                return;
+            }
             SetFocus(input, true);
             switch (input)
             {
+                case DatePicker date:
+                    // As the user picks in the date (and time) dialog.
+                    var picked = DateTime.Parse(text);
+                    date.Date = picked.Date;
+                    var time = ((Layout<View>)date.Parent).Children.OfType<TimePicker>().FirstOrDefault(t => t.IsVisible);
+                    if (time != null && text.Contains(":"))
+                    {
+                        time.Time = picked.TimeOfDay;
+                    }
+                    break;
                 case Entry entry:
                     entry.Text = text;
                     entry.SendCompleted();
@@ -660,19 +698,20 @@ namespace PhoneHost
         }
 
         /// <summary>
-        /// Splits "FIELD TEXT" at the longest field name that names an input on the page.
+        /// Splits "FIELD TEXT" at the longest field name that names an input or date field on the
+        /// page (the date field itself when it shows no date).
         /// </summary>
-        InputView FindInput(string arg, out string text)
+        VisualElement FindInput(string arg, out string text)
         {
             var words = arg.Split(' ');
             for (int i = words.Length; i >= 1; i--)
             {
                 var name = string.Join(" ", words.Take(i));
-                var match = Find(name, e => e is InputView || Descendants(e).OfType<InputView>().Any());
+                var match = Find(name, e => e is InputView || e is EvriDor.UI.MIVATIXDatePicker || Descendants(e).OfType<InputView>().Any());
                 if (match != null)
                 {
                     text = string.Join(" ", words.Skip(i));
-                    return match as InputView ?? Descendants(match).OfType<InputView>().First();
+                    return match as InputView ?? Descendants(match).FirstOrDefault(d => d is InputView || d is DatePicker) as VisualElement ?? (VisualElement)match;
                 }
             }
             text = null;
@@ -750,6 +789,11 @@ namespace PhoneHost
         /// </summary>
         bool Activate(Element target)
         {
+            if (target is View && !Changeable(target))
+            {
+                Write(NameOf(target) + " is disabled");
+                return true;
+            }
             switch (target)
             {
                 case Button button:
