@@ -1707,12 +1707,12 @@ namespace EvriDor.UI {
                 if (AdditionalConstraintsGeneralFunction != null) {
                     var constraints_candidates = AdditionalConstraintsGeneralFunction?.Invoke(this);
                     if (constraints_candidates != null) {
-                        constraints.AddAllEntries (constraints_candidates);
+                        constraints.AddAllEntries (constraints_candidates, false);
                     }
                 }
 
                 // Constraints are merged in this order: advanced options, then the general
-                // function, then the foreign keys.
+                // function for the keys they leave open, then the foreign keys.
                 constraints.AddAllEntries (ForeignKeyConstraints);
                 return constraints;
             }

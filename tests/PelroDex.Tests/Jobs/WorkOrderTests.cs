@@ -206,17 +206,17 @@ namespace PelroDex.Tests.Jobs
         }
 
         [Fact]
-        public void HistoryOfTheLastNinetyDays()
+        public void HistoryOfTheLastNinetyDaysOrAWiderRange()
         {
-            using (var s = new Session(changeSeed: seed =>
-            {
-                var done = ((JArray)seed["tables"]["f_WorkOrder"]).Single(w => (long)w["wo_pk"] == 10099);
-                done["wo_completionDate"] = DateTime.UtcNow.AddDays(-10).ToString("yyyy-MM-ddTHH:mm:ssZ");
-            }))
+            using (var s = new Session())
             {
                 s.SignIn();
                 s.OpenMenu("Work Order History");
+                s.Do("tap Search on Server");
                 Assert.Contains("0 Records", s.Do("show"));
+                s.Do("tap advanced_options_outline");
+                s.Do("type txtCompletedDateFromSearch 2023-12-01 00:00");
+                s.Do("back");
                 s.Do("tap Search on Server");
                 Assert.Contains("WO-000090", s.Do("show"));
 
