@@ -106,6 +106,12 @@ namespace PelroDex.Tests.Jobs
                     Assert.False(local.GinCheckedOut);
                     Assert.Null(local.GinCheckedOutById);
                     Assert.Equal("0", local.SyncStatus);
+
+                    // Refresh shows the holder the server now has, and no Check Out.
+                    s.Do("tap Refresh");
+                    var refreshed = s.Phone.Render();
+                    Assert.Contains("txtCheckedOutTo: Lee Jones", refreshed);
+                    Assert.DoesNotContain("[Check Out]", refreshed);
                 }
                 finally
                 {

@@ -465,6 +465,12 @@ namespace PelroDex.Screens.GeneralInspection
                 await MIVATIXMessageModalPage.WithModalMessage(this, MIVATIXUtility.Translate("iPadSystemMessages/msgLoading", "Loading..."), async () =>
                 {
                     await InspectionObject.Resync();
+                    ClearCachedObjects();
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        SetupGIUI();
+                        MIVATIXUtility.ReloadData(checks_listing);
+                    });
                 });
             });
         }
