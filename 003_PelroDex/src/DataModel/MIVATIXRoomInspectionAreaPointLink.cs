@@ -105,6 +105,12 @@ namespace PelroDex.DataModel
 		[MIVATIXFeedName("irh_log_fk")]
 		public Nullable<long> IrhLogId { get; set; }
 
+		/// <summary>
+		/// The deficiency recorded at the point.
+		/// </summary>
+		[MIVATIXFeedName("CDDeficiencyId")]
+		public Nullable<long> CDDeficiencyId { get; set; }
+
 		#region Calculated or Property Backing Fields
 		/// <summary>
 		/// Resolved through IrhIphId; IsPointEditable, CanCreateRequest and the location filter

@@ -12,7 +12,7 @@ namespace PelroDex.DataModel
     /// For creation of Deficiency Items with unique numbers or specific ids.
     /// </remarks>
     [MIVATIXStaticModel]
-    [MIVATIXRefreshClass]
+    [MIVATIXVersionMatch(">=5.1.47")]
     [MIVATIXFeedCategory("CDCustodialBusinessObjects")]
     [MIVATIXFeedClass("CDDeficiency")]
     [MIVATIXFeedName("f_CDDeficiency")]

@@ -214,6 +214,8 @@ namespace PelroDex.Tests.Jobs
             s.Do("row 1");
             s.Do("tap txtRating");
             s.Do("row 2");
+            s.Do("tap txtDeficiency");
+            s.Do("row 2");
             Assert.Contains("default request type", s.Do("tap chkCreateRequest"));
             s.Do("answer OK");
             PhotoSignAndComplete(s, "Library", "txtInspNotes Dust on shelves");
@@ -223,6 +225,7 @@ namespace PelroDex.Tests.Jobs
             Assert.Equal("Dust on shelves", area.Value<string>("iph_inspectorComments"));
             var item = s.ServerRows(itemTable).OfType<JObject>().Single(i => i.Value<long>("irh_iph_fk") == areaId);
             Assert.NotNull(item.Value<long?>("irh_ratf_fk"));
+            Assert.Equal(10125, item.Value<long?>("CDDeficiencyId"));
             Assert.Equal("0", item.Value<string>("irh_createTicket"));
             Assert.Contains(s.ServerRows("f_signature"), g => g.Value<long?>("sig_item_fk") == areaId && g.Value<long?>("sig_itemType_fk") == 444);
             Assert.Contains(s.ServerRows("f_linkeddocs"), d => d.Value<long?>("lds_item_fk") == item.Value<long>("irh_pk"));
