@@ -229,6 +229,9 @@ namespace PelroDex.Tests.Jobs
             Assert.Equal("0", item.Value<string>("irh_createTicket"));
             Assert.Contains(s.ServerRows("f_signature"), g => g.Value<long?>("sig_item_fk") == areaId && g.Value<long?>("sig_itemType_fk") == 444);
             Assert.Contains(s.ServerRows("f_linkeddocs"), d => d.Value<long?>("lds_item_fk") == item.Value<long>("irh_pk"));
+            s.Do("row 1");
+            s.Do("tap " + itemsTab);
+            Assert.Contains("Rating Code | OK", s.Phone.Render());
         }
 
         [Fact]
