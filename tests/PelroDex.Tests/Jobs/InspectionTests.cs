@@ -246,10 +246,35 @@ namespace PelroDex.Tests.Jobs
         [Fact]
         public void CustodialInspectionFromSevenUsesTheRefreshScreenSet()
         {
-            using (var s = new Session(version: "7.0.0"))
+            using (var s = new Session(version: "7.0.0", changeSeed: AddSecondArea))
             {
                 InspectCustodialArea(s, "CDCustodialRefresh.CDListRefresh", "_Item", "f_CDInspectionAreaItemLink", "f_CDInspectionAreaLink", 10128);
+
+                // A second area, its item not rated, is completed once the inspector confirms.
+                s.Do("back");
+                s.Do("row 2");
+                s.Do("type txtInspNotes Not reached");
+                Assert.Contains("Some inspection points have not been completed", s.Do("tap _Complete Inspection"));
+                s.Do("answer Confirm");
+                Assert.True(s.Synced());
+                Assert.NotNull(Row(s, "f_CDInspectionAreaLink", "iph_pk", 10228).Value<string>("iph_date"));
             }
+        }
+
+        /// <summary>
+        /// Adds to the refresh inspection a second area (10228) with one item (10230).
+        /// </summary>
+        static void AddSecondArea(JObject seed)
+        {
+            var area = (JObject)seed["tables"]["f_CDInspectionAreaLink"][0].DeepClone();
+            area["iph_pk"] = 10228;
+            area["iph_sequence"] = 2;
+            area.Remove("sig_item_fk");
+            ((JArray)seed["tables"]["f_CDInspectionAreaLink"]).Add(area);
+            var item = (JObject)seed["tables"]["f_CDInspectionAreaItemLink"][0].DeepClone();
+            item["irh_pk"] = 10230;
+            item["irh_iph_fk"] = 10228;
+            ((JArray)seed["tables"]["f_CDInspectionAreaItemLink"]).Add(item);
         }
     }
 }

@@ -67,6 +67,7 @@ namespace PelroDex.Screens.CDCustodialRefresh
                 }
             }
 
+            webBO.IphDate = DateTime.Now;
             SaveClicked(o, e);
         }
 
