@@ -106,6 +106,12 @@ namespace PelroDex.Tests.Jobs
                     Assert.False(local.GinCheckedOut);
                     Assert.Null(local.GinCheckedOutById);
                     Assert.Equal("0", local.SyncStatus);
+
+                    // Refresh shows the holder the server now has, and no Check Out.
+                    s.Do("tap Refresh");
+                    var refreshed = s.Phone.Render();
+                    Assert.Contains("txtCheckedOutTo: Lee Jones", refreshed);
+                    Assert.DoesNotContain("[Check Out]", refreshed);
                 }
                 finally
                 {
@@ -208,6 +214,8 @@ namespace PelroDex.Tests.Jobs
             s.Do("row 1");
             s.Do("tap txtRating");
             s.Do("row 2");
+            s.Do("tap txtDeficiency");
+            s.Do("row 2");
             Assert.Contains("default request type", s.Do("tap chkCreateRequest"));
             s.Do("answer OK");
             PhotoSignAndComplete(s, "Library", "txtInspNotes Dust on shelves");
@@ -217,9 +225,13 @@ namespace PelroDex.Tests.Jobs
             Assert.Equal("Dust on shelves", area.Value<string>("iph_inspectorComments"));
             var item = s.ServerRows(itemTable).OfType<JObject>().Single(i => i.Value<long>("irh_iph_fk") == areaId);
             Assert.NotNull(item.Value<long?>("irh_ratf_fk"));
+            Assert.Equal(10125, item.Value<long?>("CDDeficiencyId"));
             Assert.Equal("0", item.Value<string>("irh_createTicket"));
             Assert.Contains(s.ServerRows("f_signature"), g => g.Value<long?>("sig_item_fk") == areaId && g.Value<long?>("sig_itemType_fk") == 444);
             Assert.Contains(s.ServerRows("f_linkeddocs"), d => d.Value<long?>("lds_item_fk") == item.Value<long>("irh_pk"));
+            s.Do("row 1");
+            s.Do("tap " + itemsTab);
+            Assert.Contains("Rating Code | OK", s.Phone.Render());
         }
 
         [Fact]
@@ -234,10 +246,35 @@ namespace PelroDex.Tests.Jobs
         [Fact]
         public void CustodialInspectionFromSevenUsesTheRefreshScreenSet()
         {
-            using (var s = new Session(version: "7.0.0"))
+            using (var s = new Session(version: "7.0.0", changeSeed: AddSecondArea))
             {
                 InspectCustodialArea(s, "CDCustodialRefresh.CDListRefresh", "_Item", "f_CDInspectionAreaItemLink", "f_CDInspectionAreaLink", 10128);
+
+                // A second area, its item not rated, is completed once the inspector confirms.
+                s.Do("back");
+                s.Do("row 2");
+                s.Do("type txtInspNotes Not reached");
+                Assert.Contains("Some inspection points have not been completed", s.Do("tap _Complete Inspection"));
+                s.Do("answer Confirm");
+                Assert.True(s.Synced());
+                Assert.NotNull(Row(s, "f_CDInspectionAreaLink", "iph_pk", 10228).Value<string>("iph_date"));
             }
+        }
+
+        /// <summary>
+        /// Adds to the refresh inspection a second area (10228) with one item (10230).
+        /// </summary>
+        static void AddSecondArea(JObject seed)
+        {
+            var area = (JObject)seed["tables"]["f_CDInspectionAreaLink"][0].DeepClone();
+            area["iph_pk"] = 10228;
+            area["iph_sequence"] = 2;
+            area.Remove("sig_item_fk");
+            ((JArray)seed["tables"]["f_CDInspectionAreaLink"]).Add(area);
+            var item = (JObject)seed["tables"]["f_CDInspectionAreaItemLink"][0].DeepClone();
+            item["irh_pk"] = 10230;
+            item["irh_iph_fk"] = 10228;
+            ((JArray)seed["tables"]["f_CDInspectionAreaItemLink"]).Add(item);
         }
     }
 }
