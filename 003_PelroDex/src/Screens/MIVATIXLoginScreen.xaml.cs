@@ -77,9 +77,8 @@ namespace PelroDex.Screens
 
                 string un = entUsername.Text?.TrimEnd();
                 string pw = entPassword.Text;
-                // SelectedValue is dereferenced without a null check, so this relies on a language
-                // having been selected.
-                string lang = lkpLanguage.SelectedValue.ToString();
+                // A cleared language is null here and fails the empty-field check below.
+                string lang = lkpLanguage.SelectedValue?.ToString();
                 string client = entClient.Text?.TrimEnd();
 
                 // The options value is copied into the shared base only at sign-in, so a URL
@@ -88,7 +87,7 @@ namespace PelroDex.Screens
 
                 // The URL is checked together with the typed fields, so a blank stored URL shows
                 // the same alert as a missing password.
-                if (!AllFieldsFilled(un, pw, client, MIVATIXUtility.loginApiBase))
+                if (!AllFieldsFilled(un, pw, client, lang, MIVATIXUtility.loginApiBase))
                 {
                     ShowLoginAlert();
                     return;

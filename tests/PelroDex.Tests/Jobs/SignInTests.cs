@@ -37,7 +37,7 @@ namespace PelroDex.Tests.Jobs
         }
 
         [Fact]
-        public void WrongPasswordStaysOnTheLoginScreen()
+        public void WrongPasswordOrNoLanguageStaysOnTheLoginScreen()
         {
             using (var s = new Session())
             {
@@ -45,6 +45,11 @@ namespace PelroDex.Tests.Jobs
 
                 Assert.Contains("ALERT: Error Logging In", screen);
                 Assert.Contains("MIVATIXLoginScreen", screen);
+
+                s.Do("answer OK");
+                s.Do("tap lkpLanguage");
+                s.Do("row 1");
+                Assert.Contains("ALERT: Error Logging In", s.SignIn());
             }
         }
 
