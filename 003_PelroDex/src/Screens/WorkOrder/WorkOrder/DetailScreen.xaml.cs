@@ -344,10 +344,7 @@ namespace PelroDex.Screens.WorkOrder.WorkOrder
 								   EvriDor.MIVATIXUtility.OK_BUTTON_TITLE);
 				return;
 			}
-			// Picks entry 46 of the current culture's full format list, so the text depends on
-			// device culture. The result is already a string, so the "{0:g}" below leaves it as it
-			// is.
-			var date_time = System.DateTime.Now.GetDateTimeFormats()[46];
+			var date_time = System.DateTime.Now;
 			// The newest comment is prepended with a trailing newline. With no current tech the
 			// line starts with ", ".
 			comments = t?.WkFirstLastName + ", " + String.Format("{0:g}", date_time) + "--" + comments + '\n';
