@@ -157,7 +157,7 @@ namespace PelroDex.Screens.WorkOrder.WorkOrder.Task
 
             MIVATIXNotificationListenerEntry singleTradeListener = new MIVATIXNotificationListenerEntry();
             singleTradeListener.Target = singleTradeLookup;
-            singleTradeListener.ValueFieldName = "FoFtrId";
+            singleTradeListener.ValueFieldName = "FoFtrID";
             singleTradeListener.ShouldOverwriteValue = true;
             taskLookup.NotificationListeners.Add(singleTradeListener);
 
