@@ -485,7 +485,7 @@ namespace PelroDex.Screens.WorkOrder.WorkOrder.Task
 			{
 				// The alerts are skipped while finishReloaded is set, so a reload of the picker
 				// keeps the current checkbox state.
-				await HandleCloseAndFinishAlerts(o, wo, tsk);
+				await SaveControlsToDb(o, wo, tsk);
 			}
 		}
 
@@ -511,7 +511,7 @@ namespace PelroDex.Screens.WorkOrder.WorkOrder.Task
 
 				// Perform tasks associated with the alerts.
 
-				await HandleCloseAndFinishAlerts(o, wo, tsk);
+				await SaveControlsToDb(o, wo, tsk);
 			}
 			else
 			{
@@ -537,7 +537,7 @@ namespace PelroDex.Screens.WorkOrder.WorkOrder.Task
 
 			if (!closeReloaded)
 			{
-				await HandleCloseAndFinishAlerts(o, wo, tsk);
+				await SaveControlsToDb(o, wo, tsk);
 				// Close changes also get the account class warning, which finish changes do not.
 				await ShowOpenDistribAlert(wo, tsk);
 			}
@@ -563,7 +563,7 @@ namespace PelroDex.Screens.WorkOrder.WorkOrder.Task
 
 				// Perform tasks associated with the alerts.
 
-				await HandleCloseAndFinishAlerts(o, wo, tsk);
+				await SaveControlsToDb(o, wo, tsk);
 
 				await ShowOpenDistribAlert(wo, tsk);
 			}
