@@ -1121,17 +1121,11 @@ namespace EvriDor.DataModel {
 				T casted = obj as T;
 				if (casted != null)
 				{
-					int ival;
 					var val = MIVATIXUtility.GetPropertyGeneric(obj, fieldName);
-					// Temp entries count only when the foreign key is a boxed int equal to Id; a
-					// long-typed key never matches here.
-					if (val is int)
+					// Temp entries count when the foreign key, an int or a long, equals Id.
+					if ((val is int || val is long) && Convert.ToInt64(val) == Id)
 					{
-						ival = (int)val;
-						if (ival == Id)
-						{
-							outobjs.Add(casted);
-						}
+						outobjs.Add(casted);
 					}
 				}
 			}
@@ -1228,7 +1222,7 @@ namespace EvriDor.DataModel {
 			return String.Join(",", cs_list.ToArray());
 		}
 
-		protected void AddToHMTemps(string str, MIVATIXBusinessObject obj)
+		public void AddToHMTemps(string str, MIVATIXBusinessObject obj)
 		{
 			if (HMTemps.ContainsKey(str))
 			{

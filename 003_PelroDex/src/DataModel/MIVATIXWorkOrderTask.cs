@@ -508,7 +508,7 @@ namespace PelroDex.DataModel
 				var l = new List<long>(list.Count());
 				foreach (var ttrade in list)
 				{
-					if (!ttrade.SyncStatus.Equals("3"))
+					if (ttrade.SyncStatus != "3")
 					{
 						var a = ttrade.Trade.Id;
 						l.Add(a);

@@ -103,6 +103,8 @@ namespace PelroDex.Screens.WorkOrder.WorkOrder.Task
 			wot.WotaskFoId = correctiveTsk.WotaskFoId;
             wot.FoDescription = correctiveTsk.JobLibrary?.FoDescription;
 			AdditionalManagedObjects.Add(wot);
+			// Counted in wo.WorkOrderTasks before it is saved, so the task check on save sees it.
+			wo.AddToHMTemps("WotaskWoId", wot);
 
 			MIVATIXWorkOrderTaskTrade wott = MIVATIXBusinessObject.CreateBusinessObject<MIVATIXWorkOrderTaskTrade>();
 			wott.WotradeWotaskId = wot.Id;
