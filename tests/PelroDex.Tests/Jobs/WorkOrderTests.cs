@@ -89,9 +89,15 @@ namespace PelroDex.Tests.Jobs
                 s.Do("back");
                 Assert.Contains("$('#barcode').barcode('WO-000102', 'code128'", s.Do("tap _Bar Code") + s.Do("show"));
                 s.Do("back");
+                s.Do("tap _Comments");
+                s.Do("type general_comments_new_text Washer replaced");
+                s.Do("tap _Add Comment");
                 s.Do("tap Save");
                 Assert.True(s.Synced());
                 Assert.Equal("555-0199", (string)ServerRow(s, "f_WorkOrder", "wo_pk", 10088)["wo_requestorPhone"]);
+                var comments = (string)ServerRow(s, "f_WorkOrder", "wo_pk", 10088)["wo_techComments"];
+                Assert.StartsWith("Pat Smith, " + DateTime.Now.ToString("d") + " ", comments);
+                Assert.EndsWith("--Washer replaced\n", comments);
 
                 s.Do("row 1");
                 Assert.Contains("The work order has been cancelled", s.Do("tap _Cancel WO") + s.Do("show"));
@@ -125,7 +131,7 @@ namespace PelroDex.Tests.Jobs
                 Assert.True(s.Synced());
 
                 var wo = s.ServerRows("f_WorkOrder").OfType<JObject>().Single(r => (string)r["wo_number"] == "WO-000106");
-                Assert.Contains(s.ServerRows("f_workOrderTask"), t => (long?)t["woTask_wo_fk"] == (long)wo["wo_pk"]);
+                Assert.Contains(s.ServerRows("f_workOrderTask"), t => (long?)t["woTask_wo_fk"] == (long)wo["wo_pk"] && (long?)t["wotask_ftr_fk"] == 10010);
                 Assert.Contains("WO-000106", s.Do("show"));
             }
         }
@@ -277,6 +283,8 @@ namespace PelroDex.Tests.Jobs
                 s.Do("tap btnTimer");
                 var timer = MIVATIXWorkTimer.ForTimerType("WO_TIMER");
                 Assert.True(timer.IsRunning());
+                Assert.Contains("cannot be completed when a timer is running", s.Do("tap chkCloseTask"));
+                s.Do("answer OK");
                 timer.StartDate = DateTime.Now.AddMinutes(-90);
                 timer.SaveBusinessObject();
                 s.Do("tap btnTimer");
@@ -287,12 +295,14 @@ namespace PelroDex.Tests.Jobs
 
                 var task = s.Do("show");
                 Assert.DoesNotContain("Labor Required", task);
-                s.Do("tap chkFinishTask");
+                Assert.Contains("txtFinishDate: " + DateTime.Now.ToString("d"), s.Do("tap chkFinishTask") + s.Do("show"));
                 s.Do("tap Save");
                 s.Do("tap Save");
                 Assert.True(s.Synced());
                 Assert.Contains(s.ServerRows("f_workorderLabor"), l => (long?)l["fwor_woTask_fk"] == 10089 && (double)l["fwor_hours"] == 1.5);
-                Assert.NotNull((DateTime?)ServerRow(s, "f_workOrderTask", "woTask_pk", 10089)["woTask_finishDate"]);
+                var pushed = ServerRow(s, "f_workOrderTask", "woTask_pk", 10089);
+                Assert.NotNull((DateTime?)pushed["woTask_finishDate"]);
+                Assert.Null((DateTime?)pushed["woTask_completionDate"]);
             }
         }
 
@@ -366,6 +376,12 @@ namespace PelroDex.Tests.Jobs
                 var corrective = s.Do("show");
                 Assert.Contains("CorrectiveWorkOrderDetailScreen", corrective);
                 Assert.Contains("txtTaskCode: PLB-LEAK", corrective);
+                s.Do("tap txtTask");
+                s.Do("row 1");
+                Assert.Contains("Cannot save a work order without a task", s.Do("tap Save"));
+                s.Do("answer OK");
+                s.Do("tap txtTask");
+                s.Do("tap PLB-LEAK");
                 s.Do("tap Save");
                 s.Do("tap Save");
                 s.Do("tap Save");
