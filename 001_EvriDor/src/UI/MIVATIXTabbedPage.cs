@@ -328,17 +328,22 @@ namespace EvriDor.UI
             if(WasZoomed)
             {
                 IsEditMode = false;
-                // Each tab decides its own edit mode and was set up with the record, so the tabs
-                // are zoomed and set up again.
-                foreach (var tab in Children.OfType<ITMAPageShell>())
-                {
-                    tab.WasZoomed = true;
-                    tab.ResetupFields();
-                }
             }
             else
             {
                 IsEditMode = MIVATIXUtility.DetermineEditModeForContainer(this);
+            }
+
+            // Each tab decides its own edit mode and was set up with the record it had, so the
+            // tabs of a zoomed page, and of a page given a new record after its first setup (Save
+            // and Add), are set up again; at the first setup the tabs' own setup stands.
+            if(WasZoomed || isPageInitialized)
+            {
+                foreach (var tab in Children.OfType<ITMAPageShell>())
+                {
+                    tab.WasZoomed |= WasZoomed;
+                    tab.ResetupFields();
+                }
             }
 
 			MIVATIXUtility.SetupFieldsForContainer(this);

@@ -38,6 +38,17 @@ namespace PelroDex.Tests.Jobs
                 // A location code that names no building is refused and cleared.
                 s.Do("tap add_white.png");
                 Assert.Contains("ALERT: Invalid Selection", s.Do("type txtLocationID ZZZ-9"));
+
+                // Save and Add shows the new blank record, so what is typed next is what is saved.
+                s.Do("type txtTag EQ-4712");
+                s.Do("tap Condition");
+                s.Do("type txtModelNumber M-100");
+                Assert.Contains("txtModelNumber: \n", s.Do("tap Save and Add") + s.Do("show"));
+                s.Do("type txtModelNumber M-200");
+                s.Do("tap Identity");
+                s.Do("type txtTag EQ-4713");
+                s.Do("tap Save");
+                Assert.True(s.WaitFor(() => (string)Row(s, "f_equipment", "fm_tagNumber", "EQ-4713")?["fm_modelNumber"] == "M-200"));
             }
         }
 
