@@ -333,6 +333,9 @@ namespace EvriDor.UI
             int x = 0;
             int y = 0; 
 
+            // Photos is made anew on each refresh, so the images the last refresh placed are taken out.
+            PhotoGrid.Children.Clear();
+
             for (int i = 0; i < Photos.Count; i++)
             {
                 Image image = Photos[i].Item1; 

@@ -88,6 +88,10 @@ namespace PelroDex.Tests.Jobs
                 s.Do("tap Linked Photos");
                 Assert.True(s.WaitFor(() => s.Do("show").Contains("(tap image 1)")));
                 Assert.Contains("ZoomablePhotoScreen", s.Do("tap image 1") + s.Do("show"));
+
+                // Back on the grid, the photo is shown once and opens again.
+                Assert.DoesNotContain("(tap image 2)", s.Do("back") + s.Do("show"));
+                Assert.Contains("ZoomablePhotoScreen", s.Do("tap image 1") + s.Do("show"));
             }
         }
 
