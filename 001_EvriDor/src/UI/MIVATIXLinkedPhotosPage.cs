@@ -156,7 +156,7 @@ namespace EvriDor.UI
             // that have no LdsDocumentUrl.
             file.GetStream().CopyTo(memoryStream);
             newImage.FileDataToPush = memoryStream.ToArray();
-            newImage.LdsFileName = string.Format("{0:ddLLyyyyHHmmz}.jpg", DateTime.Now);
+            newImage.LdsFileName = string.Format("{0:ddMMyyyyHHmmz}.jpg", DateTime.Now);
             newImage.LdsDateUploaded = DateTime.Now;
             
             if (MIVATIXUtility.IsRPGo)

@@ -102,7 +102,7 @@ namespace EvriDor.UI
                         // time.
                         MIVATIXLinkedDocument ld = MIVATIXBusinessObject.CreateBusinessObject<MIVATIXLinkedDocument>();
                         BusinessObject.SetupLinkedDocumentForObject(ld);
-                        ld.LdsFileName = DateTime.Now.ToString("ddLLyyyyHHmmz") + ".png";
+                        ld.LdsFileName = DateTime.Now.ToString("ddMMyyyyHHmmz") + ".png";
                         ld.LdsDateUploaded = DateTime.Now;
                         ld.LdsContentType = "image/png";
                         ld.LdsDocumentType = "Image";

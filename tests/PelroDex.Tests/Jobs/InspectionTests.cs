@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using EvriDor;
 using Newtonsoft.Json.Linq;
 using PelroDex.DataModel;
@@ -186,7 +187,9 @@ namespace PelroDex.Tests.Jobs
                 Assert.Contains(s.ServerRows("f_riInspectionAreaPointExceptionLink"), e => e.Value<long?>("ivh_irh_fk") == 10116 && e.Value<long?>("ivh_valf_fk") == 10123);
                 var docs = s.ServerRows("f_linkeddocs");
                 Assert.Contains(docs, d => d.Value<long?>("lds_item_fk") == 10116 && d.Value<string>("lds_contentType") == "image/jpeg");
-                Assert.Contains(docs, d => d.Value<long?>("lds_item_fk") == 10115 && d.Value<string>("lds_contentType") == "image/png");
+                // The signature's file is named by day, month, year, hour and minute.
+                Assert.Contains(docs, d => d.Value<long?>("lds_item_fk") == 10115 && d.Value<string>("lds_contentType") == "image/png"
+                    && Regex.IsMatch(d.Value<string>("lds_fileName"), @"^\d{12}"));
             }
         }
         /// <summary>

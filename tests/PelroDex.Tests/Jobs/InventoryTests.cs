@@ -81,6 +81,8 @@ namespace PelroDex.Tests.Jobs
                 s.Do("photo");
                 Assert.True(s.WaitFor(() => Row(s, "f_linkeddocs", "lds_item_fk", 10075) != null));
                 Assert.Equal("image/jpeg", (string)Row(s, "f_linkeddocs", "lds_item_fk", 10075)["lds_contentType"]);
+                // The file is named by day, month, year, hour and minute.
+                Assert.Matches(@"^\d{12}", (string)Row(s, "f_linkeddocs", "lds_item_fk", 10075)["lds_fileName"]);
 
                 // Opened again, the photo is listed through the server and opens zoomed.
                 s.Do("back");
