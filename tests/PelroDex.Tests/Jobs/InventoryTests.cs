@@ -162,6 +162,8 @@ namespace PelroDex.Tests.Jobs
                 s.Do("tap add_white.png");
                 s.Do("type txtPartCode FLT-2020");
                 s.Do("type lblQty 5");
+                s.Do("tap txtWarehouse");
+                s.Do("row 2");
                 s.Do("tap Save and Add");
                 s.Do("type txtPartCode FLT-2020");
                 s.Do("type lblQty 3");
@@ -179,6 +181,8 @@ namespace PelroDex.Tests.Jobs
                 var counts = s.ServerRows("f_PartInventory").Skip(2).ToList();
                 Assert.Single(counts);
                 Assert.Equal(8, (int)counts[0]["inv_quantityOnHand"]);
+                // The warehouse is carried to the next count, which merges into the first.
+                Assert.Equal(10058, (int?)counts[0]["inv_wh_fk"]);
             }
         }
     }
