@@ -156,7 +156,7 @@ namespace EvriDor.UI
             // that have no LdsDocumentUrl.
             file.GetStream().CopyTo(memoryStream);
             newImage.FileDataToPush = memoryStream.ToArray();
-            newImage.LdsFileName = string.Format("{0:ddLLyyyyHHmmz}.jpg", DateTime.Now);
+            newImage.LdsFileName = string.Format("{0:ddMMyyyyHHmmz}.jpg", DateTime.Now);
             newImage.LdsDateUploaded = DateTime.Now;
             
             if (MIVATIXUtility.IsRPGo)
@@ -332,6 +332,9 @@ namespace EvriDor.UI
         {
             int x = 0;
             int y = 0; 
+
+            // Photos is made anew on each refresh, so the images the last refresh placed are taken out.
+            PhotoGrid.Children.Clear();
 
             for (int i = 0; i < Photos.Count; i++)
             {

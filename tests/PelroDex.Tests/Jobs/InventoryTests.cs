@@ -38,6 +38,17 @@ namespace PelroDex.Tests.Jobs
                 // A location code that names no building is refused and cleared.
                 s.Do("tap add_white.png");
                 Assert.Contains("ALERT: Invalid Selection", s.Do("type txtLocationID ZZZ-9"));
+
+                // Save and Add shows the new blank record, so what is typed next is what is saved.
+                s.Do("type txtTag EQ-4712");
+                s.Do("tap Condition");
+                s.Do("type txtModelNumber M-100");
+                Assert.Contains("txtModelNumber: \n", s.Do("tap Save and Add") + s.Do("show"));
+                s.Do("type txtModelNumber M-200");
+                s.Do("tap Identity");
+                s.Do("type txtTag EQ-4713");
+                s.Do("tap Save");
+                Assert.True(s.WaitFor(() => (string)Row(s, "f_equipment", "fm_tagNumber", "EQ-4713")?["fm_modelNumber"] == "M-200"));
             }
         }
 
@@ -70,12 +81,18 @@ namespace PelroDex.Tests.Jobs
                 s.Do("photo");
                 Assert.True(s.WaitFor(() => Row(s, "f_linkeddocs", "lds_item_fk", 10075) != null));
                 Assert.Equal("image/jpeg", (string)Row(s, "f_linkeddocs", "lds_item_fk", 10075)["lds_contentType"]);
+                // The file is named by day, month, year, hour and minute.
+                Assert.Matches(@"^\d{12}", (string)Row(s, "f_linkeddocs", "lds_item_fk", 10075)["lds_fileName"]);
 
                 // Opened again, the photo is listed through the server and opens zoomed.
                 s.Do("back");
                 s.Do("row 1");
                 s.Do("tap Linked Photos");
                 Assert.True(s.WaitFor(() => s.Do("show").Contains("(tap image 1)")));
+                Assert.Contains("ZoomablePhotoScreen", s.Do("tap image 1") + s.Do("show"));
+
+                // Back on the grid, the photo is shown once and opens again.
+                Assert.DoesNotContain("(tap image 2)", s.Do("back") + s.Do("show"));
                 Assert.Contains("ZoomablePhotoScreen", s.Do("tap image 1") + s.Do("show"));
             }
         }
@@ -145,6 +162,8 @@ namespace PelroDex.Tests.Jobs
                 s.Do("tap add_white.png");
                 s.Do("type txtPartCode FLT-2020");
                 s.Do("type lblQty 5");
+                s.Do("tap txtWarehouse");
+                s.Do("row 2");
                 s.Do("tap Save and Add");
                 s.Do("type txtPartCode FLT-2020");
                 s.Do("type lblQty 3");
@@ -162,6 +181,8 @@ namespace PelroDex.Tests.Jobs
                 var counts = s.ServerRows("f_PartInventory").Skip(2).ToList();
                 Assert.Single(counts);
                 Assert.Equal(8, (int)counts[0]["inv_quantityOnHand"]);
+                // The warehouse is carried to the next count, which merges into the first.
+                Assert.Equal(10058, (int?)counts[0]["inv_wh_fk"]);
             }
         }
     }
