@@ -965,6 +965,18 @@ namespace PelroDex.DataModel
 			}
 		}
 
+		/// <summary>
+		/// Labor blocks the finish or the close; the task tab's Labor Required view shows by it.
+		/// </summary>
+		[SQLite.Ignore]
+		public bool ShowLaborRequired
+		{
+			get
+			{
+				return ShowLaborRequiredForFinish || ShowLaborRequiredForClose;
+			}
+		}
+
 		[SQLite.Ignore]
 		public bool HasLabor
 		{
