@@ -367,7 +367,7 @@ namespace PhoneHost
                     return;
                 case DatePicker date:
                     // A date field's time picker beside it shows on the same line.
-                    var time = (date.Parent as Layout<View>)?.Children.OfType<TimePicker>().FirstOrDefault(t => t.IsVisible);
+                    var time = TimeBeside(date);
                     sb.AppendLine(NameOf(date) + ": " + (time == null ? date.Date.ToString("d") : (date.Date + time.Time).ToString("g")) + (Changeable(date) ? "" : " (read only)"));
                     return;
                 case Image image when image.GestureRecognizers.Count > 0:
@@ -650,6 +650,14 @@ namespace PhoneHost
             return true;
         }
 
+        /// <summary>
+        /// The time picker shown beside a date field's date picker, if it has one.
+        /// </summary>
+        static TimePicker TimeBeside(DatePicker date)
+        {
+            return (date.Parent as Layout<View>)?.Children.OfType<TimePicker>().FirstOrDefault(t => t.IsVisible);
+        }
+
         void TypeInto(string arg)
         {
             var input = FindInput(arg, out string text);
@@ -663,9 +671,15 @@ namespace PhoneHost
                 Write(NameOf(input) + " is read only");
                 return;
             }
-            if (input is EvriDor.UI.MIVATIXDatePicker || input is DatePicker && !DateTime.TryParse(text, out _))
+            if (input is EvriDor.UI.MIVATIXDatePicker)
             {
-                Write(input is DatePicker ? "not a date: " + text : NameOf(input) + " shows No Date Set: tap its calendar button first");
+                Write(NameOf(input) + " shows No Date Set: tap its calendar button first");
+                return;
+            }
+            DateTime picked = default;
+            if (input is DatePicker && !DateTime.TryParse(text, out picked))
+            {
+                Write("not a date: " + text);
                 return;
             }
             SetFocus(input, true);
@@ -673,9 +687,8 @@ namespace PhoneHost
             {
                 case DatePicker date:
                     // As the user picks in the date (and time) dialog.
-                    var picked = DateTime.Parse(text);
                     date.Date = picked.Date;
-                    var time = ((Layout<View>)date.Parent).Children.OfType<TimePicker>().FirstOrDefault(t => t.IsVisible);
+                    var time = TimeBeside(date);
                     if (time != null && text.Contains(":"))
                     {
                         time.Time = picked.TimeOfDay;

@@ -410,17 +410,25 @@ namespace PelroDex.Screens.GeneralInspection
                     // when the object is reloaded.
                     MIVATIXPageShellUtil.SaveShellBusinessObjects(this);
                     await InspectionObject.CheckinInspection();
-                    // Cached groups must be dropped so that QueryForInspectionItems rebuilds them
-                    // from the reloaded sections.
-                    ClearCachedObjects();
-                    // UI rebuilding is marshalled to the main thread because this runs inside the
-                    // modal callback.
-                    Device.BeginInvokeOnMainThread(() =>
-                    {
-                        SetupGIUI();
-                        MIVATIXUtility.ReloadData(checks_listing);
-                    });
+                    ShowReloadedInspection();
                 });
+            });
+        }
+
+        /// <summary>
+        /// Sets the page up again after the inspection was reloaded.
+        /// </summary>
+        void ShowReloadedInspection()
+        {
+            // Cached groups must be dropped so that QueryForInspectionItems rebuilds them
+            // from the reloaded sections.
+            ClearCachedObjects();
+            // UI rebuilding is marshalled to the main thread because this runs inside the
+            // modal callback.
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                SetupGIUI();
+                MIVATIXUtility.ReloadData(checks_listing);
             });
         }
 
@@ -435,12 +443,7 @@ namespace PelroDex.Screens.GeneralInspection
                     successful = await InspectionObject.CheckoutInspection();
                     if (successful)
                     {
-                        ClearCachedObjects();
-                        Device.BeginInvokeOnMainThread(() =>
-                        {
-                            SetupGIUI();
-                            MIVATIXUtility.ReloadData(checks_listing);
-                        });
+                        ShowReloadedInspection();
                     }
                 });
             });
@@ -465,12 +468,7 @@ namespace PelroDex.Screens.GeneralInspection
                 await MIVATIXMessageModalPage.WithModalMessage(this, MIVATIXUtility.Translate("iPadSystemMessages/msgLoading", "Loading..."), async () =>
                 {
                     await InspectionObject.Resync();
-                    ClearCachedObjects();
-                    Device.BeginInvokeOnMainThread(() =>
-                    {
-                        SetupGIUI();
-                        MIVATIXUtility.ReloadData(checks_listing);
-                    });
+                    ShowReloadedInspection();
                 });
             });
         }

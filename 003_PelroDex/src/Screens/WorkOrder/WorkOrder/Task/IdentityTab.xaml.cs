@@ -62,7 +62,7 @@ namespace PelroDex.Screens.WorkOrder.WorkOrder.Task
 
 			// The labor view shows when labor blocks either the finish or the close, and those
 			// same flags disable the matching date picker.
-			bv_laborRequired.IsVisible = tsk.ShowLaborRequiredForFinish || tsk.ShowLaborRequiredForClose;
+			bv_laborRequired.IsVisible = tsk.ShowLaborRequired;
 		}
 
 		/// <summary>
