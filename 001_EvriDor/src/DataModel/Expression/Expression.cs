@@ -136,9 +136,8 @@ namespace EvriDor.DataModel.Expression
 			{
 				if (Expression.IsNumeric(o))
 				{
-					// Equals(0) matches only an int zero. A decimal 0 or a double 0.0 therefore
-					// counts as truthy.
-					if (o.Equals(0))
+					// Any numeric zero, whatever its type, counts as falsy.
+					if (Convert.ToDouble(o) == 0.0)
 					{
 						return false;
 					}
