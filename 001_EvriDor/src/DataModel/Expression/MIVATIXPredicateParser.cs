@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace EvriDor.DataModel.Expression
@@ -94,20 +95,24 @@ namespace EvriDor.DataModel.Expression
                 token.TokenType = MIVATIXPredicateTokenType.CLOSE_PARENS;
                 return token;
             }
-            // A single | or & is accepted. The next character is skipped unconditionally, so "a|b"
-            // loses the "b".
+            // A single | or & is accepted. The next character is consumed only when it doubles the
+            // operator.
             if (c1 == '|') {
                 token.TokenType = MIVATIXPredicateTokenType.BINARY_OPERATOR;
                 token.TokenData = "||";
                 token.PredicateType = BooleanOperatorType.OR;
-                offset++;
+                if (c2 == '|') {
+                    offset++;
+                }
                 return token;
             }
             if (c1 == '&') {
                 token.TokenType = MIVATIXPredicateTokenType.BINARY_OPERATOR;
                 token.TokenData = "&&";
                 token.PredicateType = BooleanOperatorType.AND;
-                offset++;
+                if (c2 == '&') {
+                    offset++;
+                }
                 return token;
             }
             if (c1 == '=') {
@@ -391,10 +396,9 @@ namespace EvriDor.DataModel.Expression
 							}
 							case MIVATIXPredicateTokenType.VALUE_NUMBER:
 							{
-							    // Decimal.Parse uses the current culture, so in locales with a ','
-							    // decimal separator "1.5" may fail to parse or be read
-							    // differently.
-							    var newexp = ValueExpression.ValueTypeExpression(Decimal.Parse(token.TokenData));
+							    // Number text is parsed with the invariant culture, so '.' is
+							    // always the decimal separator.
+							    var newexp = ValueExpression.ValueTypeExpression(Decimal.Parse(token.TokenData, CultureInfo.InvariantCulture));
 							    opexp.SubExpressions.Add(newexp);
 							    break;
 							}
