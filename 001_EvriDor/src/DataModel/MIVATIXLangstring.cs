@@ -189,17 +189,13 @@ namespace EvriDor.DataModel
         public static IEnumerable<MIVATIXLangstring> LoadStringsLocally(string lang)
         {
             var conn = MIVATIXUtility.SharedDbConnection;
-            // Every stored langstring is returned; the lang argument does not filter the local
-            // query.
-            return ((System.Collections.IEnumerable)conn.QueryForRecords(typeof(MIVATIXLangstring))).Cast<MIVATIXLangstring>();
+            // Only langstrings stored for the requested language are returned.
+            return ((System.Collections.IEnumerable)conn.QueryForRecords(typeof(MIVATIXLangstring))).Cast<MIVATIXLangstring>().Where(s => s.Language == lang);
         }
 
         public static async Task<IEnumerable<MIVATIXLangstring>> LoadStringsRemotely(string lang)
         {
             var conn = MIVATIXUtility.SharedDbConnection;
-            // The local table is cleared before the request, so if the call fails the strings are
-            // gone until the next successful load.
-            conn.DeleteAllRecords(typeof(MIVATIXLangstring));
             var resp = await MIVATIXApi.SharedInstance.ApiCallJsonAsync("/MobileLangStrings/" + lang, "GET");
             var ds = resp["NewDataSet"] as JObject;
             if (ds == null)
@@ -208,24 +204,36 @@ namespace EvriDor.DataModel
             // Commit only when this call opened the transaction, so an outer transaction is left
             // to its owner.
             bool transaction_started = conn.AttemptBeginTransaction();
-            JArray ls_array = ds["Langstrings"] as JArray;
-
             List<MIVATIXLangstring> langstrings = new List<MIVATIXLangstring>();
-            int i = 0;
-            foreach (var v in ls_array)
+            try
             {
-                MIVATIXLangstring ls = new MIVATIXLangstring();
-                ls.SetValuesFromFeed(v as JObject);
-                // Ids are renumbered from 1 in feed order, which is safe only because the table
-                // was emptied above.
-                ls.Id = i + 1;
-                conn.Insert(ls);
-                langstrings.Add(ls);
-                i++;
-            }
+                // The local table is cleared only once the server has returned a data set.
+                conn.DeleteAllRecords(typeof(MIVATIXLangstring));
+                JArray ls_array = ds["Langstrings"] as JArray;
 
-            if (transaction_started)
-                conn.Commit();
+                int i = 0;
+                foreach (var v in ls_array)
+                {
+                    MIVATIXLangstring ls = new MIVATIXLangstring();
+                    ls.SetValuesFromFeed(v as JObject);
+                    ls.Language = lang;
+                    // Ids are renumbered from 1 in feed order, which is safe only because the table
+                    // was emptied above.
+                    ls.Id = i + 1;
+                    conn.Insert(ls);
+                    langstrings.Add(ls);
+                    i++;
+                }
+
+                if (transaction_started)
+                    conn.Commit();
+            }
+            catch
+            {
+                if (transaction_started)
+                    conn.Rollback();
+                throw;
+            }
             return langstrings;
         }
 
