@@ -73,9 +73,10 @@ namespace EvriDor.DataModel
         public override Dictionary<string, object> AsJSON {
             get {
                 var result = base.AsJSON;
-                // FileDataToPush must be set before serialising; Convert.ToBase64String throws on
-                // null.
-                result.Add("lds_document", System.Convert.ToBase64String(FileDataToPush));
+                // lds_document is only sent when FileDataToPush is set; Convert.ToBase64String throws
+                // on null.
+                if (FileDataToPush != null)
+                    result.Add("lds_document", System.Convert.ToBase64String(FileDataToPush));
                 return result;
             }
         }
