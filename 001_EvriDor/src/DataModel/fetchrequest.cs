@@ -181,8 +181,9 @@ namespace EvriDor.DataModel
 				string fldnm = null;
 				object val = null;
 
-				if (OperatorToPrefixMapping.ContainsKey (exp.OperatorType)) {
-					var prefix = OperatorToPrefixMapping [exp.OperatorType];
+				if (OperatorToPrefixMapping.ContainsKey (exp.OperatorType) || exp.OperatorType == BooleanOperatorType.NOTEQUALS) {
+					string prefix;
+					OperatorToPrefixMapping.TryGetValue (exp.OperatorType, out prefix);
 					if (!string.IsNullOrWhiteSpace (vie1.KeyName)) {
 						fldnm = vie1.KeyName;
 						val = vie2.Value;
@@ -206,6 +207,9 @@ namespace EvriDor.DataModel
 						val = "0"; // conditionally = 0 is equlivalent to IS NULL
 					}
 						
+					if (prefix == null) {
+						continue;
+					}
 					// Add throws if the same prefix and field appear twice.
 					and_constraint_exps.Add (prefix + fldnm, val.ToString ());
 				}
