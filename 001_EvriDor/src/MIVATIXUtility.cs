@@ -243,6 +243,8 @@ namespace EvriDor
             // The background queue is paused so it does not work against tables while they are
             // being filled.
             BackgroundQueue.IsPaused = true;
+            try
+            {
 
             if (NeedsStaticData() || force)
             { // first time setup, need stuff
@@ -275,7 +277,11 @@ namespace EvriDor
                 }
             }
 
-            BackgroundQueue.IsPaused = false;
+            }
+            finally
+            {
+                BackgroundQueue.IsPaused = false;
+            }
 
             return true;
 		}
@@ -996,12 +1002,7 @@ namespace EvriDor
                         {
                             int bytesRead = stream.Read(bytes, 0, bufferSize);
                             count -= bytesRead;
-                            char[] chars = new char[bytesRead];
-                            for (int i = 0; i < bytesRead; ++i)
-                            {
-                                chars[i] = (char)bytes[i];
-                            }
-                            sw.Write(chars);
+                            sw.BaseStream.Write(bytes, 0, bytesRead);
 
                         }
                     }
@@ -1740,9 +1741,9 @@ namespace EvriDor
                 return true;
             }
 
-			var sub2 = vstr.Substring(0, 2);
+			var sub2 = vstr.Length >= 2 ? vstr.Substring(0, 2) : vstr;
 			var sub1 = vstr.Substring(0, 1);
-			var post2 = vstr.Substring(2);
+			var post2 = vstr.Length >= 2 ? vstr.Substring(2) : "";
 			var post1 = vstr.Substring(1);
 
 			// The two-character operators must be tested before the one-character ones. Otherwise
@@ -1892,7 +1893,7 @@ namespace EvriDor
 			}
 
 			string vstr = val["ServerVersion"].ToString();
-            if( !ApiVersionAtLeast(MinimumServerVersion) ) {
+            if( VersionNumberCompare(vstr, MinimumServerVersion) < 0 ) {
                 validVersion = false;
                 MIVATIXUtility.DisplayAlert(null, Translate("iPadSystemMessages/titleVersionMissmatch", "Version Missmatch"), Translate("iPadSystemMessages/msgMobileTMAGOVersionMismatch5127", "Error!\nLogin is prohibited.\nThis version of MobileMIVATIX GO requires SyriVio application version 5.1.27 or greater."), OK_BUTTON_TITLE);
             }
