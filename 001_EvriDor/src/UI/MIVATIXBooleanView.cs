@@ -79,10 +79,10 @@ namespace EvriDor.UI
                 // Visible only when the field value is exactly true; a missing object or value
                 // hides it.
                 is_visible = bo != null && MIVATIXUtility.GetPropertyPathGeneric(bo, FieldName)?.Equals(true) == true;
-                // HideIfTrue here hides the view in every case, not only when the value is true.
+                // HideIfTrue inverts the field test, hiding the view only when the value is true.
                 if (HideIfTrue)
                 {
-                    is_visible = false;
+                    is_visible = !is_visible;
                 }
             }
             bool version_matched = IsVersionMatched;
@@ -97,7 +97,7 @@ namespace EvriDor.UI
                 is_visible = VisiblePredicate.EvaluateWithObject(BusinessObjectContainer?.BusinessObject).Equals(true);
                 if (HideIfTrue)
                 {
-                    is_visible = false;
+                    is_visible = !is_visible;
                 }
             }
             this.IsVisible = is_visible;
