@@ -196,7 +196,9 @@ namespace EvriDor.UI
 				string raw_val = BusinessObjectContainer?.BusinessObject?.GetPropertyAsString(FieldName);
 				cb_val = (raw_val == "1");
 			}
+			CheckboxControl.CheckedChanged -= MIVATIXCheckboxField_Checked;
 			CheckboxControl.IsChecked = cb_val ?? false;
+			CheckboxControl.CheckedChanged += MIVATIXCheckboxField_Checked;
             ManageEnableDisableFeatures();
 
             IsDataControlInitCompleted = true;
