@@ -220,13 +220,19 @@ namespace EvriDor.UI
         }
 
 		/// <summary>
-		/// If action throws, Dismiss is never reached and the modal stays shown.
+		/// Dismiss is reached even if action throws, so the modal does not stay shown.
 		/// </summary>
 		public virtual async Task DoSpinner(string message, Func<Task> action) 
 		{
 			var msgpg = await MIVATIXMessageModalPage.DisplayMessageModal(this, message);
-			await action();
-			await msgpg.Dismiss();
+			try
+			{
+				await action();
+			}
+			finally
+			{
+				await msgpg.Dismiss();
+			}
 		}
 
 		public virtual Task PreventDoubleEntry(Func<Task> action)
@@ -240,10 +246,16 @@ namespace EvriDor.UI
 		public virtual async Task DoSpinner(string message, Action action) 
 		{
 			var msgpg = await MIVATIXMessageModalPage.DisplayMessageModal(this, message);
-			await Task.Run(() => {
-				action();
-			});
-			await msgpg.Dismiss();
+			try
+			{
+				await Task.Run(() => {
+					action();
+				});
+			}
+			finally
+			{
+				await msgpg.Dismiss();
+			}
 		}
     }
 }
