@@ -235,14 +235,15 @@ namespace EvriDor.UI
                 {
                     if (NoDateContentView == null)
                     {
+                        var labelIndex = InternalStackLayout.Children.IndexOf(NoDateLabel);
+                        InternalStackLayout.Children.Remove(NoDateLabel);
                         NoDateContentView = new ContentView();
                         NoDateContentView.Content = NoDateLabel;
                         NoDateContentView.HorizontalOptions = LayoutOptions.CenterAndExpand;
+                        // Added once, in the label's place; NoDateLabel is reparented into it when
+                        // first created.
+                        InternalStackLayout.Children.Insert(Math.Max(labelIndex, 0), NoDateContentView);
                     }
-
-                    // Runs on every call while disabled and empty, so the same view may be added
-                    // again; NoDateLabel is reparented into it when first created.
-                    InternalStackLayout.Children.Add(NoDateContentView);
 
                     CalendarButton.Source = MIVATIXIconSource.CALENDAR_ADD_FILLED;
                 }
