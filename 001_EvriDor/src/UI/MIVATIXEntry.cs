@@ -571,6 +571,7 @@ namespace EvriDor.UI
                 this.IsEnabledEvriDor = false;
             }
             
+            IsDataControlInitCompleted = false;
             if (BusinessObjectContainer.BusinessObject != null && !string.IsNullOrWhiteSpace(FieldName))
             {
                 Text = MIVATIXUtility.GetPropertyPathAsString(BusinessObjectContainer.BusinessObject, FieldName);
