@@ -73,15 +73,16 @@ namespace EvriDor.UI
         {
             var doc = e.Item as MIVATIXLinkedDocument;
             // LdsUrl wins, and LdsDocumentUrl is used only when it is blank. A tap with neither
-            // URL does nothing, and an unparsable link makes new Uri throw.
+            // URL, or with a link that is not an absolute URI, does nothing.
             string link = doc.LdsUrl;
             if (string.IsNullOrWhiteSpace (link))
             {
                 link = doc.LdsDocumentUrl;
             }
-            if (!string.IsNullOrWhiteSpace(link))
+            Uri uri;
+            if (!string.IsNullOrWhiteSpace(link) && Uri.TryCreate(link, UriKind.Absolute, out uri))
             {
-                Device.OpenUri(new Uri(link));
+                Device.OpenUri(uri);
             }
         }
     }
