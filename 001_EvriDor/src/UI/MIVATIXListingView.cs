@@ -1079,9 +1079,9 @@ namespace EvriDor.UI {
 
                 Device.BeginInvokeOnMainThread(() => {
                         // LastTouchedItem is read when the delayed callback runs, not when it is
-                        // scheduled. If the property has been cleared by then, nothing is selected
+                        // scheduled. If another record has been touched by then, nothing is selected
                         // or scrolled.
-                        if (LastTouchedItem != null) {
+                        if (LastTouchedItem == null || LastTouchedItem == lti) {
                             ListingTable.SelectedItem = lti;
                             if (lti != null) {
                                 ListingTable.ScrollTo(lti, ScrollToPosition.Center, false);
@@ -1264,8 +1264,9 @@ namespace EvriDor.UI {
             ListingTable.VerticalOptions = LayoutOptions.FillAndExpand;
             ListingTable.ItemTemplate = itemTemplateList;
             // Turning selection off here only skips subscribing. BuildLayout runs on every field
-            // setup, so each call with selection enabled adds another ItemTapped handler.
+            // setup, so the handler is detached before it is attached again.
             if (!ShouldDisableSelection) {
+                ListingTable.ItemTapped -= ListingTable_ItemTapped;
                 ListingTable.ItemTapped += ListingTable_ItemTapped;
             }
             ReloadData ();
@@ -1482,8 +1483,15 @@ namespace EvriDor.UI {
                         // opens. DidReturnFromPush pops that lock again, so each push from a tap
                         // must be matched by a return.
                         var queued_obj = await MIVATIXUtility.BackgroundQueue.LockBusinessObject(obj);
-                        queued_obj = await FreshBusinessObjectFor(queued_obj);
-                        await PushToDetailPageWithObject(queued_obj);
+                        try {
+                            queued_obj = await FreshBusinessObjectFor(queued_obj);
+                            await PushToDetailPageWithObject(queued_obj);
+                        }
+                        catch {
+                            LastTouchedItem = null;
+                            MIVATIXUtility.BackgroundQueue.PopLockedObject();
+                            throw;
+                        }
                     }
                 } else {
                     CustomItemTappedAction?.Invoke(this, e);
