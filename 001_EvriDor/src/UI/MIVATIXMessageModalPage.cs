@@ -36,14 +36,20 @@ namespace EvriDor.UI
 		}
 
 		/// <summary>
-		/// Shows the modal, awaits the task, then dismisses it. If the task throws, Dismiss is
-		/// skipped and the modal stays on screen.
+		/// Shows the modal, awaits the task, then dismisses it. If the task throws, the modal is
+		/// still dismissed before the exception propagates.
 		/// </summary>
 		public static async Task WithModalMessage(Page parent, string message, Func<Task> tsk)
 		{
 			var pg = await DisplayMessageModal(parent, message);
-			await tsk();
-			await pg.Dismiss();
+			try
+			{
+				await tsk();
+			}
+			finally
+			{
+				await pg.Dismiss();
+			}
 		}
 
 		/// <summary>
