@@ -112,9 +112,9 @@ namespace EvriDor.UI
 		public void SelectFeedObjectIds(IEnumerable<int> objidlist)
 		{
 		    DidUserChangeValues = true; 
-			// Ids are stored as given; SelectedObjects is not rebuilt here, so the displayed text
-			// comes from the previous objects.
-			SelectedValue = string.Join(",", objidlist);
+			// Ids are stored as given; SelectedObjects is rebuilt from them, so the displayed text
+			// follows the new selection.
+			SetValueFromString(string.Join(",", objidlist));
 			AfterModification(); 
 		}
 
