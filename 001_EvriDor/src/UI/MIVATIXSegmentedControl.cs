@@ -206,7 +206,7 @@ namespace EvriDor.UI
                         // Equals, not ==...Do not assume that these are the same object in memory
                         // Because the data is stored in an int64, but this is stored as an int32, You can't just cast it over
 
-                        if (entry.Value.Equals(backingField))
+                        if (entry.Value.Equals(backingField) || entry.Value.ToString().Equals(backingField.ToString()))
                         {
                             SelectedObject = entry;
                         }
