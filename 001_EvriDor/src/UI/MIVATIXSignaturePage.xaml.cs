@@ -49,8 +49,8 @@ namespace EvriDor.UI
             };
             container.Children.Add(SignaturePad);
 
-            // Done and Cancel show only when the page is opened as a modal; TakeSignature pushes
-            // it with InModal false.
+            // Done and Cancel show only when the page is opened as a modal; TakeSignature also
+            // pushes it as a modal.
             Appearing += delegate
             {
                 DoneButton.IsVisible = InModal;
@@ -133,7 +133,7 @@ namespace EvriDor.UI
                         sig.SigImage = this.SignatureData;
                         sig.SyncStatus = "1";
                         // Signature is set only here, so with linked documents DoneClicked passes
-                        // null and neither task completes.
+                        // null and the signature task completes with null.
                         Signature = sig;
                         sig.SaveBusinessObject(true);
                     }
@@ -158,13 +158,10 @@ namespace EvriDor.UI
                 else
                     await Navigation.PopAsync();
             }
-            // Cancel, an empty pad or leaving the page leaves both tasks pending for good;
-            // SetResult would throw if they were already complete.
-            if (result != null) // 7.6.17 Only finish the completion source if there is a result
-            {
-                CompletionSource.SetResult(result);
-                DataCompletionSource.SetResult(SignatureData);
-            }
+            // Cancel, an empty pad or leaving the page completes the tasks with null;
+            // TrySetResult ignores a task that is already complete.
+            CompletionSource.TrySetResult(result);
+            DataCompletionSource.TrySetResult(SignatureData);
         }
 
 	    /// <summary>
@@ -172,15 +169,14 @@ namespace EvriDor.UI
 	    /// </summary> 
 	    public static Task<byte[]> TakeSignature(Page p)
         {
-            // Pushed non-modally, so FinalizeModal uses PopAsync; its task completes only if
-            // Signature is set, which needs a BusinessObject, and TakeSignature sets none.
+            // Pushed modally so Done and Cancel show; FinalizeModal completes the task with the
+            // drawn bytes, or null when nothing was drawn or the page was left.
             MIVATIXSignaturePage tsp = new MIVATIXSignaturePage()
             {
-                ParentPage = p,
-                InModal = false
+                ParentPage = p
             };
 
-            p.Navigation.PushAsync(tsp);
+            p.Navigation.PushModalAsync(tsp);
             return tsp.DataCompletionSource.Task;
         }
 	    /// <summary>
