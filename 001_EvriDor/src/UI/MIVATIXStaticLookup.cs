@@ -467,6 +467,7 @@ namespace EvriDor.UI
                 if (fieldval == null) fieldval = -1;
                 if (fieldval != null)
                 {
+                    SelectedObject = null;
                     foreach (MIVATIXLookupEntry ent in Entries)
                     {
                         // Reference comparison mostly fails for boxed values; the string
