@@ -276,7 +276,7 @@ namespace EvriDor.UI
             {
                 Text = "Zoom",
                 TextColor = Color.White,
-                IsVisible = this.IsZoomableField && !string.IsNullOrWhiteSpace(this.EntryField.Text),
+                IsVisible = this.IsZoomableField && !string.IsNullOrWhiteSpace(this.SelectedLabel),
                 VerticalOptions = LayoutOptions.CenterAndExpand,
                 BackgroundColor = Color.Transparent,
                 Padding = new Thickness(0, 0, 0, 4),
@@ -1392,9 +1392,9 @@ namespace EvriDor.UI
                 this.IsEnabledEvriDor = false;  // lx at the container level!
             }
 
-            // This assignment decides the final enabled state. The control is enabled only when
-            // neither the parent requirement nor the EnableIf predicate disables it.
-            this.IsEnabledEvriDor = !(is_dis || is_disbp) ? true : false;
+            // This assignment decides the final enabled state. The control is enabled only in edit
+            // mode and when neither the parent requirement nor the EnableIf predicate disables it.
+            this.IsEnabledEvriDor = !(is_dis || is_disbp) && this.BusinessObjectContainer.IsEditMode;
             RedisplayControl();
 
             return true;    // phase two successful.
