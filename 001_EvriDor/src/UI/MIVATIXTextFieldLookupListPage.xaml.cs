@@ -33,6 +33,8 @@ namespace EvriDor.UI
 		public List<object> LookupResults { get; set; }
 		// Token mitigates flooding search events with a flurry of possibly redundant traffic
 		int SearchValidatedToken { get; set; }
+		// Increases with each search so only the latest search stores its results
+		int searchSequence;
 
 
 
@@ -166,6 +168,7 @@ namespace EvriDor.UI
 
 		public async System.Threading.Tasks.Task<List<object>> PerformActualSearch()
 		{
+			int tmp_sequence = ++searchSequence;
 			var results = new List<object>();
 			if (LookupField.SearchRemoteOnly)
 			{
@@ -208,9 +211,9 @@ namespace EvriDor.UI
 				if (id_list_string != null)
 				{
 					// The ID list is a comma-separated string of longs, for example "4,17,9"; any
-					// entry that is not a number, including an empty one from a trailing comma,
-					// throws here.
-					var id_list = id_list_string.Split(',').Select(tmpid => long.Parse(tmpid)).ToList();
+					// entry that is not a number throws here; empty entries, such as one from a
+					// trailing comma, are skipped.
+					var id_list = id_list_string.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(tmpid => long.Parse(tmpid)).ToList();
 					// Results must be business objects here, because their Id is read without a
 					// type check.
 					results = results.Where(x => id_list.Contains((x as DataModel.MIVATIXBusinessObject).Id)).ToList();
@@ -229,8 +232,11 @@ namespace EvriDor.UI
 				results.Insert(0, new LookupNullValue());
 			}
 
-			this.LookupResults = results;
-			return this.LookupResults;
+			if (tmp_sequence == searchSequence)
+			{
+				this.LookupResults = results;
+			}
+			return results;
 		}
 
 		public async void PerformActualSearchAndPopulate()
