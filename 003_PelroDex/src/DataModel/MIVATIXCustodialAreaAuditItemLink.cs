@@ -41,10 +41,10 @@ namespace PelroDex.DataModel
         public string CaisDescription { get; set; }
 
         /// <summary>
-        /// A record counts as blank when the audit item key text is null or empty. The base class
+        /// A record counts as blank when the audit item key is not set. The base class
         /// uses this flag to judge whether the object holds data.
         /// </summary>
-        public override bool IsBlankObject { get { return string.IsNullOrEmpty(CaifuCaiID.ToString()); } }
+        public override bool IsBlankObject { get { return CaifuCaiID == 0; } }
         #endregion
     }
 }
