@@ -136,7 +136,7 @@ namespace PelroDex.DataModel
 				// decides the result and the checkout state above is not used.
 				if (insResult.HasRcByPassCheckout)
 				{
-					return GcrInspectedById.HasValue || GcrInspectedById == MIVATIXUtility.UserId;
+					return GcrInspectedById.HasValue && GcrInspectedById == MIVATIXUtility.UserId;
 				}
 				return bCO;
 			}
