@@ -68,9 +68,9 @@ namespace PelroDex.DataModel
         {
             base.PerformInternalValidation();
 
-            // The check only looks for any existing part with this code. It does not exclude this
-            // record, so an already-saved part is also found by the lookup.
-            if (MIVATIXUtility.SharedDbConnection.FindByUniqueName(typeof(MIVATIXPart), "PaCode", PaCode) != null)
+            // The check looks for another part with this code, ignoring this record itself so
+            // an already-saved part is not counted against its own code.
+            if (MIVATIXUtility.SharedDbConnection.QueryForRecords(typeof(MIVATIXPart), "PaCode", PaCode).Exists(p => ((MIVATIXPart)p).Id != Id))
             {
                 SetTransientError("InternalTagUniqueness", MIVATIXUtility.Translate("iPadSystemMessages", "msgUniqueCode", "Code number must be unique"));
             }
