@@ -54,8 +54,8 @@ namespace PelroDex.DataModel
 			get
 			{
 				// Editable only while the task has no work order, by both id and number. A null
-				// WoNumber throws here instead of counting as empty.
-				return (!ActWoId.HasValue && WoNumber.Length <= 0);
+				// WoNumber counts as empty.
+				return (!ActWoId.HasValue && string.IsNullOrEmpty(WoNumber));
 			}
 		}
 
