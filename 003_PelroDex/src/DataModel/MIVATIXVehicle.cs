@@ -53,10 +53,10 @@ namespace PelroDex.DataModel
         public override void PerformInternalValidation()
         {
             base.PerformInternalValidation();
-            // The check only looks for any stored vehicle with the same tag, and it is skipped
-            // when SyncStatus is "0". An unsaved duplicate is flagged, but with the status test
-            // alone deciding, a record's own stored row could also match.
-            if (((MIVATIXVehicle)MIVATIXUtility.SharedDbConnection.FindByUniqueName(typeof(MIVATIXVehicle), "FvTagNumber" , FvTagNumber) != null)
+            // The check looks for another stored vehicle with the same tag, and it is skipped
+            // when SyncStatus is "0". An unsaved duplicate is flagged, and the record's own
+            // stored row is not counted as a match.
+            if (MIVATIXUtility.SharedDbConnection.QueryForRecords(typeof(MIVATIXVehicle), "FvTagNumber" , FvTagNumber).Exists(v => ((MIVATIXVehicle)v).Id != this.Id)
                 && (this.SyncStatus != "0"))
             {
                 this.SetTransientError("InternalTagUniqueness", MIVATIXUtility.Translate("iPadSystemMessages/msgUniqueTag", "Tag number must be unique"));
