@@ -459,12 +459,12 @@ namespace PelroDex.DataModel
                 wo.WoNumber = null;
                 var item = MIVATIXTechnicianPref.GetPreferenceByName("DefaultWOStatus");
                 // If the default status preference points to a status that is not stored on the
-                // device, status is null and the next line throws.
+                // device, status is null and the status text is left empty.
                 if (item != null && item.IntValue != null)
                 {
                     var status = db.FindById<MIVATIXStatus>((int?)item?.IntValue);
                     wo.WoSsId = item?.IntValue;
-                    wo.WoStatus = status.SsDescription;
+                    wo.WoStatus = status?.SsDescription;
                 }
 
                 // Each task is copied under the new work order id and saved straight away.
@@ -849,9 +849,9 @@ namespace PelroDex.DataModel
                 {
                     foreach (var item in WorkOrderTasks)
                     {
-                        // A task without a job library or without repair center links makes
-                        // taskRCList null, which makes Intersect throw.
-                        var taskRCList = item.JobLibrary?.RcLinks?.Split(',').ToList();
+                        // A task without a job library or without repair center links gives an
+                        // empty taskRCList.
+                        var taskRCList = item.JobLibrary?.RcLinks?.Split(',').ToList() ?? new List<string>();
 
                         // An empty running list is taken to mean "nothing collected yet", so if
                         // one task's links share nothing with the others, the next task starts the
@@ -1023,7 +1023,7 @@ namespace PelroDex.DataModel
 
                 var locPref = MIVATIXTechnicianPref.GetPreferenceByName("DefaultWOLocationType");
 
-                if (String.IsNullOrWhiteSpace(locPref.StringValue)) { return -1; }
+                if (String.IsNullOrWhiteSpace(locPref?.StringValue) || locPref.IntValue == null) { return -1; }
 
                 return (long)locPref.IntValue;
             }
