@@ -295,7 +295,11 @@ namespace PelroDex.DataModel
 
 			set
 			{
-				FoPMTaskSheet = value;
+				var jobLibrary = this.JobLibrary;
+				if (jobLibrary != null)
+				{
+					jobLibrary.FoPMTaskSheet = value;
+				}
 			}
 		}
 
@@ -690,7 +694,7 @@ namespace PelroDex.DataModel
 			if (preference != null && preference.IntValue > 0)
 			{
 				var jobLibrary = JobLibrary;
-				if (jobLibrary.Resolutions.Count > 0)
+				if (jobLibrary != null && jobLibrary.Resolutions.Count > 0)
 				{
 					if (jobLibrary.FoRequireResolution == 1 && WotaskResolutionId == null)
 					{
@@ -807,11 +811,11 @@ namespace PelroDex.DataModel
 								}
 								foreach (var check in item.CheckResults)
 								{
-									// A not-applicable check ends the scan of its item, so the
-									// remaining checks on that item are not examined.
-									if (check.GcrNotApplicable.Value)
+									// A not-applicable check is skipped, and the scan moves on to
+									// the remaining checks on that item.
+									if (check.GcrNotApplicable == true)
 									{
-										break;
+										continue;
 									}
 
 									if (check.GcrHasPassFail && !check.GcrNotApplicable.GetValueOrDefault() && (check.GcrPassed == 2 || check.GcrPassed == null))
@@ -820,13 +824,13 @@ namespace PelroDex.DataModel
 										break;
 									}
 
-									if (check.GcrHasValue && string.IsNullOrWhiteSpace(check.GcrValue) && !check.GcrNotApplicable.Value)
+									if (check.GcrHasValue && string.IsNullOrWhiteSpace(check.GcrValue) && !check.GcrNotApplicable.GetValueOrDefault())
 									{
 										allCompleted = false;
 										break;
 									}
 
-									if (check.GcrHasComment && string.IsNullOrWhiteSpace(check.GcrComments) && !check.GcrNotApplicable.Value)
+									if (check.GcrHasComment && string.IsNullOrWhiteSpace(check.GcrComments) && !check.GcrNotApplicable.GetValueOrDefault())
 									{
 										allCompleted = false;
 										break;
@@ -952,7 +956,7 @@ namespace PelroDex.DataModel
 		{
 			get
 			{
-				return MIVATIXTechnicianPref.GetPreferenceById(1433).IntValue > 0 && !HasLabor;
+				return MIVATIXTechnicianPref.GetPreferenceById(1433)?.IntValue > 0 && !HasLabor;
 			}
 		}
 
@@ -961,7 +965,7 @@ namespace PelroDex.DataModel
 		{
 			get
 			{
-				return MIVATIXTechnicianPref.GetPreferenceById(1434).IntValue > 0 && !HasLabor;
+				return MIVATIXTechnicianPref.GetPreferenceById(1434)?.IntValue > 0 && !HasLabor;
 			}
 		}
 
