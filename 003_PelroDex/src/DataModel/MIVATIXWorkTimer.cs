@@ -93,7 +93,7 @@ namespace PelroDex.DataModel
             if (StartDate != null)
             {
                 DateTime start = (DateTime)StartDate;
-                DateTime stop = (DateTime)((StopDate != null) ? StopDate : DateTime.Now);
+                DateTime stop = (DateTime)((StopDate != null) ? StopDate : DateTime.UtcNow);
                 return stop - start;
             }
             return TimeSpan.Zero;
@@ -288,7 +288,7 @@ namespace PelroDex.DataModel
                         var messageText = MIVATIXUtility.Translate("iPadSystemMessages/msgTimerRunning", "A timer is currently running on another task. Do you want to stop and record time against that task?");
                         var queryOK = MIVATIXUtility.OK_BUTTON_TITLE;
                         var queryCancel = MIVATIXUtility.CANCEL_BUTTON_TITLE;
-                        var action = await p.DisplayActionSheet(text, messageText, queryOK, queryCancel);
+                        var action = await p.DisplayAlert(text, messageText, queryOK, queryCancel) ? queryOK : queryCancel;
                         if (action == queryOK)
                         {
                             // Stop the timer

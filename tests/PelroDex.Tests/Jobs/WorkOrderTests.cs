@@ -285,7 +285,7 @@ namespace PelroDex.Tests.Jobs
                 Assert.True(timer.IsRunning());
                 Assert.Contains("cannot be completed when a timer is running", s.Do("tap chkCloseTask"));
                 s.Do("answer OK");
-                timer.StartDate = DateTime.Now.AddMinutes(-90);
+                timer.StartDate = DateTime.UtcNow.AddMinutes(-90);
                 timer.SaveBusinessObject();
                 s.Do("tap btnTimer");
                 var labor = s.Do("show");
