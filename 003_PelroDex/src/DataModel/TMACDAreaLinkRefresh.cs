@@ -336,10 +336,9 @@ namespace PelroDex.DataModel
         public long? FdId { get; set; }
 
 		/// <summary>
-		/// The feed name carries a trailing space, so it only matches a feed column whose name has
-		/// the same trailing space.
+		/// The floor code, matched to the feed column of the same name.
 		/// </summary>
-		[MIVATIXFeedName ("fd_code ")]
+		[MIVATIXFeedName ("fd_code")]
         public string FdCode { get; set; }
 
 		[MIVATIXFeedName ("fd_name")]
