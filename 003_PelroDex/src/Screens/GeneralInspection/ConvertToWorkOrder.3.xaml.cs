@@ -190,9 +190,8 @@ namespace PelroDex.Screens.GeneralInspection
 				wotask_trade.FtrDescription = chk.FtrDescription;
 			} else {
 				wotask_trade.WotradeFtrId = gir.GinDefaultFtrId;
-				// This branch takes the trade id from the inspection but the description from the
-				// check, so the two can differ.
-				wotask_trade.FtrDescription = chk.FtrDescription;
+				// This branch takes both the trade id and the description from the inspection.
+				wotask_trade.FtrDescription = gir.FtrDescription;
 			}
 
 			if (wotask.WotaskFoId != null) {
