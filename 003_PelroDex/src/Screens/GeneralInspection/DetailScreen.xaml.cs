@@ -96,15 +96,15 @@ namespace PelroDex.Screens.GeneralInspection
 			MIVATIXWorkOrder wo = tsk.CurrentWorkOrder;
 
 			// A finish date earlier than the request date is allowed only when the user confirms
-			// it. Either way the method returns here, so the checks, labor and timer tests below
-			// are skipped for that date.
+			// it. On cancel the method returns here; on OK the checks, labor and timer tests below
+			// still run for that date.
 			if(tsk.WotaskFinishDate != null && tsk.WotaskFinishDate < wo.WoRequestDate)
 			{
 				if(!await DisplayAlert(MIVATIXUtility.Translate("iPadSystemMessages/titleConfirm", "Confirm"), MIVATIXUtility.Translate("iPadSystemMessages/msgEndBeforeStartDateFinishContinue", "Finish date precedes the Request date. Choose Cancel to clear Finish date or OK to continue"), MIVATIXUtility.OK_BUTTON_TITLE, MIVATIXUtility.CANCEL_BUTTON_TITLE))
 				{
 					ClearAndReloadControl(finishDT, tsk);
+					return;
 				}
-				return;
 			}
 			// The gates run in order: required checks on the job library, then inspection check-in
 			// and required points, then timers and labor. The first one that fails clears the date
@@ -151,8 +151,8 @@ namespace PelroDex.Screens.GeneralInspection
                 if (!await DisplayAlert(MIVATIXUtility.Translate("iPadSystemMessages/titleConfirm", "Confirm"), MIVATIXUtility.Translate("iPadSystemMessages/msgEndBeforeStartDateContinue", "Completion date precedes the Request date. Choose Cancel to clear Completion date or OK to continue"), MIVATIXUtility.OK_BUTTON_TITLE, MIVATIXUtility.CANCEL_BUTTON_TITLE))
                 {
                     ClearAndReloadControl(closeDt, tsk);
+                    return;
                 }
-                return;
             }
 			if(tsk.WotaskCompletionDate != null)
             {
@@ -257,15 +257,15 @@ namespace PelroDex.Screens.GeneralInspection
                     string rightText = MIVATIXUtility.Translate("iPadSystemMessages/titleLeaveDistributionsOpen", "Leave Distributions Open");
                     string leftText = MIVATIXUtility.Translate("iPadSystemMessages/lblClearDistributions", "Clear Distributions");
                     string opt = await DisplayActionSheet(MIVATIXUtility.Translate("iPadSystemMessages/lblOpenDistributions", "Open Distributions"), cancel, null, leftText, rightText);
-                    if(opt.Equals(leftText))
+                    if(opt == leftText)
                     {
                         tsk.ClearOpenDistributionsOnClose = true;
                     }
-                    else if(opt.Equals(rightText))
+                    else if(opt == rightText)
                     {
                         tsk.ClearOpenDistributionsOnClose = false;
                     }
-                    else if(opt.Equals(cancel))
+                    else if(opt == cancel)
                     {
                         // Cancel undoes the close date. Any other result, such as dismissing the
                         // sheet, changes nothing.
@@ -600,6 +600,7 @@ namespace PelroDex.Screens.GeneralInspection
                         // These fields let OnAppearing tell whether the user came back from the
                         // corrective work order screen without saving.
                         FailChosen = true;
+                        CorrectiveWOSaved = false;
                         FailureLookup = lkup;
                         ConvertToWorkOrder pg = new ConvertToWorkOrder();
                         // The handler is subscribed before the page is pushed, so the save on the
