@@ -33,8 +33,8 @@ namespace PelroDex.Screens.PartDisbursement
             {
                 // First save this part disbursement
                 partDisbursement.SaveBusinessObject(true);
-                // When the saved entry had no work order, the same object is kept and only part
-                // and quantity are cleared, so the technician, date and move type stay on it.
+                // Either way a new object takes over the work order, task, technician, date and
+                // move type, so part and quantity start empty and the saved entry stays as it is.
                 if (partDisbursement.OhWoId != null)
                 {
                     // Create new part disbursement with some values prepopulated
@@ -54,16 +54,20 @@ namespace PelroDex.Screens.PartDisbursement
                 }
                 else
                 {
-                    // Only reset some of the fields that need to be reset
-                    this.partLookup.UpdateLabelAndText(string.Empty);
-                    this.quantityField.Text = string.Empty;
-                    // Clearing the control text alone does not reset the bound values, so the
-                    // object fields are nulled as well before the controls reload from them.
-                    partDisbursement.OhPartCode = null;
-                    partDisbursement.OhQty = null;
-
-                    this.partLookup.ReloadControl();
-                    this.quantityField.ReloadControl();
+                    // A new object is used so the saved entry is not changed by the next save.
+                    // With no work order id the lookups show only their labels, so those are
+                    // copied too; part and quantity start empty when the fields are set up again.
+                    var newPartDisbursement = MIVATIXBusinessObject.CreateBusinessObject<MIVATIXPartDisbursement>();
+                    newPartDisbursement.OhWoNo = partDisbursement.OhWoNo;
+                    newPartDisbursement.OhWoTaskId = partDisbursement.OhWoTaskId;
+                    newPartDisbursement.OhJobCode = partDisbursement.OhJobCode;
+                    newPartDisbursement.FoDescription = partDisbursement.FoDescription;
+                    newPartDisbursement.OhWkId = partDisbursement.OhWkId;
+                    newPartDisbursement.OhWkName = partDisbursement.OhWkName;
+                    newPartDisbursement.OhMoveDate = partDisbursement.OhMoveDate;
+                    newPartDisbursement.OhMoveType = partDisbursement.OhMoveType;
+                    this.BusinessObject = newPartDisbursement;
+                    this.ResetupFields();
                 }
             }
             else
