@@ -410,7 +410,7 @@ namespace PelroDex.Screens.QuickPost.TestItem
             {
                 this.flatRateCheckbox.IsEnabled = true;
 
-                if (j.UseFlatRate == true)
+                if (j.UseFlatRate == true && j.UsageFlateRate != null)
                 {
                     // HandleFlatRate runs after the unit cost assignment above and overwrites it
                     // with the flat rate.
