@@ -142,7 +142,7 @@ namespace PelroDex.Screens.WorkOrder.WorkOrder
                         // The display name is looked up by the list prefix joined to the id, so an
                         // id of 3 gives "ddlItemType3".
                         return MIVATIXWorkOrder.DisplayNameForId("ddlItemType" + req.LogItemTypeId);
-                    case "ddlLocationType":
+                    case "locationType":
                         return MIVATIXWorkOrder.DisplayNameForId("ddlLocationType" + req.LogLocation);
                 }
 
@@ -164,6 +164,7 @@ namespace PelroDex.Screens.WorkOrder.WorkOrder
                         {
                             var str = new { address1, address2, csz_line = building.FbCity + ", " + building.FbStateCode + " " + building.FbZip };
                             addressFound = true;
+                            return String.Join("\n", new[] { str.address1, str.address2, str.csz_line }.Where(s => !String.IsNullOrWhiteSpace(s)));
                         }
                     }
 
@@ -175,6 +176,7 @@ namespace PelroDex.Screens.WorkOrder.WorkOrder
                         if (!String.IsNullOrWhiteSpace(address1) || !String.IsNullOrWhiteSpace(address2))
                         {
                             var str = new { address1, address2, csz_line = facility.FdCity + ", " + facility.FdState + " " + facility.FdZip };
+                            return String.Join("\n", new[] { str.address1, str.address2, str.csz_line }.Where(s => !String.IsNullOrWhiteSpace(s)));
                         }
                     }
                 }
