@@ -97,9 +97,9 @@ namespace PelroDex.Screens.WorkOrder.WorkOrder.Task
 						}
 
 					}
-					else if (cmt.HasChanges) // can't be new if here
+					else if (cmt.HasChanges) // comment is new here, so it keeps the new status
 					{
-						cmt.SyncStatus = "2";
+						cmt.SyncStatus = "1";
 						task.SyncStatus = "2";
 					}
 
