@@ -122,15 +122,15 @@ namespace PelroDex.Screens.WorkOrder.WorkOrder.Task
 
                     // The "Clear Distributions" entry is the one that sets the clear flag. Labels
                     // are compared by their translated text.
-                    if (answer.Equals(choosePreserveProgress))
+                    if (string.Equals(answer, choosePreserveProgress))
                     {
                         tsk.ClearOpenDistributionsOnClose = true;
                     }
-                    else if (answer.Equals(chooseClearAll))
+                    else if (string.Equals(answer, chooseClearAll))
                     {
                         tsk.ClearOpenDistributionsOnClose = false;
                     }
-                    else if (answer.Equals(cancelButton))
+                    else if (answer == null || answer.Equals(cancelButton))
                     {
                         // Cancelling backs out of the close. The completion date is cleared and
                         // the date control reloaded, then the checkbox is unticked and the close
