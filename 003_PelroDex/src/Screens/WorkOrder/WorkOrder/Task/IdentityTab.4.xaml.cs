@@ -195,7 +195,7 @@ namespace PelroDex.Screens.WorkOrder.WorkOrder.Task
 					// When this preference is zero no inspection checks are evaluated and the
 					// completion date is recomputed from the work order; any other value requires
 					// every check result below to be complete.
-					if ((MIVATIXTechnicianPref.GetPreferenceById(1417)?.IntValue).Value == 0)
+					if ((MIVATIXTechnicianPref.GetPreferenceById(1417)?.IntValue ?? 0) == 0)
 					{
 						tsk.ProcessCompletionDateWithWorkOrderObject(wo);
 					}
@@ -226,13 +226,13 @@ namespace PelroDex.Screens.WorkOrder.WorkOrder.Task
 										break;
 									}
 
-									if (gicr.GcrHasValue && (String.IsNullOrWhiteSpace(gicr.GcrValue)) && gicr.GcrNotApplicable == false)
+									if (gicr.GcrHasValue && (String.IsNullOrWhiteSpace(gicr.GcrValue)) && gicr.GcrNotApplicable != true)
 									{
 										evalFailed = true;
 										break;
 									}
 
-									if (gicr.GcrHasComment && (String.IsNullOrWhiteSpace(gicr.GcrComments)) && gicr.GcrNotApplicable == false)
+									if (gicr.GcrHasComment && (String.IsNullOrWhiteSpace(gicr.GcrComments)) && gicr.GcrNotApplicable != true)
 									{
 										evalFailed = true;
 										break;
