@@ -157,8 +157,8 @@ namespace PelroDex.Screens.WorkOrder.WorkOrder.Task
 		/// <summary>
 		/// A picker is editable only when labor isn't required for that step and the task allows
 		/// setting that date. When the finish picker is locked, the finish flag and date are
-		/// cleared only for a new task (negative Id). A locked close picker always clears the close
-		/// flag and completion date.
+		/// cleared only for a new task (negative Id). A locked close picker likewise clears the close
+		/// flag and completion date only for a new task.
 		/// </summary>
 		private void EnableCloseFinishDatesCheckboxes()
 		{
@@ -194,8 +194,12 @@ namespace PelroDex.Screens.WorkOrder.WorkOrder.Task
 			else
 			{
 				closeChkBox.IsEnabled = false;
-				tsk.WotaskCloseTask = false;
-				tsk.WotaskCompletionDate = null;
+
+				if (tsk.Id < 0)
+				{
+					tsk.WotaskCloseTask = false;
+					tsk.WotaskCompletionDate = null;
+				}
 			}
 
 			// Both checkboxes are brought in line with the dates, which may just have been cleared
@@ -765,7 +769,7 @@ namespace PelroDex.Screens.WorkOrder.WorkOrder.Task
         private void UpdateSyncStatus()
 		{
 			// Runs on every appearance. A new task is forced to "1". An existing task whose status
-			// is not "0" is set to "2", and its work order is lifted from "0" to "2".
+			// is "0" is set to "2", and its work order is lifted from "0" to "2".
 			var wot = BusinessObject as MIVATIXWorkOrderTask;
 			var wo = wot.CurrentWorkOrder;
 			// See if anything has changed in this WOT
@@ -779,7 +783,7 @@ namespace PelroDex.Screens.WorkOrder.WorkOrder.Task
 					if (wo.Id > 0)
 						wo.SyncStatus = "2";
 				}
-				else if (!wot.SyncStatus.Equals("0"))
+				else if (wot.SyncStatus.Equals("0"))
 				{
 					wot.SyncStatus = "2";
 
