@@ -50,12 +50,15 @@ namespace PelroDex.Screens.WorkOrder.WorkOrder.Task
                 reqPart.WoreqpaRequiredDate = dateField.SelectedDateTime;
             }
 
-			// Runs on every page setup, new or existing, so the technician name is always
-			// overwritten with the current technician, or null when there is none.
-			reqPart.WkName = MIVATIXPersonnel.CurrentTech?.WkLastFirstName;
+			// Only a new record (negative Id) gets the current technician name, or null when
+			// there is none; existing records keep their stored name.
+            if (reqPart.Id < 0)
+            {
+                reqPart.WkName = MIVATIXPersonnel.CurrentTech?.WkLastFirstName;
 
-            // Reset to zero each time the page initializes, whatever value the record held.
-            reqPart.WoreqpaConvertedQuantity = 0.0;
+                // A new record starts at zero; existing records keep their stored value.
+                reqPart.WoreqpaConvertedQuantity = 0.0;
+            }
 
             techField.UpdateLabelAndText(reqPart.WkName);
 
