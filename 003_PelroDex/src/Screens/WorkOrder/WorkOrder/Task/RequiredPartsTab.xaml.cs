@@ -18,12 +18,16 @@ namespace PelroDex.Screens.WorkOrder.WorkOrder.Task
             ListingView.PostInsertionModificationAction = (obj) =>
             {
                 MIVATIXWorkOrderTask tsk = BusinessObject as MIVATIXWorkOrderTask;
-                // Only a task with a negative Id gets the saves and defaults; otherwise the
-                // inserted part is left untouched.
+                // Only a task with a negative Id is saved first; the inserted part
+                // gets its defaults either way.
                 if (tsk.Id < 0)
                 {
                     //prepopulate for new object
                     PreSaveBeforeReqPart(tsk, obj);
+                }
+                else
+                {
+                    SetUpReqPart(obj);
                 }
             };
 		}
