@@ -230,7 +230,7 @@ namespace PelroDex.UI
                     MIVATIXBuilding matchedBuilding = (matchingBuildingObjects.First() as MIVATIXBuilding);
                     string area_number = string.Join("-", locationBits.GetRange(building_seperator + 1, locationBits.Count - ((building_seperator + 1))));
 
-                    FacilityField.ExternalChangeValueToObject(this, matchedBuilding.FbFdId);
+                    FacilityField?.ExternalChangeValueToObject(this, matchedBuilding.FbFdId);
                     BuildingField.ExternalChangeValueToObject(this, matchedBuilding.Id);
 
                     AreaField?.ExternalChangeLabelToString(this, area_number);
