@@ -267,8 +267,8 @@ namespace PelroDex.UI
                     if (TimeTypeLookup != null)
                     {
                         MIVATIXRepairCenter rc = wo.RepairCenter;
-                        // wo.RepairCenter is dereferenced without a null check.
-                        TimeTypeLookup.ExternalChangeValueToObject(this, rc.RcTiId);
+                        // A work order without a repair center passes no time type.
+                        TimeTypeLookup.ExternalChangeValueToObject(this, rc?.RcTiId);
                         TimeTypeLookup.ReloadControl();
                     }
 
