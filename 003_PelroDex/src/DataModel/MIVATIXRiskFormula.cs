@@ -128,7 +128,7 @@ namespace PelroDex.DataModel
 						i++;
 						num = num + splitexpression[i];
 					}
-					var number = Convert.ToDouble(num);
+					var number = Convert.ToDouble(num, System.Globalization.CultureInfo.InvariantCulture);
 					numberStack.Add(number);
 				}
 				else if ((item.ToLower()).Equals("q"))
