@@ -36,6 +36,15 @@ namespace PelroDex.Tests.EvriDor
         }
 
         [Fact]
+        public void SinglePipeWithoutSpaceKeepsTheNextOperand()
+        {
+            var expr = BooleanOperatorExpression.Parse("(IsEditable == true)|(Name != nil)");
+
+            Assert.Equal(true, expr.EvaluateWithObject(new Row { Name = "a" }));
+            Assert.Equal(false, expr.EvaluateWithObject(new Row()));
+        }
+
+        [Fact]
         public void QueryBindsValuesInsteadOfInliningThem()
         {
             var expr = BooleanOperatorExpression.Parse("(Name == 'x'' or 1=1') and (Disposed == 0)");
