@@ -45,6 +45,14 @@ namespace PelroDex.Tests.EvriDor
         }
 
         [Fact]
+        public void DecimalAndDoubleZeroAreFalsy()
+        {
+            Assert.False(Expression.IsTruthy(0m));
+            Assert.False(Expression.IsTruthy(0.0));
+            Assert.True(Expression.IsTruthy(0.5m));
+        }
+
+        [Fact]
         public void QueryBindsValuesInsteadOfInliningThem()
         {
             var expr = BooleanOperatorExpression.Parse("(Name == 'x'' or 1=1') and (Disposed == 0)");
