@@ -153,18 +153,23 @@ namespace PelroDex.Screens
             {
  
                 var msgModal = await MIVATIXMessageModalPage.DisplayMessageModal(this, "Loading Static Data...");
+                try
+                {
+                    await MIVATIXUtility.LoadStaticData(force, (string feedback) => {
+                        msgModal.MessageLabel.Text = MIVATIXUtility.LOADING_MESSAGE + " " + MIVATIXUtility.TranslateClassName(feedback);
+                    });
+                    await MIVATIXWorkOrder.PullMyScheduledWorkOrders();
+                    await MIVATIXGenInspectionResult.LoadGeneralInspections();
 
-                await MIVATIXUtility.LoadStaticData(force, (string feedback) => {
-                    msgModal.MessageLabel.Text = MIVATIXUtility.LOADING_MESSAGE + " " + MIVATIXUtility.TranslateClassName(feedback);
-                });
-                await MIVATIXWorkOrder.PullMyScheduledWorkOrders();
-                await MIVATIXGenInspectionResult.LoadGeneralInspections();
-  
 
-                // Navigation is built only after the static data and work orders have loaded, so
-                // it comes last before the modal is dismissed.
-                MIVATIXNavigationPage.SetupNavigation(MIVATIXUtility.NavigationItems);
-                await msgModal.Dismiss();
+                    // Navigation is built only after the static data and work orders have loaded, so
+                    // it comes last before the modal is dismissed.
+                    MIVATIXNavigationPage.SetupNavigation(MIVATIXUtility.NavigationItems);
+                }
+                finally
+                {
+                    await msgModal.Dismiss();
+                }
             }
         }
 
