@@ -86,12 +86,17 @@ namespace PelroDex.Screens
 			{
 				var messageModal = await MIVATIXMessageModalPage.DisplayMessageModal(this, "Loading Static Data...");
 
-				await MIVATIXUtility.LoadStaticData(force: true, feedback: feedback =>
+				try
 				{
-					messageModal.MessageLabel.Text = $"{MIVATIXUtility.LOADING_MESSAGE} {MIVATIXUtility.TranslateClassName(feedback)}";
-				});
-
-				await messageModal.Dismiss();
+					await MIVATIXUtility.LoadStaticData(force: true, feedback: feedback =>
+					{
+						messageModal.MessageLabel.Text = $"{MIVATIXUtility.LOADING_MESSAGE} {MIVATIXUtility.TranslateClassName(feedback)}";
+					});
+				}
+				finally
+				{
+					await messageModal.Dismiss();
+				}
 			});
 		}
 
