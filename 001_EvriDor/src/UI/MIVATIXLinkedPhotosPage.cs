@@ -307,9 +307,12 @@ namespace EvriDor.UI
                 }
                 else
                 {
-                    // new Uri throws UriFormatException if the URL is not absolute and well
-                    // formed.
-                    image.Source = new UriImageSource() { Uri = new Uri(ldoc.LdsDocumentUrl) }; 
+                    // A URL that is not absolute and well formed leaves the image empty.
+                    Uri uri;
+                    if (Uri.TryCreate(ldoc.LdsDocumentUrl, UriKind.Absolute, out uri))
+                    {
+                        image.Source = new UriImageSource() { Uri = uri };
+                    }
                 }
 
                 // OnTapped finds the file name by matching the image reference, so each entry must
