@@ -21,13 +21,14 @@ namespace PelroDex.Screens.WorkOrder.WorkOrder
 			if (MIVATIXUtility.IsNetworkReachable())
 				{
 				var vrViewerLink = bo.MwiMatterportLink;
-				if (string.IsNullOrWhiteSpace(vrViewerLink))
+				Uri vrViewerUri;
+				if (string.IsNullOrWhiteSpace(vrViewerLink) || !Uri.TryCreate(vrViewerLink, UriKind.Absolute, out vrViewerUri))
 				{
 					MIVATIXUtility.FindContainingPage(this).DisplayAlert(MIVATIXUtility.ERROR_TITLE, MIVATIXUtility.Translate("iPadSystemMessages", "msgInvalidVRViewerLink", "Unable to open VR Viewer link"), MIVATIXUtility.OK_BUTTON_TITLE);
 				}
 				else
 				{
-					Device.OpenUri(new Uri(vrViewerLink));
+					Device.OpenUri(vrViewerUri);
 				}
 			}
 		}
