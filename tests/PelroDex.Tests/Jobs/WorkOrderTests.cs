@@ -307,6 +307,20 @@ namespace PelroDex.Tests.Jobs
         }
 
         [Fact]
+        public void OpeningATaskWithATickedBoxChangesNothing()
+        {
+            using (var s = new Session(changeSeed: seed =>
+            {
+                ((JArray)seed["tables"]["f_workOrderTask"]).Single(t => (long)t["woTask_pk"] == 10089)["woTask_notLocated"] = true;
+            }))
+            {
+                s.SignIn();
+                Assert.Contains("[x] chkNotLocated", OpenTask(s, "Sink"));
+                Assert.DoesNotContain("ALERT", s.Do("back"));
+            }
+        }
+
+        [Fact]
         public void ChecklistValueAndTaskComment()
         {
             using (var s = new Session())
