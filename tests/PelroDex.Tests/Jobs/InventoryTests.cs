@@ -53,6 +53,18 @@ namespace PelroDex.Tests.Jobs
         }
 
         [Fact]
+        public void PreferredRepairCenterListOpensWhenTheRepairCenterListEndsInAComma()
+        {
+            using (var s = new Session(changeSeed: seed => ((JArray)seed["tables"]["f_equipment"]).OfType<JObject>()
+                .First(r => (int)r["fm_pk"] == 10070)["rclinks"] = "10022,"))
+            {
+                s.SignIn();
+                OpenItem(s, "Equipment", "AHU");
+                Assert.Contains("HVAC | HVAC Shop", s.Do("tap txtPrefRepairCenter") + s.Phone.Render());
+            }
+        }
+
+        [Fact]
         public void DuplicateTakesAScannedTagAndIsPushed()
         {
             using (var s = new Session())
