@@ -220,9 +220,9 @@ namespace PelroDex.DataModel
                 ClearTransientError("InternalParentTagCompare");
             }
 
-            // Flags a stored asset with the same tag unless SyncStatus is "0". Unlike areas, this
-            // runs for existing records too.
-            if (MIVATIXUtility.SharedDbConnection.FindByUniqueName(typeof(MIVATIXAsset), "PTagNumber", PTagNumber) != null
+            // Flags another stored asset with the same tag unless SyncStatus is "0". Unlike areas,
+            // this runs for existing records too.
+            if (MIVATIXUtility.SharedDbConnection.QueryForRecords(typeof(MIVATIXAsset), "PTagNumber", PTagNumber).Exists(a => ((MIVATIXAsset)a).Id != Id)
                 && SyncStatus != "0")
             {
                 SetTransientError("InternalTagUniqueness",
