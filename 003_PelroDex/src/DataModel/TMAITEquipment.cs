@@ -67,13 +67,13 @@ namespace PelroDex.DataModel
             base.PerformInternalValidation();
 
             // Tag number must be unique, don't allow duplicate tags if more than one new equipment record exists in the system (10.08.01.42)
-            if (MIVATIXUtility.SharedDbConnection.FindByUniqueName(typeof(TMAITEquipment), "ItfmTagNumber", ItfmTagNumber) != null &&
+            if (MIVATIXUtility.SharedDbConnection.QueryForRecords(typeof(TMAITEquipment), "ItfmTagNumber", ItfmTagNumber).Exists(e => ((TMAITEquipment)e).Id != Id) &&
                 SyncStatus != "0")
             {
                 // The error key "InternalTagUniqueness" is what ClearTransientError removes below,
-                // so both calls must use the same string. The error is raised only when a record
-                // with this tag is found and SyncStatus is not "0"; with status "0" any match is
-                // ignored and the error is cleared.
+                // so both calls must use the same string. The error is raised only when another
+                // record with this tag is found and SyncStatus is not "0"; with status "0" any match
+                // is ignored and the error is cleared.
                 SetTransientError("InternalTagUniqueness", MIVATIXUtility.Translate("iPadSystemMessages/msgUniqueTag", "Tag number must be unique"));
             }
             else ClearTransientError("InternalTagUniqueness");
