@@ -55,9 +55,9 @@ namespace PelroDex.DataModel
         public override void PerformInternalValidation()
         {
             base.PerformInternalValidation();
-            // Any stored equipment with the same control number counts as a clash, except when
-            // SyncStatus is "0". A null control number is also passed to the lookup.
-            if (MIVATIXUtility.SharedDbConnection.FindByUniqueName(typeof(TMACEEquipment), "CeControlNumber", CeControlNumber) != null && SyncStatus != "0")
+            // Any other stored equipment with the same control number counts as a clash, except
+            // when SyncStatus is "0". A null control number is also passed to the lookup.
+            if (MIVATIXUtility.SharedDbConnection.QueryForRecords(typeof(TMACEEquipment), "CeControlNumber", CeControlNumber).Exists(e => ((TMACEEquipment)e).Id != Id) && SyncStatus != "0")
             {
                 SetTransientError("InternalTagUniqueness", MIVATIXUtility.Translate("iPadSystemMessages/msgUniqueTag", "Tag number must be unique"));
             }
