@@ -169,7 +169,7 @@ namespace PelroDex.DataModel
             // error is added.
             base.PerformInternalValidation();
             //check NsCode!
-            if (MIVATIXUtility.SharedDbConnection.FindByUniqueName(typeof(MIVATIXEntity), "NsCode", NsCode) != null)
+            if (MIVATIXUtility.SharedDbConnection.QueryForRecords(typeof(MIVATIXEntity), "NsCode", NsCode).Exists(e => ((MIVATIXEntity)e).Id != Id))
             {
                 // Sets a transient error under a fixed key so a later pass can clear it. The
                 // message text is looked up for translation and falls back to the English text
@@ -177,11 +177,11 @@ namespace PelroDex.DataModel
                 SetTransientError("InternalTagUniqueness",
                     MIVATIXUtility.Translate("iPadSystemMessages/msgUniqueCode", "Code number must be unique"));
                 // Returning here leaves the error set. A later validation clears it only if no
-                // record with this NsCode is found.
+                // other record with this NsCode is found.
                 return;
             }
-            // Reached only when no record with this code is found, which removes any uniqueness
-            // error left from an earlier pass.
+            // Reached only when no other record with this code is found, which removes any
+            // uniqueness error left from an earlier pass.
             ClearTransientError("InternalTagUniqueness");
         }
 
