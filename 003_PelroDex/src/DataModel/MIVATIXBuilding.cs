@@ -41,9 +41,9 @@ namespace PelroDex.DataModel
             // above are never checked for a duplicate code on this path.
             if (Id < 0)
             {
-                // A match on FbCode among stored buildings means the code is already taken; a null
-                // result means it is free.
-                if (MIVATIXUtility.SharedDbConnection.FindByUniqueName(typeof (MIVATIXBuilding), "FbCode", FbCode) != null)
+                // A match on FbCode among other stored buildings means the code is already taken;
+                // no match means it is free.
+                if (MIVATIXUtility.SharedDbConnection.QueryForRecords(typeof (MIVATIXBuilding), "FbCode", FbCode).Exists(b => ((MIVATIXBuilding)b).Id != Id))
                 {
                     SetTransientError("InternalTagUniqueness", MIVATIXUtility.Translate("iPadSystemMessages/msgUniqueCode", "Code number must be unique"));
                 }
