@@ -224,9 +224,9 @@ namespace PelroDex.DataModel {
 				}
 
 
-				// Any stored area with the same unit ID counts as a clash. Records outside the
+				// Any other stored area with the same unit ID counts as a clash. Records outside the
 				// branch above keep whatever uniqueness error they last had.
-				if (MIVATIXUtility.SharedDbConnection.FindByUniqueName(typeof(MIVATIXArea), "FuUnitNumber", FuUnitNumber) != null) {
+				if (MIVATIXUtility.SharedDbConnection.QueryForRecords(typeof(MIVATIXArea), "FuUnitNumber", FuUnitNumber).Exists(a => ((MIVATIXArea)a).Id != Id)) {
 					SetTransientError("InternalTagUniqueness",
 						MIVATIXUtility.Translate("iPadSystemMessages/msgUniqueUnitID", "Unit ID must be unique"));
 				}else
