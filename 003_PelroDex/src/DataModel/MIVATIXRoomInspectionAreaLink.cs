@@ -55,7 +55,7 @@ namespace PelroDex.DataModel
 			public string FbName { get; set; }
 			[MIVATIXFeedName("fd_pk")]
 			public long? FdId { get; set; }
-			[MIVATIXFeedName("fd_code ")]
+			[MIVATIXFeedName("fd_code")]
 			public string FdCode { get; set; }
 			[MIVATIXFeedName("fd_name")]
 			public string FdName { get; set; }
