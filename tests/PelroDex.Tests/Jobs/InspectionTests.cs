@@ -122,6 +122,17 @@ namespace PelroDex.Tests.Jobs
         }
 
         [Fact]
+        public void ANotApplicableCheckLeavesTheNextUnansweredCheckRequired()
+        {
+            using (var s = new Session(changeSeed: seed => seed["tables"]["f_genInspectionCheckResults"][0]["GCR_NotApplicable"] = "1"))
+            {
+                OpenGeneralInspection(s);
+                var inspection = MIVATIXUtility.SharedDbConnection.FindById<MIVATIXGenInspectionResult>(10103L);
+                Assert.False(new MIVATIXWorkOrderTask { GinId = 10103 }.CompletedAllGIRequiredChecks(inspection));
+            }
+        }
+
+        [Fact]
         public void FailedCheckRaisesACorrectiveWorkOrder()
         {
             using (var s = new Session())
