@@ -1,4 +1,6 @@
 using System.Linq;
+using EvriDor;
+using EvriDor.DataModel;
 using EvriDor.UI;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -161,6 +163,20 @@ namespace PelroDex.Tests.Jobs
                 Assert.Equal("Library", map.Title);
                 Assert.Equal(39.799, map.Lat, 3);
                 Assert.Equal(-89.644, map.Lon, 3);
+            }
+        }
+
+        [Fact]
+        public void AnEditedVehicleIsNoDuplicateOfItsOwnTag()
+        {
+            using (var s = new Session())
+            {
+                s.SignIn();
+                OpenItem(s, "Vehicles", "VAN");
+                var van = MIVATIXUtility.SharedDbConnection.FindById(MIVATIXUtility.GetType("PelroDex.DataModel.MIVATIXVehicle"), 10073L);
+                van.SyncStatus = MIVATIXBusinessObject.SyncStatusModified;
+                van.PerformInternalValidation();
+                Assert.DoesNotContain("Tag number must be unique", van.GetTransientErrors());
             }
         }
 
