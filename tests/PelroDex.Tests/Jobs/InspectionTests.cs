@@ -133,6 +133,22 @@ namespace PelroDex.Tests.Jobs
         }
 
         [Fact]
+        public void WithBypassCheckoutAnotherInspectorsCheckStaysLocked()
+        {
+            using (var s = new Session(changeSeed: seed =>
+            {
+                seed["tables"]["f_repairCenter"][0]["rc_GIBypassCheckOut"] = "1";
+                seed["tables"]["f_genInspectionCheckResults"][1]["GCR_InspectedBy_fk"] = 8;
+            }))
+            {
+                OpenGeneralInspection(s);
+                var check = MIVATIXUtility.SharedDbConnection.FindById<MIVATIXGenInspectionCheckResult>(10107L);
+                Assert.True(check.ItemResult.SectionResult.InspectionResult.HasRcByPassCheckout);
+                Assert.False(check.IsCheckedOutToMe);
+            }
+        }
+
+        [Fact]
         public void FailedCheckRaisesACorrectiveWorkOrder()
         {
             using (var s = new Session())
