@@ -149,6 +149,22 @@ namespace PelroDex.Tests.Jobs
         }
 
         [Fact]
+        public void FinishDateBeforeTheRequestDateStillMeetsTheCheckInGate()
+        {
+            using (var s = new Session())
+            {
+                OpenGeneralInspection(s);
+                s.Do("tap Check Out");
+                s.Do("tap finishDT");
+                Assert.Contains("Finish date precedes the Request date", s.Do("type finishDT 2020-01-01 08:00"));
+                // OK keeps the early date, but the checked-out inspection still refuses it.
+                Assert.Contains("until the inspection has been checked in", s.Do("answer OK"));
+                s.Do("answer OK");
+                Assert.DoesNotContain("01/01/2020", s.Phone.Render());
+            }
+        }
+
+        [Fact]
         public void FailedCheckRaisesACorrectiveWorkOrder()
         {
             using (var s = new Session())
