@@ -57,6 +57,29 @@ namespace PelroDex.Tests.Jobs
         }
 
         [Fact]
+        public void PartDisbursementOnATypedWorkOrderSaveAndAddKeepsTheFirstEntry()
+        {
+            using (var s = new Session())
+            {
+                s.SignIn();
+                s.OpenMenu("Part Disbursement");
+                s.Do("tap add_white.png");
+                // A work order number typed, not chosen, leaves the entry without a work order id.
+                s.Do("type txtWONumber WO-000101");
+                s.Do("type txtTask HVAC-FLT");
+                Choose(s, "txtPartCode", "FLT");
+                s.Do("type txtQuantity 3");
+                s.Do("tap Save and Add");
+                Choose(s, "txtPartCode", "FLT");
+                s.Do("type txtQuantity 2");
+                s.Do("tap Save");
+                var saved = MIVATIXUtility.SharedDbConnection.QueryForRecords<MIVATIXPartDisbursement>();
+                Assert.Equal(new long?[] { 2, 3 }, saved.Select(p => p.OhQty).OrderBy(q => q));
+                Assert.All(saved, p => Assert.Equal("WO-000101", p.OhWoNo));
+            }
+        }
+
+        [Fact]
         public void POReceivingChecksQuantitiesTakesASerialPerUnitAndPushesTheBatch()
         {
             using (var s = new Session())
