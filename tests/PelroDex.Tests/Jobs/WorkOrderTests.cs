@@ -321,6 +321,30 @@ namespace PelroDex.Tests.Jobs
         }
 
         [Fact]
+        public void ALockedCloseKeepsAClosedTasksCompletionDate()
+        {
+            using (var s = new Session(changeSeed: seed =>
+            {
+                ((JArray)seed["tables"]["f_technicianMobilePref"]).Single(p => (long)p["clientPrefType_pk"] == 1434)["userPref_value"] = "1";
+                // A task closed in the office, on an open work order, while labor is required to close.
+                var tasks = (JArray)seed["tables"]["f_workOrderTask"];
+                var closed = tasks.Single(t => (long)t["woTask_pk"] == 10100).DeepClone();
+                closed["woTask_pk"] = 10300;
+                closed["woTask_wo_fk"] = 10088;
+                tasks.Add(closed);
+            }))
+            {
+                s.SignIn();
+                OpenWorkOrder(s, "Sink");
+                s.Do("tap _Tasks");
+                s.Do("row 1");
+                var task = s.Do("show");
+                Assert.Contains("txtCompletion: " + new DateTime(2023, 12, 12).ToString("d"), task);
+                Assert.Contains("[x] chkCloseTask", task);
+            }
+        }
+
+        [Fact]
         public void ChecklistValueAndTaskComment()
         {
             using (var s = new Session())
