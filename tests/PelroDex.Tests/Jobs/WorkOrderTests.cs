@@ -396,6 +396,20 @@ namespace PelroDex.Tests.Jobs
                 s.Do("row 2");
                 s.Do("tap _Show Availability");
                 Assert.Contains("_Quantity | 2 | Avail_ | 40 |", s.Do("show"));
+
+                // A part added to a task already on the server carries the technician.
+                s.Do("back");
+                s.Do("tap add_white.png");
+                s.Do("tap ellipsis");
+                s.Do("type SearchEntry FLT");
+                s.Do("row 2");
+                s.Do("type txtQuantity 3");
+                s.Do("tap Save");
+                s.Do("tap Save");
+                s.Do("tap Save");
+                Assert.True(s.Synced());
+                var added = s.ServerRows("f_workorderrequiredPart").OfType<JObject>().Single(r => (double?)r["woreqpa_quantity"] == 3);
+                Assert.Equal(10065, (long?)added["woreqpa_wk_fk"]);
             }
         }
 
