@@ -1359,7 +1359,7 @@ namespace EvriDor
 
         }
         public static string GetFullControlName(Element val) {
-            string sns = MIVATIXUtility.GetScreenName(val as Element);
+            string sns = MIVATIXUtility.GetScreenName(val);
 
             string cns = (val as ITMAUsesLangstring).ControlName;
             if (sns == null || cns == null)
@@ -2139,7 +2139,7 @@ namespace EvriDor
 			{
                 // Every read reloads the stored session before asking the retriever for the items.
                 LoadUserdataFromProperties();
-				return NavigationItemRetriever() as List<MIVATIXNavigationItem>;
+				return NavigationItemRetriever();
 			}
 		}
 
@@ -2543,7 +2543,7 @@ namespace EvriDor
             bo?.ClearTransientError(ctrlnm);
 
 
-			if (!((ITMADataControl)c).IsSubjectToValidations())
+			if (!c.IsSubjectToValidations())
 			{
 				return true;
 			}

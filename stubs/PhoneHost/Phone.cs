@@ -420,7 +420,7 @@ namespace PhoneHost
 
         static IEnumerable<object> Rows(ListView lv)
         {
-            var source = lv.ItemsSource as IEnumerable;
+            var source = lv.ItemsSource;
             if (source == null)
             {
                 return Enumerable.Empty<object>();
@@ -882,7 +882,7 @@ namespace PhoneHost
             if (list.IsGroupingEnabled)
             {
                 int group = 0;
-                foreach (var g in ((IEnumerable)list.ItemsSource).Cast<object>())
+                foreach (var g in list.ItemsSource.Cast<object>())
                 {
                     var members = ((IEnumerable)g).Cast<object>().ToList();
                     int index = members.IndexOf(item);

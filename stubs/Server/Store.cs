@@ -34,7 +34,7 @@ namespace Server
 		{
 			long l;
 			var s = Text(key);
-			return s != null && long.TryParse(s, out l) ? l : (long?)null;
+			return s != null && long.TryParse(s, out l) ? l : null;
 		}
 
 		public bool Flag(string key)

@@ -216,13 +216,13 @@ namespace Server
 				case 'd':
 					var a = ParseDate(stored.ToString(), CultureInfo.InvariantCulture, true);
 					var b = ParseDate(given, culture, false);
-					return a == null || b == null ? (int?)null : a.Value.CompareTo(b.Value);
+					return a == null || b == null ? null : a.Value.CompareTo(b.Value);
 				case 'i':
 				case 'L':
 				case 'n':
 					var x = ParseNumber(stored, CultureInfo.InvariantCulture);
 					var y = ParseNumber(new JValue(given), culture);
-					return x == null || y == null ? (int?)null : x.Value.CompareTo(y.Value);
+					return x == null || y == null ? null : x.Value.CompareTo(y.Value);
 				default:
 					return string.Compare(stored.ToString(), given, StringComparison.OrdinalIgnoreCase);
 			}

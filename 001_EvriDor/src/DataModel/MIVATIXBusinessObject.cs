@@ -1197,7 +1197,7 @@ namespace EvriDor.DataModel {
 			{
 				if (elt != null)
 				{
-					T tmao = (T)elt;
+					T tmao = elt;
 					if (tmao.SyncStatus != SyncStatusDeleted)
 					{
 						var fk = MIVATIXUtility.GetPropertyAsString(tmao, externalForeignKey);
@@ -2286,7 +2286,7 @@ namespace EvriDor.DataModel {
 			// class declares a primary-key feed name; without it this lookup throws
 			// KeyNotFoundException.
 			var pk_fn = mappings["Id"];
-			var ret_id = ((JToken)feed_data).Value<long>(pk_fn);
+			var ret_id = feed_data.Value<long>(pk_fn);
 			MIVATIXBusinessObject model = null;
 			// When not saving, the local copy is never looked up, so every feed row becomes a
 			// fresh unsaved instance.

@@ -44,10 +44,10 @@ namespace EvriDor.UI
             {
                 MIVATIXBusinessObjectView boview = new MIVATIXBusinessObjectView();
                 boview.Content = toolbar;
-                if (((ITMADataControl)ctrl).BusinessObjectContainer != null)
+                if (ctrl.BusinessObjectContainer != null)
                 {
-                    boview.BusinessObjectContainer = ((ITMADataControl)ctrl).BusinessObjectContainer;
-                    boview.BusinessObject = ((ITMADataControl)ctrl).BusinessObjectContainer.BusinessObject;
+                    boview.BusinessObjectContainer = ctrl.BusinessObjectContainer;
+                    boview.BusinessObject = ctrl.BusinessObjectContainer.BusinessObject;
                 }
                 // Runs even with no container, leaving the view with no business object.
                 boview.DataControlInit();

@@ -1568,7 +1568,7 @@ namespace EvriDor.UI {
 
             // The cast to container has no null check, so newPage must implement
             // ITMABusinessObjectContainer.
-            await currentPage.Navigation.PushAsync (newPage as Page, true);
+            await currentPage.Navigation.PushAsync (newPage, true);
         }
 
         /// <summary>

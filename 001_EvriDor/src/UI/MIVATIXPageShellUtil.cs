@@ -282,7 +282,7 @@ namespace EvriDor.UI
             shell.SaveShellBusinessObjects();
             // Replaces the saved object with a new one of the same runtime type and rebuilds the
             // fields, so the page stays open for the next entry.
-            MIVATIXBusinessObject bo = (MIVATIXBusinessObject)MIVATIXBusinessObject.CreateBusinessObject(shell.BusinessObject.GetType());
+            MIVATIXBusinessObject bo = MIVATIXBusinessObject.CreateBusinessObject(shell.BusinessObject.GetType());
             shell.BusinessObject = bo;
             shell.ResetupFields();
         }

@@ -42,7 +42,7 @@ namespace PelroDex.DataModel
 		{
 			get
 			{
-				return HasManyLookup<MIVATIXRiskQuestion>("RiskquestionFormulaId") as List<MIVATIXRiskQuestion>;
+				return HasManyLookup<MIVATIXRiskQuestion>("RiskquestionFormulaId");
 			}
 		}
 
@@ -51,7 +51,7 @@ namespace PelroDex.DataModel
 		{
 			get
 			{
-				return HasManyLookup<MIVATIXRiskFactorRange>("RiskFactorRangeFormulaId") as List<MIVATIXRiskFactorRange>;
+				return HasManyLookup<MIVATIXRiskFactorRange>("RiskFactorRangeFormulaId");
 			}
 		}
 

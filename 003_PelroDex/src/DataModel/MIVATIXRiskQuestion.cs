@@ -25,7 +25,7 @@ namespace PelroDex.DataModel
 		{
 			get
 			{
-				return HasManyLookup<MIVATIXRiskAnswer>("RiskAnswerRiskQuestionId") as List<MIVATIXRiskAnswer>;
+				return HasManyLookup<MIVATIXRiskAnswer>("RiskAnswerRiskQuestionId");
 			}
 		}
 

@@ -110,7 +110,7 @@ namespace PelroDex.DataModel
 				{
 					// Form ratings belong to the inspection form through RinpIfmId, not to this
 					// inspection, so every inspection using the same form gets the same list.
-					return ((System.Collections.Generic.List<object>)DbConnection.QueryForRecords(typeof(MIVATIXRoomInspectionFormRatingLink), "RatfIfmId", RinpIfmId)).Cast<MIVATIXRoomInspectionFormRatingLink>().ToList();
+					return DbConnection.QueryForRecords(typeof(MIVATIXRoomInspectionFormRatingLink), "RatfIfmId", RinpIfmId).Cast<MIVATIXRoomInspectionFormRatingLink>().ToList();
 				}
 			}
 
@@ -120,7 +120,7 @@ namespace PelroDex.DataModel
 				get
 				{
 					// Form point exceptions are also looked up by the form id.
-					return ((System.Collections.Generic.List<object>)DbConnection.QueryForRecords(typeof(MIVATIXRoomInspectionFormPointExceptionLink), "PtsfIfmId", RinpIfmId)).Cast<MIVATIXRoomInspectionFormPointExceptionLink>().ToList();
+					return DbConnection.QueryForRecords(typeof(MIVATIXRoomInspectionFormPointExceptionLink), "PtsfIfmId", RinpIfmId).Cast<MIVATIXRoomInspectionFormPointExceptionLink>().ToList();
 				}
 			}
 
@@ -129,7 +129,7 @@ namespace PelroDex.DataModel
 			{
 				get
 				{
-					return HasManyLookup<MIVATIXRoomInspectionAreaLink>("IphRinpId") as List<MIVATIXRoomInspectionAreaLink>;
+					return HasManyLookup<MIVATIXRoomInspectionAreaLink>("IphRinpId");
 				}
 			}
 
@@ -138,7 +138,7 @@ namespace PelroDex.DataModel
 			{
 				get
 				{
-					return HasManyLookup<MIVATIXRoomInspectionPersonnelLink>("RinpwkRinpId") as List<MIVATIXRoomInspectionPersonnelLink>;
+					return HasManyLookup<MIVATIXRoomInspectionPersonnelLink>("RinpwkRinpId");
 				}
 			}
 

@@ -145,7 +145,7 @@ namespace PelroDex.DataModel
 				get
 				{
 					// Point links join back to this area through their IrhIphId field.
-					return HasManyLookup<MIVATIXRoomInspectionAreaPointLink>("IrhIphId", false, false) as List<MIVATIXRoomInspectionAreaPointLink>;
+					return HasManyLookup<MIVATIXRoomInspectionAreaPointLink>("IrhIphId", false, false);
 				}
 			}
 
@@ -154,7 +154,7 @@ namespace PelroDex.DataModel
 			{
 				get
 				{
-					return HasManyLookup<MIVATIXRoomInspectionMWI>("AreaId") as List<MIVATIXRoomInspectionMWI>;
+					return HasManyLookup<MIVATIXRoomInspectionMWI>("AreaId");
 				}
 			}
 

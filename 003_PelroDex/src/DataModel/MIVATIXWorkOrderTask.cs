@@ -575,7 +575,7 @@ namespace PelroDex.DataModel
 
 		public ITMATimableObject GetTimedObject(string timerType)
 		{
-			return (ITMATimableObject)this;
+			return this;
 		}
 			
 		/// <summary>

@@ -180,7 +180,7 @@ namespace PelroDex.UI
             {
                 if (BusinessObject is MIVATIXWorkOrderLabor labor)
                 {
-                    MIVATIXTrade t_default = task.GetDefaultTradeForTech(tech) as MIVATIXTrade;
+                    MIVATIXTrade t_default = task.GetDefaultTradeForTech(tech);
                     if (t_default != null)
                     {
                         TradeLookup.ExternalChangeValueToObject(this, t_default.Id);
@@ -188,12 +188,12 @@ namespace PelroDex.UI
                     }
                     // Comparing a nullable with 0 is true when the value is null, so a null
                     // WkCstId or WkShftId is still pushed to the lookup.
-                    if (tech.WkCstId != (long?)0)
+                    if (tech.WkCstId != 0)
                     {
                         AccountLookup.ExternalChangeValueToObject(this, tech.WkCstId);
                         AccountLookup.ReloadControl();
                     }
-                    if (tech.WkShftId != (long?)0)
+                    if (tech.WkShftId != 0)
                     {
                         ShiftLookup.ExternalChangeValueToObject(this, tech.WkShftId);
                         ShiftLookup.ReloadControl();

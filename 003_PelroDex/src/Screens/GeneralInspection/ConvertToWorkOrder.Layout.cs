@@ -180,9 +180,9 @@ namespace PelroDex.Screens.GeneralInspection
 			lkpArea.EnableIf = "((IsGroupWorkOrder != true) and (IsEntityWorkOrder != true))";
 			stackLayout.Children.Add (lkpArea);
 
-			((MIVATIXStackLayout)itemTypeStaticLookup).FieldName = "WoItemTypeId";
-			((MIVATIXStackLayout)itemTypeStaticLookup).ControlName = "ddlItemType";
-			((MIVATIXStackLayout)itemTypeStaticLookup).ScreenName = "mGOGenInspectionConvertToWO";
+			itemTypeStaticLookup.FieldName = "WoItemTypeId";
+			itemTypeStaticLookup.ControlName = "ddlItemType";
+			itemTypeStaticLookup.ScreenName = "mGOGenInspectionConvertToWO";
 			// With deselection disabled and the select index used when the value is null, the item
 			// type always shows an entry. A new record starts on "Select Item".
 			itemTypeStaticLookup.DisableDeselection = true;
@@ -292,7 +292,7 @@ namespace PelroDex.Screens.GeneralInspection
 			// When an item is picked, its description is pushed into the read-only tag description
 			// field. Each item lookup has a listener like this, using its own description field.
 			var equipmentListener = new MIVATIXNotificationListenerEntry ();
-			equipmentListener.Target = (ITMANotificationListener)WoTagDescriptionField;
+			equipmentListener.Target = WoTagDescriptionField;
 			equipmentListener.ValueFieldName = "FmDescription";
 			equipmentLookup.NotificationListeners.Add (equipmentListener);
 			stackLayout.Children.Add (equipmentLookup);
@@ -309,7 +309,7 @@ namespace PelroDex.Screens.GeneralInspection
 			assetLookup.ShouldFilterByLocation = true;
 			assetLookup.NeedsHydratedSearch = true;
 			var assetListener = new MIVATIXNotificationListenerEntry ();
-			assetListener.Target = (ITMANotificationListener)WoTagDescriptionField;
+			assetListener.Target = WoTagDescriptionField;
 			assetListener.ValueFieldName = "PDescription";
 			assetLookup.NotificationListeners.Add (assetListener);
 			stackLayout.Children.Add (assetLookup);
@@ -326,7 +326,7 @@ namespace PelroDex.Screens.GeneralInspection
 			entityLookup.ShouldFilterByLocation = true;
 			entityLookup.NeedsHydratedSearch = true;
 			var entityListener = new MIVATIXNotificationListenerEntry ();
-			entityListener.Target = (ITMANotificationListener)WoTagDescriptionField;
+			entityListener.Target = WoTagDescriptionField;
 			entityListener.ValueFieldName = "NsName";
 			entityLookup.NotificationListeners.Add (entityListener);
 			stackLayout.Children.Add (entityLookup);
@@ -342,7 +342,7 @@ namespace PelroDex.Screens.GeneralInspection
 			groupLookup.SearchRemoteOnly = true;
 			groupLookup.NeedsHydratedSearch = true;
 			var groupListener = new MIVATIXNotificationListenerEntry ();
-			groupListener.Target = (ITMANotificationListener)WoTagDescriptionField;
+			groupListener.Target = WoTagDescriptionField;
 			groupListener.ValueFieldName = "GrpDescription";
 			groupLookup.NotificationListeners.Add (groupListener);
 			stackLayout.Children.Add (groupLookup);
@@ -359,7 +359,7 @@ namespace PelroDex.Screens.GeneralInspection
 			toolLookup.ShouldFilterByLocation = true;
 			toolLookup.NeedsHydratedSearch = true;
 			var toolListener = new MIVATIXNotificationListenerEntry ();
-			toolListener.Target = (ITMANotificationListener)WoTagDescriptionField;
+			toolListener.Target = WoTagDescriptionField;
 			toolListener.ValueFieldName = "CrToolName";
 			toolLookup.NotificationListeners.Add (toolListener);
 			stackLayout.Children.Add (toolLookup);
@@ -376,7 +376,7 @@ namespace PelroDex.Screens.GeneralInspection
 			vehicleLookup.ShouldFilterByLocation = true;
 			vehicleLookup.NeedsHydratedSearch = true;
 			var vehicleListener = new MIVATIXNotificationListenerEntry ();
-			vehicleListener.Target = (ITMANotificationListener)WoTagDescriptionField;
+			vehicleListener.Target = WoTagDescriptionField;
 			vehicleListener.ValueFieldName = "FvDescription";
 			vehicleLookup.NotificationListeners.Add (vehicleListener);
 			stackLayout.Children.Add (vehicleLookup);
@@ -393,7 +393,7 @@ namespace PelroDex.Screens.GeneralInspection
 			biomedLookup.ShouldFilterByLocation = true;
 			biomedLookup.NeedsHydratedSearch = true;
 			var biomedListener = new MIVATIXNotificationListenerEntry ();
-			biomedListener.Target = (ITMANotificationListener)WoTagDescriptionField;
+			biomedListener.Target = WoTagDescriptionField;
 			biomedListener.ValueFieldName = "CeName";
 			biomedLookup.NotificationListeners.Add (biomedListener);
 			stackLayout.Children.Add (biomedLookup);
@@ -410,7 +410,7 @@ namespace PelroDex.Screens.GeneralInspection
 			itEquipmentLookup.ShouldFilterByLocation = true;
 			itEquipmentLookup.NeedsHydratedSearch = true;
 			var itEquipmentListener = new MIVATIXNotificationListenerEntry ();
-			itEquipmentListener.Target = (ITMANotificationListener)WoTagDescriptionField;
+			itEquipmentListener.Target = WoTagDescriptionField;
 			itEquipmentListener.ValueFieldName = "ItfmDescription";
 			itEquipmentLookup.NotificationListeners.Add (itEquipmentListener);
 			stackLayout.Children.Add (itEquipmentLookup);
@@ -434,13 +434,13 @@ namespace PelroDex.Screens.GeneralInspection
 			// Picking a repair centre overwrites the work order type with the centre's default.
 			// Because NotifyOnBlankValues is set, a centre with no default clears the type too.
 			var typeListener = new MIVATIXNotificationListenerEntry ();
-			typeListener.Target = (ITMANotificationListener)typeField;
+			typeListener.Target = typeField;
 			typeListener.ValueFieldName = "RcWcId";
 			typeListener.NotifyOnBlankValues = true;
 			typeListener.ShouldOverwriteValue = true;
 			repairCenterLookup.NotificationListeners.Add (typeListener);
 			var priorityListener = new MIVATIXNotificationListenerEntry ();
-			priorityListener.Target = (ITMANotificationListener)priField;
+			priorityListener.Target = priField;
 			priorityListener.ValueFieldName = "RcPriId";
 			priorityListener.LabelFieldName = "PriDescription";
 			// Repair centre priority is pushed with its description label and treated as a user
@@ -470,7 +470,7 @@ namespace PelroDex.Screens.GeneralInspection
 			var finishDatePicker = new MIVATIXDatePicker ();
 			// Finish and completion dates belong to the task record in wotask_bov, not to the work
 			// order.
-			finishDatePicker.BusinessObjectContainer = (ITMABusinessObjectContainer)wotask_bov;
+			finishDatePicker.BusinessObjectContainer = wotask_bov;
 			finishDatePicker.FieldName = "WotaskFinishDate";
 			finishDatePicker.IncludeTime = true;
 			finishDatePicker.EnableIf = "CanSetFinishDateOnTask == true";
@@ -482,7 +482,7 @@ namespace PelroDex.Screens.GeneralInspection
 			stackLayout.Children.Add (lblCompletion);
 
 			var completionDatePicker = new MIVATIXDatePicker ();
-			completionDatePicker.BusinessObjectContainer = (ITMABusinessObjectContainer)wotask_bov;
+			completionDatePicker.BusinessObjectContainer = wotask_bov;
 			completionDatePicker.FieldName = "WotaskCompletionDate";
 			completionDatePicker.IncludeTime = true;
 			completionDatePicker.EnableIf = "CanSetCloseDateOnTask == true";
@@ -496,13 +496,13 @@ namespace PelroDex.Screens.GeneralInspection
 			lblType.ControlName = "lblType";
 			stackLayout.Children.Add (lblType);
 
-			((MIVATIXTextFieldLookup)typeField).ControlName = "txtType";
+			typeField.ControlName = "txtType";
 			// Type and subtype point at each other so that a type change can drive the subtype
 			// choices. Both links must be set.
 			typeField.SubtypeField = subTypeField;
-			((MIVATIXTextFieldLookup)typeField).FieldName = "WoWcCombinedId";
-			((MIVATIXTextFieldLookup)typeField).EntityTypeName = "PelroDex.DataModel.MIVATIXWorkOrderType";
-			((MIVATIXTextFieldLookup)typeField).EnableIf = "CanEditAllFields == 1";
+			typeField.FieldName = "WoWcCombinedId";
+			typeField.EntityTypeName = "PelroDex.DataModel.MIVATIXWorkOrderType";
+			typeField.EnableIf = "CanEditAllFields == 1";
 			stackLayout.Children.Add (typeField);
 
 			var lblSubType = new MIVATIXLabel ();
@@ -511,7 +511,7 @@ namespace PelroDex.Screens.GeneralInspection
 			stackLayout.Children.Add (lblSubType);
 
 			subTypeField.TypeField = typeField;
-			((MIVATIXTextFieldLookup)subTypeField).EnableIf = "CanEditAllFields == 1";
+			subTypeField.EnableIf = "CanEditAllFields == 1";
 			stackLayout.Children.Add (subTypeField);
 
 			var lblStatus = new MIVATIXLabel ();
@@ -564,16 +564,16 @@ namespace PelroDex.Screens.GeneralInspection
 			txtTaskCode.EntityNotesFieldName = "FoDescription";
 			txtTaskCode.AdditionalPredicateString = "(FoActive == true)";
 			txtTaskCode.LabelFieldName = "FoCode";
-			txtTaskCode.BusinessObjectContainer = (ITMABusinessObjectContainer)wotask_bov;
+			txtTaskCode.BusinessObjectContainer = wotask_bov;
 			var taskDescriptionListener = new MIVATIXNotificationListenerEntry ();
-			taskDescriptionListener.Target = (ITMANotificationListener)task_description;
+			taskDescriptionListener.Target = task_description;
 			taskDescriptionListener.ValueFieldName = "FoDescription";
 			txtTaskCode.NotificationListeners.Add (taskDescriptionListener);
 			stackLayout.Children.Add (txtTaskCode);
 
 			task_description.FieldName = "FoDescription";
 			task_description.IsEnabled = false;
-			task_description.BusinessObjectContainer = (ITMABusinessObjectContainer)wotask_bov;
+			task_description.BusinessObjectContainer = wotask_bov;
 			stackLayout.Children.Add (task_description);
 
 			var lblTrade = new MIVATIXLabel ();
@@ -586,7 +586,7 @@ namespace PelroDex.Screens.GeneralInspection
 			txtTrade.ControlName = "txtTrade";
 			txtTrade.EntityTypeName = "PelroDex.DataModel.MIVATIXTrade";
 			txtTrade.EntityLabelFieldName = "FtrDescription";
-			txtTrade.BusinessObjectContainer = (ITMABusinessObjectContainer)Trade_bov;
+			txtTrade.BusinessObjectContainer = Trade_bov;
 			// Trade is stored on the separate trade record and is required only when ForceTrades
 			// is true.
 			txtTrade.AlwaysRequireIf = "(ForceTrades == true)";
@@ -604,10 +604,10 @@ namespace PelroDex.Screens.GeneralInspection
 			techField.EntityValueFieldName = "Id";
 			techField.EntityNotesFieldName = "WkNumber";
 			techField.AdditionalPredicateString = "(WkActive == true)";
-			techField.BusinessObjectContainer = (ITMABusinessObjectContainer)Schedule_bov;
+			techField.BusinessObjectContainer = Schedule_bov;
 			// Choosing a technician pushes that worker's default shift into the shift field.
 			var shiftListener = new MIVATIXNotificationListenerEntry ();
-			shiftListener.Target = (ITMANotificationListener)shiftField;
+			shiftListener.Target = shiftField;
 			shiftListener.ValueFieldName = "WkShftId";
 			techField.NotificationListeners.Add (shiftListener);
 			stackLayout.Children.Add (techField);
@@ -617,7 +617,7 @@ namespace PelroDex.Screens.GeneralInspection
 			lblShift.ControlName = "lblShift";
 			stackLayout.Children.Add (lblShift);
 
-			shiftField.ParentControl = (ITMADataControl)techField;
+			shiftField.ParentControl = techField;
 			shiftField.FieldName = "WosShftId";
 			shiftField.ControlName = "txtShift";
 			shiftField.EntityTypeName = "PelroDex.DataModel.MIVATIXShifts";
@@ -627,11 +627,11 @@ namespace PelroDex.Screens.GeneralInspection
 			// shift is required.
 			shiftField.IsParentControlValueRequired = true;
 			shiftField.AlwaysRequireIf = "(WosWkId != nil)";
-			shiftField.BusinessObjectContainer = (ITMABusinessObjectContainer)Schedule_bov;
+			shiftField.BusinessObjectContainer = Schedule_bov;
 			stackLayout.Children.Add (shiftField);
 
 			var chkAssignedToSelf = new MIVATIXCheckboxField ();
-			chkAssignedToSelf.BusinessObjectContainer = (ITMABusinessObjectContainer)wotask_bov;
+			chkAssignedToSelf.BusinessObjectContainer = wotask_bov;
 			chkAssignedToSelf.FieldName = "WotaskAssignedToMyself";
 			chkAssignedToSelf.ControlName = "chkAssignedToSelf";
 			chkAssignedToSelf.Text = "_Assigned to Self";
@@ -644,8 +644,8 @@ namespace PelroDex.Screens.GeneralInspection
 			stackLayout.Children.Add (lblRequest);
 
 			var txtRequest = new MIVATIXMultilineEntry ();
-			((MIVATIXEntry)txtRequest).FieldName = "WoActionRequested";
-			((MIVATIXEntry)txtRequest).ControlName = "txtRequest";
+			txtRequest.FieldName = "WoActionRequested";
+			txtRequest.ControlName = "txtRequest";
 			stackLayout.Children.Add (txtRequest);
 
 			var lblTaskComments = new MIVATIXLabel ();
@@ -669,13 +669,13 @@ namespace PelroDex.Screens.GeneralInspection
 			txtTaskCommentAction.ControlName = "txtTaskCommentAction";
 			txtTaskCommentAction.EntityTypeName = "PelroDex.DataModel.MIVATIXAction";
 			txtTaskCommentAction.EntityLabelFieldName = "AtAction";
-			txtTaskCommentAction.BusinessObjectContainer = (ITMABusinessObjectContainer)ActComment_bov;
+			txtTaskCommentAction.BusinessObjectContainer = ActComment_bov;
 			stackLayout.Children.Add (txtTaskCommentAction);
 
 			var txtTaskComments = new MIVATIXMultilineEntry ();
-			((MIVATIXEntry)txtTaskComments).FieldName = "WotComment";
-			((MIVATIXEntry)txtTaskComments).ControlName = "txtTaskComments";
-			((MIVATIXEntry)txtTaskComments).BusinessObjectContainer = (ITMABusinessObjectContainer)ActComment_bov;
+			txtTaskComments.FieldName = "WotComment";
+			txtTaskComments.ControlName = "txtTaskComments";
+			txtTaskComments.BusinessObjectContainer = ActComment_bov;
 			stackLayout.Children.Add (txtTaskComments);
 
 			// All controls are placed in one scroll view so the long form can be scrolled on small

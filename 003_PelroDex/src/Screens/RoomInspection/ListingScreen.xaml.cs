@@ -34,8 +34,8 @@ namespace PelroDex.Screens.RoomInspection
             // Area links are cleared with the inspections so none remain for a removed inspection,
             // then the list reloads to show the emptied table.
             await this.DoSpinner("Clearing Inspections", async () => {
-                ((SQLiteConnection)MIVATIXUtility.SharedDbConnection).DeleteAll<MIVATIXRoomInspection>();
-                ((SQLiteConnection)MIVATIXUtility.SharedDbConnection).DeleteAll<MIVATIXRoomInspectionAreaLink>();
+                MIVATIXUtility.SharedDbConnection.DeleteAll<MIVATIXRoomInspection>();
+                MIVATIXUtility.SharedDbConnection.DeleteAll<MIVATIXRoomInspectionAreaLink>();
                 ListingView.ReloadData();
             });
         }

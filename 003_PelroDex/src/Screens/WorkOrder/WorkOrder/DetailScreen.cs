@@ -53,7 +53,7 @@ namespace PelroDex.Screens.WorkOrder.WorkOrder
 
 		public async void TakeSignature_Clicked(object o, EventArgs e)
 		{
-			await MIVATIXSignaturePage.TakeSignatureForBusinessObject(this, BusinessObject as MIVATIXBusinessObject);
+			await MIVATIXSignaturePage.TakeSignatureForBusinessObject(this, BusinessObject);
 		}
 
 		/// <summary>
@@ -417,10 +417,10 @@ namespace PelroDex.Screens.WorkOrder.WorkOrder
 				//if user did not select a repair center (which belong to a work center) we should clear these out
 				if (repCenterLookup.SelectedObject == null || (repCenterLookup.SelectedObject as MIVATIXRepairCenter).RcWcId == null)
 				{
-					((MIVATIXTextFieldLookup)typeField).SelectedObject = null;
+					typeField.SelectedObject = null;
 					wo.WoWcCombinedId = null;
 					wo.WcDescription = null;
-					((MIVATIXTextFieldLookup)typeField).ReloadControl();
+					typeField.ReloadControl();
 				}
 			} 
 		}

@@ -201,7 +201,7 @@ namespace PelroDex.Screens.WorkOrder.WorkOrder.Task
                 part.FWoNumber = workOrderTask.WoNumber;
                 part.FWkId = MIVATIXUtility.WkId;
                 QuickPost.Material.DetailScreen partScreen = new QuickPost.Material.DetailScreen();
-                partScreen.BusinessObject = (MIVATIXBusinessObject)part;
+                partScreen.BusinessObject = part;
                 // The parts screen also receives the work order and task objects, not just their
                 // Ids.
                 partScreen.newWorkOrder = workOrderTask.WorkOrder;

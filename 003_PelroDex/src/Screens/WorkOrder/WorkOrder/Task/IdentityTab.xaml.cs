@@ -585,7 +585,7 @@ namespace PelroDex.Screens.WorkOrder.WorkOrder.Task
 		private bool HasLabor(MIVATIXWorkOrderTask tsk)
 		{
 			MIVATIXDbConnection dbInstance = MIVATIXUtility.SharedDbConnection;
-			MIVATIXWorkOrder wo = tsk.CurrentWorkOrder as MIVATIXWorkOrder;
+			MIVATIXWorkOrder wo = tsk.CurrentWorkOrder;
 
 			// Because we create a new WO as soon as we finish the above-mentioned query if they need one now, we need
 			// to ensure that record is stored somewhere accessible between visits.
