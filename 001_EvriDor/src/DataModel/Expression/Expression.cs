@@ -70,36 +70,28 @@ namespace EvriDor.DataModel.Expression
 		public static decimal MakeDecimal(Object o)
 		{
 			if (o is int) {
-				int num = (int)o;
-				return (decimal)num;
+				return (int)o;
 			}
 			if (o is uint) {
-				uint num2 = (uint)o;
-				return (decimal)num2;
+				return (uint)o;
 			}
 			if (o is float) {
-				float num3 = (float)o;
-				return (decimal)num3;
+				return (decimal)(float)o;
 			}
 			if (o is double) {
-				double num4 = (double)o;
-				return (decimal)num4;
+				return (decimal)(double)o;
 			}
 			if (o is long) {
-				long num5 = (long)o;
-				return (decimal)num5;
+				return (long)o;
 			}
 			if (o is ulong) {
-				ulong num6 = (ulong)o;
-				return (decimal)num6;
+				return (ulong)o;
 			}
 			if (o is byte) {
-				byte num7 = (byte)o;
-				return (decimal)num7;
+				return (byte)o;
 			}
 			if (o is decimal) {
-				decimal result = (decimal)o;
-				return result;
+				return (decimal)o;
 			}
 			return decimal.Zero;
 		}
