@@ -14,7 +14,7 @@ namespace PelroDex.DataModel
 		[MIVATIXPrefix("Iph")]
 		[MIVATIXDetailScreenType(typeof(DetailScreen))]
 		[MIVATIXPrimaryKeyFeedName("iph_pk")]
-		[MIVATIXItemTypeId(444)]
+		[MIVATIXItemTypeId((long)MIVATIXItemType.RoomInspection)]
 
 		public class MIVATIXRoomInspectionAreaLink : MIVATIXBusinessObject
 		{

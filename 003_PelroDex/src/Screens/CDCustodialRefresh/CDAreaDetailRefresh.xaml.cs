@@ -82,7 +82,7 @@ namespace PelroDex.Screens.CDCustodialRefresh
 
 
             // A null result means no signature was taken, so the area is left untouched.
-            MIVATIXSignature sig = await MIVATIXSignaturePage.TakeSignatureForBusinessObject(this, this.BusinessObject, false, 444);
+            MIVATIXSignature sig = await MIVATIXSignaturePage.TakeSignatureForBusinessObject(this, this.BusinessObject, false, (int)MIVATIXItemType.RoomInspection);
             if (sig != null)
             {
                 webBO.SigItemId = sig.SigItemId;

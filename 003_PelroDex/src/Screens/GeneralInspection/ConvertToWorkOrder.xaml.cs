@@ -172,36 +172,36 @@ namespace PelroDex.Screens.GeneralInspection
                         // location stays unchanged.
                         switch (wo.WoItemTypeId)
                         {
-                            case 0:
+                            case (long)WoItemTypes.Equipment:
                                 LoadLocationDataIfMWIExists(await VStatic.For<MIVATIXEquipment>().LiveSearch(GenerateRawConstraints(wo, "fm_pk"), this.Opts));
                                 break;
 
 
-                            case 1:
+                            case (long)WoItemTypes.Vehicle:
                                 LoadLocationDataIfMWIExists(await VStatic.For<MIVATIXVehicle>().LiveSearch(GenerateRawConstraints(wo, "fv_pk"), this.Opts));
                                 break;
 
-                            case 2:
+                            case (long)WoItemTypes.Cable:
                                 LoadLocationDataIfMWIExists(await VStatic.For<MIVATIXAsset>().LiveSearch(GenerateRawConstraints(wo, "p_pk"), this.Opts));
                                 break;
 
-                            case 3:
+                            case (long)WoItemTypes.RougingGroup:
                                 LoadLocationDataIfMWIExists(await VStatic.For<MIVATIXGroup>().LiveSearch(GenerateRawConstraints(wo, "grp_pk"), this.Opts));
                                 break;
 
-                            case 4:
+                            case (long)WoItemTypes.ToolCrib:
                                 LoadLocationDataIfMWIExists(await VStatic.For<MIVATIXToolCrib>().LiveSearch(GenerateRawConstraints(wo, "cr_pk"), this.Opts));
                                 break;
 
-                            case 5:
+                            case (long)WoItemTypes.Entity:
                                 LoadLocationDataIfMWIExists(await VStatic.For<MIVATIXEntity>().LiveSearch(GenerateRawConstraints(wo, "ns_pk"), this.Opts));
                                 break;
 
-                            case 6:
+                            case (long)WoItemTypes.ConditionEquipment:
                                 LoadLocationDataIfMWIExists(await VStatic.For<TMACEEquipment>().LiveSearch(GenerateRawConstraints(wo, "ce_pk"), this.Opts));
                                 break;
 
-                            case 300:
+                            case (long)WoItemTypes.ITEquipment:
                                 LoadLocationDataIfMWIExists(await VStatic.For<TMAITEquipment>().LiveSearch(GenerateRawConstraints(wo, "itfm_pk"), this.Opts));
                                 break;
 
