@@ -1635,14 +1635,14 @@ namespace EvriDor
 
 
 
-			var vfck = data["key"] as JValue;
-			string fckres = vfck.Value as string;
+			var keyValue = data["key"] as JValue;
+			string authToken = keyValue.Value as string;
 
 			string url = (data["url"] as JValue).Value as string;
             // The server returns its own API base, and later calls go there instead of the login
             // service.
             MIVATIXApi.SharedInstance.ApiBase = url;
-			MIVATIXApi.SharedInstance.AuthToken = fckres;
+			MIVATIXApi.SharedInstance.AuthToken = authToken;
 
             WkId = Convert.ToInt64((data["wkPk"] as JValue).Value);
             WkCode = (data["wkCode"] as JValue).Value as String;

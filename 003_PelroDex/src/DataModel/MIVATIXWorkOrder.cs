@@ -357,7 +357,7 @@ namespace PelroDex.DataModel
                 // The server reply must carry at least one f_WorkOrder row; its number is stamped
                 // onto every relinked task and child record below, so they show the server-issued
                 // number instead of the temporary one.
-                string pktce = wos[0]["wo_number"].ToString();
+                string woNumber = wos[0]["wo_number"].ToString();
 
                 foreach (var wot in wots)
                 {
@@ -379,7 +379,7 @@ namespace PelroDex.DataModel
                             // The task is looked up by its new server id, so this lookup assumes
                             // the task row itself has already been rekeyed by the time this runs.
                             MIVATIXWorkOrderTask negTask = db.FindById<MIVATIXWorkOrderTask>(nPk);
-                            negTask.WoNumber = pktce;
+                            negTask.WoNumber = woNumber;
                             db.Update(negTask);
                             // Each dependent type names its work order and task foreign keys
                             // differently, so each one is rewritten by type; any other dependent
@@ -388,21 +388,21 @@ namespace PelroDex.DataModel
                             {
                                 if (tm is MIVATIXWorkOrderLabor lab)
                                 {
-                                    lab.SetPropertyGeneric("wo_number", pktce);
+                                    lab.SetPropertyGeneric("wo_number", woNumber);
                                     lab.FworWoId = Id;
                                     lab.FworWotaskId = negTask?.Id;
                                     db.Update(lab);
                                 } 
                                 else if (tm is MIVATIXWorkOrderPart par)
                                 {
-                                    par.SetPropertyGeneric("wo_number", pktce);
+                                    par.SetPropertyGeneric("wo_number", woNumber);
                                     par.FWoId = Id;
                                     par.FWoTaskId = negTask?.Id;
                                     db.Update(par);
                                 }
                                 else if (tm is MIVATIXWorkOrderCharge oth)
                                 {
-                                    oth.SetPropertyGeneric("wo_number", pktce);
+                                    oth.SetPropertyGeneric("wo_number", woNumber);
                                     oth.ExWoId = Id;
                                     oth.ExWotaskId = negTask?.Id;
                                     db.Update(oth);
@@ -411,7 +411,7 @@ namespace PelroDex.DataModel
                                 {
                                     // Item links keep the work order number under a different
                                     // field name than labor, parts and charges.
-                                    itm.SetPropertyGeneric("wolnkWoNumber", pktce);
+                                    itm.SetPropertyGeneric("wolnkWoNumber", woNumber);
                                     itm.WolnkWoId = Id;
                                     itm.WolnkWotaskId = negTask?.Id;
                                     db.Update(itm);

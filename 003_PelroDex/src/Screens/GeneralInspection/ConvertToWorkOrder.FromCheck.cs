@@ -23,7 +23,7 @@ namespace PelroDex.Screens.GeneralInspection
 		/// </summary>
 		public async Task InitializeFromCheck (MIVATIXGenInspectionCheckResult chk)
 		{
-			var tmp = MIVATIXUtility.SharedDbConnection;
+			var db = MIVATIXUtility.SharedDbConnection;
 
 			string firstComment = WorkOrderTaskComment?.WotComment;
 
@@ -91,7 +91,7 @@ namespace PelroDex.Screens.GeneralInspection
 			// The repair center only fills priority and work class still unset, and turns charging
 			// on but never off.
 			if (wo.WoRcId != null) {
-				var rcs = tmp.QueryForRecords<MIVATIXRepairCenter>(
+				var rcs = db.QueryForRecords<MIVATIXRepairCenter>(
 					new Dictionary<string, object> {
 						{ "Id", wo.WoRcId },
 					}
@@ -195,7 +195,7 @@ namespace PelroDex.Screens.GeneralInspection
 			}
 
 			if (wotask.WotaskFoId != null) {
-				var jobs = tmp.QueryForRecords<MIVATIXJobLibrary>(
+				var jobs = db.QueryForRecords<MIVATIXJobLibrary>(
 					new Dictionary<string, object> {
 						{ "Id", wotask.WotaskFoId },
 					}

@@ -244,11 +244,11 @@ namespace PelroDex.Screens.QuickPost.Labor
 				} // End if() \\
 			else if (trades != null)
 				{
-				foreach (MIVATIXPersonnelTradeLink deeseeLink in trades)
+				foreach (MIVATIXPersonnelTradeLink tradeLink in trades)
 					{
-					if (deeseeLink.WkftrPreferred == true)
+					if (tradeLink.WkftrPreferred == true)
 						{
-						tradeLookup.ExternalChangeValueToObject(this, deeseeLink.WkftrFtrId.ToString());
+						tradeLookup.ExternalChangeValueToObject(this, tradeLink.WkftrFtrId.ToString());
                         tradeLookup.ReloadControl();
                         }
 					} // End foreach() \\
