@@ -218,7 +218,7 @@ namespace EvriDor.DataModel
 			// Only the first page of at most 250 results is requested.
 			var additional_args = new Dictionary<string, object> () {
 				{ "pageindex", 0 },
-				{ "pagesize", 250 },
+				{ "pagesize", MIVATIXBusinessObject.PageSizeDefault },
 				{ "saveObjects", save_objects },
 				{ "hydrated", hydrated },
 				{ "exactMatchSortColumns", ExactMatchSortFields }

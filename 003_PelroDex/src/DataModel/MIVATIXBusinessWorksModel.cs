@@ -13,7 +13,7 @@ namespace PelroDex.DataModel
 	[MIVATIXFeedClass("Technician")]
 	[MIVATIXFeedName("f_personnel")]
 	[MIVATIXPrefix("Wk")]
-	[MIVATIXItemTypeId(51)]
+	[MIVATIXItemTypeId((long)ItemTypeMapValue.Technician)]
 	[MIVATIXPrimaryKeyFeedName("wk_pk")]
 	public class MIVATIXPersonnel : MIVATIXBusinessObject
 	{
