@@ -871,8 +871,8 @@ namespace EvriDor
 
             foreach (string nm in MIVATIXUtility.AssemblyTypeSearchPath)
             {
-                string _whyisthisnecessary = typename + ", " + nm;
-                t = Type.GetType(_whyisthisnecessary);
+                string qualifiedName = typename + ", " + nm;
+                t = Type.GetType(qualifiedName);
                 if (t != null){
                     return t;
                 }
@@ -2346,25 +2346,25 @@ namespace EvriDor
                 f.DataControlUninit();
             }
 
-            List<ITMADataControl> tmpshit = new List<ITMADataControl>(c.DataControls);
-            List<ITMADataControl> dellist = new List<ITMADataControl>();
+            List<ITMADataControl> pendingControls = new List<ITMADataControl>(c.DataControls);
+            List<ITMADataControl> retryControls = new List<ITMADataControl>();
 
             // Controls whose DataControlInit returns false are retried in the next pass with the
             // remaining set. This lets a control that depends on another one initialise after it.
             // The loop ends only once every control has returned true once.
-            while (tmpshit.Count > 0)
+            while (pendingControls.Count > 0)
             {
-                foreach (ITMADataControl f in tmpshit)
+                foreach (ITMADataControl f in pendingControls)
                 {
                     if (!f.DataControlInit())
                     {
-                        dellist.Add(f);
+                        retryControls.Add(f);
                     }
                 }
                 // Only the controls that failed in this pass carry over. Controls that succeeded
                 // are not initialised again.
-                tmpshit = dellist;
-                dellist = new List<ITMADataControl>();
+                pendingControls = retryControls;
+                retryControls = new List<ITMADataControl>();
             }
 
             foreach (ITMADataControl f in c.DataControls)

@@ -97,11 +97,11 @@ namespace PelroDex.Screens.WorkOrder.WorkOrder
                 { "searchIfEmpty", true },
             };
 
-            var ogarr = await VStatic.For<MIVATIXWorkOrderHistory>().LiveSearch(MIVATIXUtility.SharedDbConnection, constraint, options);
+            var results = await VStatic.For<MIVATIXWorkOrderHistory>().LiveSearch(MIVATIXUtility.SharedDbConnection, constraint, options);
 
             // MinimumId ends at the Id of the last record in server order, and that Id becomes the
             // cursor for the next "Load More".
-            foreach (var o in ogarr)
+            foreach (var o in results)
             {
                 var history = o as MIVATIXWorkOrderHistory;
                 if (history != null)
@@ -113,7 +113,7 @@ namespace PelroDex.Screens.WorkOrder.WorkOrder
             // A new list is built and swapped in, so a QueryForHistoryRecords caller never sees a
             // list being added to.
             var hr = new List<object>(this.HistoryRecords);
-            hr.AddRange(ogarr);
+            hr.AddRange(results);
             this.HistoryRecords = hr;
 
         }
