@@ -100,6 +100,19 @@ namespace EvriDor.DataModel
 			}
 		}
 
+		/// <summary>
+		/// Same contract as FindByUniqueName, but only tells whether a record other than the one with
+		/// the given id holds the value, so a stored record is never its own duplicate.
+		/// </summary>
+		public virtual bool HasOtherByUniqueName (Type t, string fieldName, object value, long id)
+		{
+			try {
+				return QueryForRecords (t, fieldName, value).Exists (o => (o as MIVATIXBusinessObject).Id != id);
+			} catch (Exception) {
+				return false;
+			}
+		}
+
 		public virtual List<T> QueryForRecords<T> (Dictionary<string,object> d = null)
 		{
 			return QueryForRecords (typeof(T), d).Cast<T> ().ToList ();

@@ -226,7 +226,7 @@ namespace PelroDex.DataModel {
 
 				// Any other stored area with the same unit ID counts as a clash. Records outside the
 				// branch above keep whatever uniqueness error they last had.
-				if (MIVATIXUtility.SharedDbConnection.QueryForRecords(typeof(MIVATIXArea), "FuUnitNumber", FuUnitNumber).Exists(a => ((MIVATIXArea)a).Id != Id)) {
+				if (MIVATIXUtility.SharedDbConnection.HasOtherByUniqueName(typeof(MIVATIXArea), "FuUnitNumber", FuUnitNumber, Id)) {
 					SetTransientError("InternalTagUniqueness",
 						MIVATIXUtility.Translate("iPadSystemMessages/msgUniqueUnitID", "Unit ID must be unique"));
 				}else

@@ -222,7 +222,7 @@ namespace PelroDex.DataModel
 
             // Flags another stored asset with the same tag unless SyncStatus is "0". Unlike areas,
             // this runs for existing records too.
-            if (MIVATIXUtility.SharedDbConnection.QueryForRecords(typeof(MIVATIXAsset), "PTagNumber", PTagNumber).Exists(a => ((MIVATIXAsset)a).Id != Id)
+            if (MIVATIXUtility.SharedDbConnection.HasOtherByUniqueName(typeof(MIVATIXAsset), "PTagNumber", PTagNumber, Id)
                 && SyncStatus != "0")
             {
                 SetTransientError("InternalTagUniqueness",

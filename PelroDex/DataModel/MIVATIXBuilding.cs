@@ -43,7 +43,7 @@ namespace PelroDex.DataModel
             {
                 // A match on FbCode among other stored buildings means the code is already taken;
                 // no match means it is free.
-                if (MIVATIXUtility.SharedDbConnection.QueryForRecords(typeof (MIVATIXBuilding), "FbCode", FbCode).Exists(b => ((MIVATIXBuilding)b).Id != Id))
+                if (MIVATIXUtility.SharedDbConnection.HasOtherByUniqueName(typeof (MIVATIXBuilding), "FbCode", FbCode, Id))
                 {
                     SetTransientError("InternalTagUniqueness", MIVATIXUtility.Translate("iPadSystemMessages/msgUniqueCode", "Code number must be unique"));
                 }

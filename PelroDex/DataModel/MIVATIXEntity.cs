@@ -169,7 +169,7 @@ namespace PelroDex.DataModel
             // error is added.
             base.PerformInternalValidation();
             //check NsCode!
-            if (MIVATIXUtility.SharedDbConnection.QueryForRecords(typeof(MIVATIXEntity), "NsCode", NsCode).Exists(e => ((MIVATIXEntity)e).Id != Id))
+            if (MIVATIXUtility.SharedDbConnection.HasOtherByUniqueName(typeof(MIVATIXEntity), "NsCode", NsCode, Id))
             {
                 // Sets a transient error under a fixed key so a later pass can clear it. The
                 // message text is looked up for translation and falls back to the English text

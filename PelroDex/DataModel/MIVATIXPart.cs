@@ -70,7 +70,7 @@ namespace PelroDex.DataModel
 
             // The check looks for another part with this code, ignoring this record itself so
             // an already-saved part is not counted against its own code.
-            if (MIVATIXUtility.SharedDbConnection.QueryForRecords(typeof(MIVATIXPart), "PaCode", PaCode).Exists(p => ((MIVATIXPart)p).Id != Id))
+            if (MIVATIXUtility.SharedDbConnection.HasOtherByUniqueName(typeof(MIVATIXPart), "PaCode", PaCode, Id))
             {
                 SetTransientError("InternalTagUniqueness", MIVATIXUtility.Translate("iPadSystemMessages", "msgUniqueCode", "Code number must be unique"));
             }

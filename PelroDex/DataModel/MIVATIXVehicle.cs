@@ -56,7 +56,7 @@ namespace PelroDex.DataModel
             // The check looks for another stored vehicle with the same tag, and it is skipped
             // when SyncStatus is "0". An unsaved duplicate is flagged, and the record's own
             // stored row is not counted as a match.
-            if (MIVATIXUtility.SharedDbConnection.QueryForRecords(typeof(MIVATIXVehicle), "FvTagNumber" , FvTagNumber).Exists(v => ((MIVATIXVehicle)v).Id != this.Id)
+            if (MIVATIXUtility.SharedDbConnection.HasOtherByUniqueName(typeof(MIVATIXVehicle), "FvTagNumber", FvTagNumber, Id)
                 && (this.SyncStatus != "0"))
             {
                 this.SetTransientError("InternalTagUniqueness", MIVATIXUtility.Translate("iPadSystemMessages/msgUniqueTag", "Tag number must be unique"));

@@ -57,7 +57,7 @@ namespace PelroDex.DataModel
             base.PerformInternalValidation();
             // Any other stored equipment with the same control number counts as a clash, except
             // when SyncStatus is "0". A null control number is also passed to the lookup.
-            if (MIVATIXUtility.SharedDbConnection.QueryForRecords(typeof(TMACEEquipment), "CeControlNumber", CeControlNumber).Exists(e => ((TMACEEquipment)e).Id != Id) && SyncStatus != "0")
+            if (MIVATIXUtility.SharedDbConnection.HasOtherByUniqueName(typeof(TMACEEquipment), "CeControlNumber", CeControlNumber, Id) && SyncStatus != "0")
             {
                 SetTransientError("InternalTagUniqueness", MIVATIXUtility.Translate("iPadSystemMessages/msgUniqueTag", "Tag number must be unique"));
             }

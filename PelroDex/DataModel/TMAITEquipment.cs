@@ -67,7 +67,7 @@ namespace PelroDex.DataModel
             base.PerformInternalValidation();
 
             // Tag number must be unique, don't allow duplicate tags if more than one new equipment record exists in the system (10.08.01.42)
-            if (MIVATIXUtility.SharedDbConnection.QueryForRecords(typeof(TMAITEquipment), "ItfmTagNumber", ItfmTagNumber).Exists(e => ((TMAITEquipment)e).Id != Id) &&
+            if (MIVATIXUtility.SharedDbConnection.HasOtherByUniqueName(typeof(TMAITEquipment), "ItfmTagNumber", ItfmTagNumber, Id) &&
                 SyncStatus != "0")
             {
                 // The error key "InternalTagUniqueness" is what ClearTransientError removes below,
