@@ -222,17 +222,9 @@ namespace EvriDor.UI
 		/// <summary>
 		/// Dismiss is reached even if action throws, so the modal does not stay shown.
 		/// </summary>
-		public virtual async Task DoSpinner(string message, Func<Task> action) 
+		public virtual Task DoSpinner(string message, Func<Task> action) 
 		{
-			var msgpg = await MIVATIXMessageModalPage.DisplayMessageModal(this, message);
-			try
-			{
-				await action();
-			}
-			finally
-			{
-				await msgpg.Dismiss();
-			}
+			return MIVATIXMessageModalPage.WithModalMessage(this, message, action);
 		}
 
 		public virtual Task PreventDoubleEntry(Func<Task> action)
@@ -243,19 +235,9 @@ namespace EvriDor.UI
 		/// <summary>
 		/// The Action runs on a worker thread, so it must not touch UI elements directly.
 		/// </summary>
-		public virtual async Task DoSpinner(string message, Action action) 
+		public virtual Task DoSpinner(string message, Action action) 
 		{
-			var msgpg = await MIVATIXMessageModalPage.DisplayMessageModal(this, message);
-			try
-			{
-				await Task.Run(() => {
-					action();
-				});
-			}
-			finally
-			{
-				await msgpg.Dismiss();
-			}
+			return MIVATIXMessageModalPage.WithModalMessage(this, message, () => Task.Run(action));
 		}
     }
 }
