@@ -33,42 +33,30 @@ namespace PelroDex.Screens.PartDisbursement
             {
                 // First save this part disbursement
                 partDisbursement.SaveBusinessObject(true);
-                // Either way a new object takes over the work order, task, technician, date and
-                // move type, so part and quantity start empty and the saved entry stays as it is.
-                if (partDisbursement.OhWoId != null)
+                // Create new part disbursement with some values prepopulated: it takes over the
+                // work order, task, technician, date and move type, so part and quantity start
+                // empty and the saved entry stays as it is.
+                var newPartDisbursement = MIVATIXBusinessObject.CreateBusinessObject<MIVATIXPartDisbursement>();
+                newPartDisbursement.OhWoId = partDisbursement.OhWoId;
+                newPartDisbursement.OhWoTaskId = partDisbursement.OhWoTaskId;
+                newPartDisbursement.FoDescription = partDisbursement.FoDescription;
+                newPartDisbursement.OhWkId = partDisbursement.OhWkId;
+                newPartDisbursement.OhMoveDate = partDisbursement.OhMoveDate;
+                newPartDisbursement.OhMoveType = partDisbursement.OhMoveType;
+                if (partDisbursement.OhWoId == null)
                 {
-                    // Create new part disbursement with some values prepopulated
-                    var newPartDisbursement = MIVATIXBusinessObject.CreateBusinessObject<MIVATIXPartDisbursement>();
-                    newPartDisbursement.OhWoId = partDisbursement.OhWoId;
-                    newPartDisbursement.OhWoTaskId = partDisbursement.OhWoTaskId;
-                    newPartDisbursement.FoDescription = partDisbursement.FoDescription;
-                    newPartDisbursement.OhWkId = partDisbursement.OhWkId;
-                    newPartDisbursement.OhMoveDate = partDisbursement.OhMoveDate;
-                    newPartDisbursement.OhMoveType = partDisbursement.OhMoveType;
-                    // Assigning BusinessObject reruns AfterBusinessObjectAssignment; move type and
-                    // date are already copied, so the defaults there leave them unchanged.
-                    this.BusinessObject = newPartDisbursement;
-
-                    // Resetup fields
-                    this.ResetupFields();
-                }
-                else
-                {
-                    // A new object is used so the saved entry is not changed by the next save.
                     // With no work order id the lookups show only their labels, so those are
-                    // copied too; part and quantity start empty when the fields are set up again.
-                    var newPartDisbursement = MIVATIXBusinessObject.CreateBusinessObject<MIVATIXPartDisbursement>();
+                    // copied too.
                     newPartDisbursement.OhWoNo = partDisbursement.OhWoNo;
-                    newPartDisbursement.OhWoTaskId = partDisbursement.OhWoTaskId;
                     newPartDisbursement.OhJobCode = partDisbursement.OhJobCode;
-                    newPartDisbursement.FoDescription = partDisbursement.FoDescription;
-                    newPartDisbursement.OhWkId = partDisbursement.OhWkId;
                     newPartDisbursement.OhWkName = partDisbursement.OhWkName;
-                    newPartDisbursement.OhMoveDate = partDisbursement.OhMoveDate;
-                    newPartDisbursement.OhMoveType = partDisbursement.OhMoveType;
-                    this.BusinessObject = newPartDisbursement;
-                    this.ResetupFields();
                 }
+                // Assigning BusinessObject reruns AfterBusinessObjectAssignment; move type and
+                // date are already copied, so the defaults there leave them unchanged.
+                this.BusinessObject = newPartDisbursement;
+
+                // Resetup fields
+                this.ResetupFields();
             }
             else
             {
