@@ -126,7 +126,7 @@ namespace EvriDor.UI
                             sig.SigItemTypeId = BusinessObject.ItemTypeId;
                         sig.SigItemId = BusinessObject.Id;
                         // Qualified key requirement
-                        sig.Id = int.Parse(sig.SigItemTypeId.ToString() + sig.SigItemId.ToString());
+                        sig.Id = long.Parse(sig.SigItemTypeId.ToString() + sig.SigItemId.ToString());
                         sig.SigContentType = "image/png";
                         sig.SigWkId = MIVATIXUtility.WkId;
                         // 11.23.18: Make direct reference to final image data

@@ -290,6 +290,19 @@ namespace PelroDex.Tests.Jobs
         }
 
         [Fact]
+        public void CustodialAreaWithASevenDigitIdIsSigned()
+        {
+            using (var s = new Session(changeSeed: seed =>
+            {
+                seed["tables"]["f_riInspectionAreaLink"].Single(a => a.Value<long>("iph_pk") == 10119)["iph_pk"] = 1010119;
+                seed["tables"]["f_riInspectionAreaPointLink"].Single(p => p.Value<long?>("irh_iph_fk") == 10119)["irh_iph_fk"] = 1010119;
+            }))
+            {
+                InspectCustodialArea(s, "CDCustodialInspection.ListingScreen", "Points", "f_riInspectionAreaPointLink", "f_riInspectionAreaLink", 1010119);
+            }
+        }
+
+        [Fact]
         public void CustodialInspectionFromSevenUsesTheRefreshScreenSet()
         {
             using (var s = new Session(version: "7.0.0", changeSeed: AddSecondArea))
