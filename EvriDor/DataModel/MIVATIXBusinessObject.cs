@@ -2466,13 +2466,21 @@ namespace EvriDor.DataModel {
 
 		public virtual async Task<bool> FullSyncForStatic()
 		{
+			// Without the network the local rows are kept as they are.
+			if (!MIVATIXUtility.IsNetworkReachable())
+			{
+				return false;
+			}
 			// The transaction is committed only if this call opened it; an exception before Commit
 			// leaves it open.
 			bool using_trans = MIVATIXUtility.SharedDbConnection.AttemptBeginTransaction();
 			await PushAllToServer();
-			// All local rows of this type are deleted between push and pull; anything that failed
-			// to push is lost.
-			FastDelete();
+			// The local rows of this type are deleted between push and pull, except those that
+			// still need pushing because their push failed; the pull leaves those as they are.
+			foreach (var synced in MIVATIXUtility.SharedDbConnection.QueryForRecords(GetType()).OfType<MIVATIXBusinessObject>().Where(o => !o.NeedsPushing))
+			{
+				MIVATIXUtility.SharedDbConnection.Delete(synced);
+			}
 			await PullAllFromServer();
 			if (using_trans)
 			{

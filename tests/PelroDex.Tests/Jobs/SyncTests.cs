@@ -120,6 +120,25 @@ namespace PelroDex.Tests.Jobs
         }
 
         [Fact]
+        public void AReloadWithTheServerDownKeepsAnUnpushedListingLayout()
+        {
+            using (var s = new Session())
+            {
+                s.SignIn();
+                s.OpenMenu("Work Orders");
+                s.Do("tap Configure");
+                s.Do("row 2 Up");
+                s.Do("tap Done");
+                s.Do("back");
+                s.Server.Stop();
+                s.OpenMenu("Reload Static Data");
+
+                s.WaitFor(() => false, 5);
+                Assert.Contains(MIVATIXUtility.SharedDbConnection.QueryForRecords<MIVATIXMobileUserConfig>(), c => c.NeedsPushing);
+            }
+        }
+
+        [Fact]
         public void LogOutClearsTheSignInAndShowsTheLoginScreen()
         {
             using (var s = new Session())
