@@ -746,9 +746,9 @@ namespace EvriDor.DataModel {
 					if (val is DateTime)
 					{
 						var dtval = (DateTime)val;
-						// Dates are sent as UTC text in this fixed pattern; the "MMM" month name
-						// follows the current culture.
-						val = dtval.ToUniversalTime().ToString("MMM d, yyyy hh:mm tt");
+						// Dates are sent as UTC text in this fixed pattern, with English month
+						// names and AM/PM whatever the device's culture.
+						val = dtval.ToUniversalTime().ToString("MMM d, yyyy hh:mm tt", System.Globalization.CultureInfo.InvariantCulture);
 					}
 					if (val is bool)
 					{

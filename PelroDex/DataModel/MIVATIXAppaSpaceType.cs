@@ -8,7 +8,7 @@ namespace PelroDex.DataModel
     [EvriDor.DataModel.MIVATIXFeedClass("AppaSpaceType")]
     [EvriDor.DataModel.MIVATIXFeedCategory("CustodialBusinessObjects")]
     [EvriDor.DataModel.MIVATIXStaticModelAttribute()]
-    [EvriDor.DataModel.MIVATIXPrimaryKeyFeedName("apwn_pk")]
+    [EvriDor.DataModel.MIVATIXPrimaryKeyFeedName("apwa_pk")]
     public class MIVATIXAppaSpaceType : EvriDor.DataModel.MIVATIXBusinessObject
     {
         /// <summary>

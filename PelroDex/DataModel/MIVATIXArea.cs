@@ -54,7 +54,7 @@ namespace PelroDex.DataModel {
 		public string FfCode { get; set; }
 		[MIVATIXFeedName(column: "fnc_code")]
 		public string FncCode { get; set; }
-		[MIVATIXFeedName(column: "fnc_descriptoin")]
+		[MIVATIXFeedName(column: "fnc_description")]
 		public string FncDescription { get; set; }
 		[MIVATIXFeedName(column: "fu_fnc_fk")]
 		public long? FuFncId { get; set; }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using EvriDor;
 using EvriDor.DataModel;
 using Newtonsoft.Json.Linq;
@@ -38,6 +39,34 @@ namespace PelroDex.Tests.DataModel
             Assert.Equal(7, copy.WoPriId);
             // Dates travel as UTC text to the minute.
             Assert.Equal(requested.ToUniversalTime(), DateTime.SpecifyKind(copy.WoRequestDate.Value, DateTimeKind.Utc));
+        }
+
+        [Fact]
+        public void DatesGoOutInEnglishWhateverTheDeviceCulture()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var wo = new MIVATIXWorkOrder { WoRequestDate = new DateTime(2024, 3, 5, 15, 40, 0, DateTimeKind.Utc) };
+                Assert.Equal("Mar 5, 2024 03:40 PM", wo.AsJSON["wo_requestDate"]);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public void AreaFunctionAndSpaceTypeColumnsAreRead()
+        {
+            var area = new MIVATIXArea();
+            area.SetValuesFromFeed(new JObject { ["fnc_description"] = "Office" });
+            Assert.Equal("Office", area.FncDescription);
+
+            var spaceType = new MIVATIXAppaSpaceType();
+            spaceType.SetValuesFromFeed(new JObject { ["apwa_pk"] = 5, ["apwa_description"] = "Patient Room" });
+            Assert.Equal(5, spaceType.Id);
         }
 
         [Fact]
