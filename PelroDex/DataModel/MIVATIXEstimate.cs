@@ -21,12 +21,8 @@ namespace PelroDex.DataModel
         [MIVATIXFeedName("est_date")]
         public DateTime? EstDate { get; set; }
 
-        /// <summary>
-        /// Declared as an int although the feed name reads as a name, so the sync must give a
-        /// number for this field.
-        /// </summary>
         [MIVATIXFeedName("est_requestorName")]
-        public int EstRequestorName { get; set; }
+        public String EstRequestorName { get; set; }
 
         [MIVATIXFeedName("est_referenceType")]
         public String EstReferenceType { get; set; }
