@@ -179,16 +179,15 @@ namespace EvriDor.DataModel
 
 		/// <summary>
 		/// Calls the generic Table method through reflection because the type is only known at run
-		/// time; the result is null when that table query is not a TableQuery of
-		/// MIVATIXBusinessObject.
+		/// time; the table query of a business-object type is handed back as its rows.
 		/// </summary>
-		public virtual TableQuery<MIVATIXBusinessObject> GenericQuery (Type t)
+		public virtual IEnumerable<MIVATIXBusinessObject> GenericQuery (Type t)
 		{
 			var method = this.GetType().GetRuntimeMethod ("Table", new Type[] { });
 
 			var genMethod = method.MakeGenericMethod (new Type[] { t });
 
-			return genMethod.Invoke (this, new object[] { }) as TableQuery<MIVATIXBusinessObject>;
+			return genMethod.Invoke (this, new object[] { }) as IEnumerable<MIVATIXBusinessObject>;
 		}
 
 		/// <summary>
