@@ -1072,8 +1072,7 @@ namespace EvriDor.DataModel {
 			else
 			{
 				T model = DbConnection.FindById(typeof(T), object_id) as T;
-				// A missing record still adds null to ObjectsPendingSave when pending_save is set.
-				if (pending_save && !ObjectsPendingSave.Contains(model))
+				if (pending_save && model != null && !ObjectsPendingSave.Contains(model))
 				{
 					ObjectsPendingSave.Add(model);
 				}
