@@ -1532,8 +1532,7 @@ namespace EvriDor.DataModel {
 			{
 				var attname = map.Key;
 				var feedname = map.Value;
-				// Keys here are property names but the value is read using the feed name.
-				jobj[attname] = MIVATIXUtility.GetPropertyGeneric(this, feedname);
+				jobj[feedname] = MIVATIXUtility.GetPropertyGeneric(this, attname);
 			}
 			return jobj;
 		}
