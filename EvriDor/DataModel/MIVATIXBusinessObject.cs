@@ -1697,9 +1697,7 @@ namespace EvriDor.DataModel {
 				{
 					if (forced)
 					{
-						// The dictionary is written while its values are enumerated, which throws
-						// InvalidOperationException on .NET collections.
-						dict[currnt] = null;
+						MIVATIXUtility.SetPropertyFromString(this, currnt, null);
 					}
 					else
 					{
