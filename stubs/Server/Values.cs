@@ -16,7 +16,7 @@ namespace Server
 	{
 		const string Iso = "yyyy-MM-ddTHH:mm:ssZ";
 
-		// "Mar 5, 2024 03:40 PM": the app's date pattern, month name in the device culture.
+		// "Mar 5, 2024 03:40 PM": the app's date pattern for records, with English month names.
 		static readonly Regex ClientDate = new Regex(@"^\s*(\S+?)\.?\s+(\d{1,2}),\s*(\d{4})\s+(\d{1,2}):(\d{2})(?::(\d{2}))?\s*([ap]\.?\s?m\.?)?\s*$", RegexOptions.IgnoreCase);
 
 		public static CultureInfo Culture(string acceptLanguage)
