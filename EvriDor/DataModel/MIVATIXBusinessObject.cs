@@ -2473,10 +2473,7 @@ namespace EvriDor.DataModel {
 			await PushAllToServer();
 			// The local rows of this type are deleted between push and pull, except those that
 			// still need pushing because their push failed; the pull leaves those as they are.
-			foreach (var synced in MIVATIXUtility.SharedDbConnection.QueryForRecords(GetType()).OfType<MIVATIXBusinessObject>().Where(o => !o.NeedsPushing))
-			{
-				MIVATIXUtility.SharedDbConnection.Delete(synced);
-			}
+			FastDelete();
 			await PullAllFromServer();
 			if (using_trans)
 			{
@@ -2487,7 +2484,10 @@ namespace EvriDor.DataModel {
 
 		public virtual void FastDelete()
 		{
-			MIVATIXUtility.SharedDbConnection.DeleteAllRecords(this.GetType());
+			foreach (var synced in MIVATIXUtility.SharedDbConnection.QueryForRecords(GetType()).OfType<MIVATIXBusinessObject>().Where(o => !o.NeedsPushing))
+			{
+				MIVATIXUtility.SharedDbConnection.Delete(synced);
+			}
 		}
 
 		[Ignore]
