@@ -53,16 +53,24 @@ namespace PelroDex.Tests.Jobs
             throw new InvalidOperationException("no free test server port");
         }
 
+        /// <summary>
+        /// Signs in and moves the second column of the Work Orders list to the top.
+        /// </summary>
+        internal static void MoveTheSecondWorkOrderColumnUp(Session s)
+        {
+            s.SignIn();
+            s.OpenMenu("Work Orders");
+            s.Do("tap Configure");
+            s.Do("row 2 Up");
+            s.Do("tap Done");
+        }
+
         [Fact]
         public void ListingConfigurationIsKeptAcrossARestart()
         {
             using (var s = new Session())
             {
-                s.SignIn();
-                s.OpenMenu("Work Orders");
-                s.Do("tap Configure");
-                s.Do("row 2 Up");
-                s.Do("tap Done");
+                MoveTheSecondWorkOrderColumnUp(s);
 
                 s.Restart();
                 s.OpenMenu("Work Orders");

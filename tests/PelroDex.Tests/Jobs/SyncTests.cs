@@ -124,11 +124,7 @@ namespace PelroDex.Tests.Jobs
         {
             using (var s = new Session())
             {
-                s.SignIn();
-                s.OpenMenu("Work Orders");
-                s.Do("tap Configure");
-                s.Do("row 2 Up");
-                s.Do("tap Done");
+                AboutAndListingTests.MoveTheSecondWorkOrderColumnUp(s);
                 s.Do("back");
                 s.Server.Stop();
                 s.OpenMenu("Reload Static Data");
